@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Threading.Tasks;
+using Acr.UserDialogs;
+using Q6AndroidXamarinClient.Data;
+using Q6AndroidXamarinClient.Models;
+using Q6AndroidXamarinClient.Pages.Transactions;
+using Xamarin.Forms;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System.Linq;
+
+namespace Q6AndroidXamarinClient.ViewModel
+{
+    public class SalesTransactionsListViewModel
+    {
+        public ObservableCollection<SalesTransactionsListView> SalesTransactionsList;
+        public Command LoadItemsCommand { get; set; }
+        public Command LoadCharactersCommand { get; set; }
+
+        int PageCount = 0;
+        public int PageIndex = 1;
+        public string Search = "";
+        public string Type = "";
+        public string StartDate = "2017 - 07 - 01";
+        public string EndDate = DateTime.Now.Year.ToString() + "-" + DateTime.Now.Month.ToString() + "-" + DateTime.Now.Day.ToString();
+        public int PageSize = 20;
+
+        public SalesTranscationHeaderRefreshCompleted HeaderRefresh;
+        public SalesTranscationFooterBeginRefresh BeginRefresh;
+        public SalesTranscationFooterRefreshCompleted FooterRefresh;
+
+        public SalesTransactionsListViewModel()
+        {
+            SalesTransactionsList = new ObservableCollection<SalesTransactionsListView>();
+            LoadItemsCommand = new Command(async () => await ExecuteLoadItemsCommand());
+            LoadCharactersCommand = new Command(async () => await ExecuteLoadCharactersCommand());
+        }
+
+        public ObservableCollection<SalesTransactionsListView> MarvelSales
+        {
+            get
+            {
+                return SalesTransactionsList ?? (SalesTransactionsList = new ObservableCollection<SalesTransactionsListView>());
+            }
+        }
+
+        async Task ExecuteLoadCharactersCommand()
+        {
+            BeginRefresh();
+            PageIndex += 1;
+            if (PageCount < PageIndex)
+            {
+                FooterRefresh();
+                return;
+            }
+            try
+            {
+                var SalesTransactionsList = new List<SalesTransactionsListView>();
+                string _repositorys = await new ServiceAPI().GetWebApiUrl("Sale", "GetSaleTransactionsList", "&Type=" + Type + "&SearchText=" + Search + "&StartDate=&EndDate=" + EndDate + "&PageSize=" + PageSize.ToString() + "&PageIndex=" + PageIndex.ToString());
+                JObject _ReturnMessageData = JObject.Parse(_repositorys);
+                SalesTransactionsList = JsonConvert.DeserializeObject<List<SalesTransactionsListView>>(_ReturnMessageData["SalesTransactionsHeaderList"].ToString());
+
+                foreach (var sale in SalesTransactionsList)
+                {
+                    var SaleO = MarvelSales.Where(m => m.SalesTransactionsHeaderID == sale.SalesTransactionsHeaderID).FirstOrDefault();
+                    if (SaleO == null)
+                        MarvelSales.Add(sale);
+                }
+
+                FooterRefresh();
+            }
+            catch
+            {
+                FooterRefresh();
+            }
+        }
+
+        async Task ExecuteLoadItemsCommand()
+        {
+            try
+            {
+                PageIndex = 1;
+                Type = "AllSales";
+
+                var SalesTransactionsList = new List<SalesTransactionsListView>();
+                string _repositorys = await new ServiceAPI().GetWebApiUrl("Sale", "GetSaleTransactionsList", "&Type=" + Type + "&SearchText=" + Search + "&StartDate=&EndDate=" + EndDate + "&PageSize=" + PageSize.ToString() + "&PageIndex=" + PageIndex.ToString());
+                JObject _ReturnMessageData = JObject.Parse(_repositorys);
+                SalesTransactionsList = JsonConvert.DeserializeObject<List<SalesTransactionsListView>>(_ReturnMessageData["SalesTransactionsHeaderList"].ToString());
+                PageCount = int.Parse(_ReturnMessageData["PageCount"].ToString());
+                MarvelSales.Clear();
+
+                foreach (var Sale in SalesTransactionsList)
+                {
+                    var SaleO = MarvelSales.Where(m => m.SalesTransactionsHeaderID == Sale.SalesTransactionsHeaderID).FirstOrDefault();
+                    if (SaleO == null)
+                        MarvelSales.Add(Sale);
+                }
+
+                HeaderRefresh();
+            }
+            catch
+            {
+                HeaderRefresh();
+            }
+        }
+    }
+}

@@ -1,0 +1,107 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Q6AndroidXamarinClient.Common;
+using Q6AndroidXamarinClient.Models;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Q6AndroidXamarinClient.Data;
+
+namespace Q6AndroidXamarinClient.ViewModel
+{
+    #region Inventory
+    public class InventoryViewModel
+    {
+
+        public Command LoadItemsCommand { get; set; }
+        public Command LoadCharactersCommand { get; set; }
+        public ObservableCollection<InventoryView> Inventores;
+
+        private int PageCount = 0;
+        public int PageIndex = 1;
+        public string SearchText = "";
+        public string Property = "";
+        public Command SearchCommand { get; private set; }
+        public InventoryHeaderRefreshCompleted InventoryHeaderRefresh;
+        public InventoryFooterBeginRefresh BeginRefresh;
+        public InventoryFooterRefreshCompleted InventoryFooterRefresh;
+        public InventoryViewModel()
+        {
+            Inventores = new ObservableCollection<InventoryView>();
+            LoadItemsCommand = new Command(async () => await ExecuteLoadItemsCommand());
+            LoadCharactersCommand = new Command(async () => await ExecuteLoadCharactersCommand());
+
+        }
+        public ObservableCollection<InventoryView> MarvelInventores
+        {
+            get { return Inventores ?? (Inventores = new ObservableCollection<InventoryView>()); }
+        }
+        async Task ExecuteLoadCharactersCommand()
+        {
+            BeginRefresh();
+            PageIndex++;
+            if (PageCount < PageIndex)
+            {
+                InventoryFooterRefresh();
+                return;
+            }
+
+            try
+            {
+                List<InventoryView> InventoryList = new List<InventoryView>();
+                var _repositorys = await new ServiceAPI().GetWebApiUrl("Item", "GetInventoryListView", "&Property=" + Property + "&InventoryName=" + Uri.EscapeDataString(SearchText ?? "") + "&IsIncludeInactive=false&PageSize=15&PageIndex=" + PageIndex);
+                var _ReturnMessageData = JObject.Parse(_repositorys);
+                InventoryList = JsonConvert.DeserializeObject<List<InventoryView>>(_ReturnMessageData["InventoryTreeList"].ToString());
+                foreach (InventoryView _Inventory in InventoryList)
+                {
+                    var InventoryTemp = MarvelInventores.Where(m => m.InventoryID == _Inventory.InventoryID).FirstOrDefault();
+                    if (InventoryTemp == null)
+                        MarvelInventores.Add(_Inventory);
+                }
+                InventoryFooterRefresh();
+
+            }
+            catch(Exception ex)
+            {
+                InventoryFooterRefresh();
+                System.Diagnostics.Debug.WriteLine("==================Error: "+ex.Message);
+            }
+
+        }
+        async Task ExecuteLoadItemsCommand()
+        {
+            try
+            {
+                PageIndex = 1;
+                List<InventoryView> InventoryList = new List<InventoryView>();
+                var _repositorys = await new ServiceAPI().GetWebApiUrl("Item", "GetInventoryListView", "&Property=" + Property + "&InventoryName=" + Uri.EscapeDataString(SearchText ?? "") + "&IsIncludeInactive=false&PageSize=15&PageIndex=" + PageIndex);
+                var _ReturnMessageData = JObject.Parse(_repositorys);
+                InventoryList = JsonConvert.DeserializeObject<List<InventoryView>>(_ReturnMessageData["InventoryTreeList"].ToString());
+                PageCount = int.Parse(_ReturnMessageData["PageCount"].ToString());
+
+                MarvelInventores.Clear();
+                foreach (InventoryView _Inventory in InventoryList)
+                {
+                    var InventoryTemp = MarvelInventores.Where(m => m.InventoryID == _Inventory.InventoryID).FirstOrDefault();
+                    if (InventoryTemp == null)
+                        MarvelInventores.Add(_Inventory);
+                }
+               
+
+                InventoryHeaderRefresh();
+               
+            }
+            catch(Exception ex)
+            {
+                System.Diagnostics.Debug.WriteLine("==================== Error: " + ex.Message);
+                InventoryHeaderRefresh();
+            }
+
+
+        }
+        #endregion
+    }
+}
