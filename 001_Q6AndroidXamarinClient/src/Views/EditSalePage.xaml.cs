@@ -10,11 +10,9 @@ using System.Collections.ObjectModel;
 using Q6AndroidXamarinClient.ViewModel;
 using Q6AndroidXamarinClient.Common;
 using System.Linq;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using System.Diagnostics;
-using Xamarin.Forms.Internals;
 
 namespace Q6AndroidXamarinClient.Views
 {

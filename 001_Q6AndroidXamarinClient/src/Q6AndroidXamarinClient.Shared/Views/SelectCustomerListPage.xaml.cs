@@ -6,7 +6,6 @@ using Q6AndroidXamarinClient.Models;
 using System.Threading.Tasks;
 using Q6AndroidXamarinClient.ViewModel;
 using Q6AndroidXamarinClient.Common;
-using Q6AndroidXamarinClient.Common.Cells;
 
 namespace Q6AndroidXamarinClient.Views
 {

@@ -10,7 +10,6 @@ using Q6AndroidXamarinClient.Common;
 using Q6AndroidXamarinClient.Data;
 using Q6AndroidXamarinClient.Models;
 using Q6AndroidXamarinClient.ViewModel;
-using Q6AndroidXamarinClient.Services;
 
 
 namespace Q6AndroidXamarinClient.Views
@@ -556,7 +555,7 @@ namespace Q6AndroidXamarinClient.Views
 
                             operateTypeForDetail = OperateType.Edit;
                             PurchasesDetail = e.SelectedItem as PurchasesTransactionsDetailView;
-                            PurchaseDetailDataLinePage _EditPurchaseDetailPage = new PurchaseDetailDataLinePage(PurchasesDetail, operateTypeForDetail)
+                            PurchaseDetailDataLinePage _EditPurchaseDetailPage = new PurchaseDetailDataLinePage(PurchasesDetail, operateTypeForDetail, false)
                             {
                                 Supplier = Supplier,
                                 BindingContext = PurchasesDetail,

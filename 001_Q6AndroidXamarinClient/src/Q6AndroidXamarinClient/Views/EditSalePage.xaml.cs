@@ -6,6 +6,27 @@ namespace Q6AndroidXamarinClient.Views
 
     public partial class EditSalePage : ContentPage
     {
+        private StackLayout toolBar;
+        private Frame SalesTypeFrame;
+        private StackLayout SalesType;
+        private Label SalesTypeValue;
+        private Image salesTypeArrow;
+        private Frame CustomerTap;
+        private Label entCustomer;
+        private Image customerArrowIcon;
+        private StackLayout DueDate;
+        private Label DueDateValue;
+        private StackLayout deleteItemLayout;
+        private InfiniteListView SaleDetailListView;
+        private Label entSubTotal;
+        private Label entTotal;
+        private StackLayout TransactionDate;
+        private Label TransactionDateValue;
+        private StackLayout Memo;
+        private Label entMemoValue;
+        private Image addImagePlus;
+        private Label imageName;
+
         private void InitializeComponent()
         {
             double mediumFontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
@@ -98,12 +119,7 @@ namespace Q6AndroidXamarinClient.Views
             SaleDetailListView.SetBinding(ItemsView<Cell>.ItemsSourceProperty, new Binding("MarvelSalesTransactionsDetail"));
             SaleDetailListView.SetBinding(ListView.RefreshCommandProperty, new Binding("LoadItemsCommand"));
             SaleDetailListView.ItemSelected += SaleDetailListView_ItemSelected;
-            var itemTemplate = new DataTemplate();
-            var itemTemplateLoader = new ah();
-            itemTemplateLoader.parentValues = new object[] { itemTemplate, SaleDetailListView, deleteItemLayout, contentLayout, scrollView, toolBar, this };
-            itemTemplateLoader.root = this;
-            ((Xamarin.Forms.Internals.IDataTemplate)itemTemplate).LoadTemplate = itemTemplateLoader.LoadDataTemplate;
-            SaleDetailListView.ItemTemplate = itemTemplate;
+            SaleDetailListView.ItemTemplate = CreateSaleDetailItemTemplate();
             deleteItemLayout.Children.Add(SaleDetailListView);
             contentLayout.Children.Add(deleteItemLayout);
 

@@ -144,7 +144,7 @@ namespace Q6AndroidXamarinClient.Views
 
 							HUDProvider.ShowLoading();
 
-							LoginManager.Login(accountName, password);
+							LoginManager.Login(accountName, password, false);
 						}
 						else
 						{
@@ -202,7 +202,7 @@ namespace Q6AndroidXamarinClient.Views
 									App.UserPreferences.SetValueForKeyString("PassCode", SecondPassCode);
 
 									// After success, it will be jumped to HomePage
-									LoginManager.Login(accountName, password);
+									LoginManager.Login(accountName, password, false);
 								}
 								else
 								{

@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Q6AndroidXamarinClient.Models;
 using Q6AndroidXamarinClient.Common;
-using Q6AndroidXamarinClient.Managers;
 using Acr.UserDialogs;
 using Plugin.Hud;
 using ScnViewGestures;

@@ -82,7 +82,7 @@ namespace Q6AndroidXamarinClient.Views
 	{
 	    operateType = Models.OperateType.Add;
 	    Guid _SalesTransactionsHeaderID = Guid.NewGuid();
-	    EditSalePage AddNewSalePage = new EditSalePage(operateType: operateType);
+	    EditSalePage AddNewSalePage = new EditSalePage(null, operateType);
 	    AddNewSalePage._EditSaleSaveItemClicked = new EditSaleSaveItemClicked( () => {
 		SaleList.BeginRefresh();
 	    });

@@ -7,7 +7,6 @@ using Q6AndroidXamarinClient.Common;
 using Q6AndroidXamarinClient.Models;
 using Q6AndroidXamarinClient.ViewModel;
 using ScnViewGestures;
-using Splat;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -2,7 +2,6 @@ using System;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using Q6AndroidXamarinClient.Common;
-using Q6AndroidXamarinClient.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

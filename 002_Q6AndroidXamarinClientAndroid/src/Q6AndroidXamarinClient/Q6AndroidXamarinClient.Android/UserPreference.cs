@@ -1,10 +1,7 @@
 using Q6AndroidXamarinClient.Common;
 using Q6AndroidXamarinClient.Droid;
-using Android.Preferences;
 using Android.Content;
 using Android.App;
-using Android.Provider;
-using Android.Database;
 using System.Collections.Generic;
 
 namespace Q6AndroidXamarinClient.Droid

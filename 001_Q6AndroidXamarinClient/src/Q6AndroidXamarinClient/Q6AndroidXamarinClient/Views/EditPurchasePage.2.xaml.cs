@@ -6,13 +6,24 @@ using Q6AndroidXamarinClient.ViewModel;
 
 namespace Q6AndroidXamarinClient.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EditPurchasePage : ContentPage
     {
-        public EditPurchasePage()
-        {
-            InitializeComponent();
-        }
+        private Frame purchasesTypeFrame;
+        private Label PurchasesTypeValue;
+        private Image purchasesTypeArrowIcon;
+        private Frame supplierFrame;
+        private Label entSupplier;
+        private Image supplierArrowIcon;
+        private Label DueDateValue;
+        private StackLayout deleteItemLayout;
+        private InfiniteListView detailListView;
+        private Label entSubTotal;
+        private Label entTotal;
+        private Label TransactionDateValue;
+        private Label entMemoValue;
+        private Image imagePlusMinus;
+        private Label imageName;
+        private StackLayout rootLayout;
 
         private void InitializeComponent()
         {
@@ -101,7 +112,7 @@ namespace Q6AndroidXamarinClient.Views
             detailListView.SetBinding(ListView.ItemsSourceProperty, "MarvelPurchasesTransactionsDetail");
             detailListView.ItemSelected += DetailListView_ItemSelected;
             detailListView.SetBinding(ListView.RefreshCommandProperty, "LoadItemsCommand");
-            detailListView.ItemTemplate = new DataTemplate(new DetailItemTemplate { root = this }.LoadDataTemplate);
+            detailListView.ItemTemplate = new DataTemplate(new DetailCellTemplate { root = this }.LoadDataTemplate);
             deleteItemLayout.Children.Add(detailListView);
             contentLayout.Children.Add(deleteItemLayout);
 

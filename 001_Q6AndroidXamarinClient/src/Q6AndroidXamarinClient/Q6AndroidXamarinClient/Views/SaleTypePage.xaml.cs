@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Q6AndroidXamarinClient.ViewModel;
 using Q6AndroidXamarinClient.Common;
-using Q6AndroidXamarinClient.BAL;
 using Q6AndroidXamarinClient.Models;
 
 namespace Q6AndroidXamarinClient.Views

@@ -1,7 +1,5 @@
 using Q6AndroidXamarinClient.Common;
-using Q6AndroidXamarinClient.Interfaces;
 using Q6AndroidXamarinClient.Models;
-using Q6AndroidXamarinClient.Services;
 using Q6AndroidXamarinClient.ViewModel;
 using System;
 using System.Net.Http;

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using BottomBar.XamarinForms;
 using Newtonsoft.Json;
 using System.Net.Http;
 using Q6AndroidXamarinClient.Common;
@@ -171,12 +170,12 @@ namespace Q6AndroidXamarinClient.Views
             int _DefaultDueDateOption = PickerDueDate.SelectedIndex != -1 ? PickerDueDate.SelectedIndex : 0;
             string _DueDate = DueDate.Text != null ? DueDate.Text.Trim() : "";
 
-            if (_Phone != null && _Phone.Length > 0 && !IsPhone(_Phone) && !IsMobilePhone(_Phone))
+            if (_Phone != null && _Phone.Length > 0 && !CommonSystem.IsPhone(_Phone) && !CommonSystem.IsMobilePhone(_Phone))
             {
                 HUDProvider.ShowError("Please input correct Phone Number!");
                 return false;
             }
-            else if (_Email != null && _Email.Length > 0 && !IsEmail(_Email))
+            else if (_Email != null && _Email.Length > 0 && !CommonSystem.IsEmail(_Email))
             {
                 HUDProvider.ShowError("Email address must be valid!");
                 return false;
@@ -203,38 +202,6 @@ namespace Q6AndroidXamarinClient.Views
 
             return true;
         }
-
-        #region verification the email
-
-        public static bool IsMobilePhone(string input)
-        {
-            var strRegex = @"(^(?:\(?[0\+]?\d{1,3}\)?)[\s-]?(?:0|\d{1,4})[\s-]?(?:(?:13\d{9})|(?:\d{7,8}))$)";
-
-            var re = new Regex(strRegex);
-
-            return re.IsMatch(input);
-
-        }
-
-        public static bool IsPhone(string input)
-        {
-            var strRegex = @"(^(?:\(?[0\+]\d{2,3}\)?)[\s-]?(?:(?:\(0{1,3}\))?[0\d]{1,4})[\s-](?:[\d]{7,8}|[\d]{3,4}[\s-][\d]{3,4})$)";
-            var re = new Regex(strRegex);
-
-            return re.IsMatch(input);
-        }
-
-
-        public static bool IsEmail(string input)
-        {
-            var strRegex = @"^([\w-\.]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([\w-]+\.)+))([a-zA-Z]{2,4}|[0-9]{1,3})(\]?)$";
-            var re = new Regex(strRegex);
-
-            return re.IsMatch(input);
-        }
-
-        #endregion
-
 
         #region Phone Call
 

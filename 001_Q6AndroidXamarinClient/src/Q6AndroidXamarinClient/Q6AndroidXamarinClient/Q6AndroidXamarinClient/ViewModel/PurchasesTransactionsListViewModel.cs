@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Acr.UserDialogs;
 using Q6AndroidXamarinClient.Data;
 using Q6AndroidXamarinClient.Models;
-using Q6AndroidXamarinClient.Pages.Transactions;
 using Xamarin.Forms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -1,0 +1,7 @@
+namespace Q6AndroidXamarinClient.Common
+{
+    public interface IImageResizer
+    {
+        byte[] ResizeImage(byte[] imageData, float width, float height);
+    }
+}

@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace Q6AndroidXamarinClient.Common
+{
+    public class MyEntry : Entry
+    {
+    }
+}

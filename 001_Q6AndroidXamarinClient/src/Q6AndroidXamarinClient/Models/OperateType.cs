@@ -1,0 +1,8 @@
+namespace Q6AndroidXamarinClient.Models
+{
+    public enum OperateType
+    {
+        Add,
+        Edit
+    }
+}

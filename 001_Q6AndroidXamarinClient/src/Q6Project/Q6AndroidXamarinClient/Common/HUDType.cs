@@ -1,0 +1,10 @@
+namespace Q6AndroidXamarinClient.Common
+{
+    public enum HUDType
+    {
+        Default,
+        Success,
+        Error,
+        Warning
+    }
+}
