@@ -282,10 +282,10 @@ namespace Xamarin.Forms.Xaml
         {
             for (var s = scope; s != null; s = s.Parent)
             {
-                var rd = s.Obj as ResourceDictionary ?? (s.Obj as VisualElement)?.Resources ?? (s.Obj as Application)?.Resources;
+                var rd = s.Obj as ResourceDictionary ?? (s.Obj as Element)?.ResourcesCore;   // (core's internal: does not create one)
                 if (rd != null && rd.TryGetValue(key, out var v)) return v;
             }
-            var app = Application.Current?.Resources;
+            var app = Application.Current?.ResourcesCore;
             if (app != null && app.TryGetValue(key, out var av)) return av;
             throw Error(at, $"StaticResource not found for key {key}");
         }
