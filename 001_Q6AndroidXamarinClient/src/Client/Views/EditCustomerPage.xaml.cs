@@ -57,7 +57,7 @@ namespace Q6AndroidXamarinClient.Views
 
             _CustomerParameter.Customer = CustomerO == null ? new CustomerView() : CustomerO;
             if (_DueDate != null && _DueDate != "")
-            _CustomerParameter.Customer.DefaultDueDate = Convert.ToInt32(_DueDate.Trim());
+            _CustomerParameter.Customer.DefaultDueDate = int.TryParse(_DueDate.Trim(), out int days) ? days : _CustomerParameter.Customer.DefaultDueDate;
             if (_DefaultDueDateOption == 1 || _DefaultDueDateOption == 2 || _DefaultDueDateOption == 3 || _DefaultDueDateOption == 4)
             {
                 _CustomerParameter.Customer.DefaultDueDateOption = _DefaultDueDateOption;
@@ -168,7 +168,7 @@ namespace Q6AndroidXamarinClient.Views
             {
                 if (_DefaultDueDateOption == 1 || _DefaultDueDateOption == 4)
                 {
-                   if(!(_DueDate.Length == 0 || Convert.ToInt32(_DueDate.Trim()) >=1) || (_DueDate.Length > 0 && Convert.ToInt32(_DueDate.Trim()) > 31))
+                   if(_DueDate.Length > 0 && (!int.TryParse(_DueDate.Trim(), out int days) || days < 1 || days > 31))
                     {
                         HUDProvider.ShowError("You can only input number between 1 and 31 when you choose  of the following(current) month!", 3000);
                         return false;

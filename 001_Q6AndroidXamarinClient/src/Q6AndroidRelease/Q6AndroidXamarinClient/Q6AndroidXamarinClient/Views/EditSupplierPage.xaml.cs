@@ -73,7 +73,7 @@ namespace Q6AndroidXamarinClient.Views
 
             if (_DueDate != null && _DueDate.Trim() != "")
             {
-                _SupplierParameter.Supplier.DefaultDueDate = Convert.ToInt32(_DueDate.Trim());
+                _SupplierParameter.Supplier.DefaultDueDate = int.TryParse(_DueDate.Trim(), out int days) ? days : _SupplierParameter.Supplier.DefaultDueDate;
             }
             
             if (_DefaultDueDateOption == 1 || _DefaultDueDateOption == 2 || _DefaultDueDateOption == 3 || _DefaultDueDateOption == 4)
@@ -187,7 +187,7 @@ namespace Q6AndroidXamarinClient.Views
             }
             else if (_DefaultDueDateOption == 1 || _DefaultDueDateOption == 4)
             {
-                if (_DueDate.Length > 0 && (Convert.ToInt32(_DueDate) < 1 || Convert.ToInt32(_DueDate) > 31))
+                if (_DueDate.Length > 0 && (!int.TryParse(_DueDate, out int days) || days < 1 || days > 31))
                 {
                     HUDProvider.ShowError("You can only input number between 1 and 31 when you choose  of the following(current) month!");
                     return false;
