@@ -21,14 +21,33 @@ namespace Q6AndroidXamarinClient.Tests
 
         static InfiniteListView List(ContactPage page, bool customers) => Field<InfiniteListView>(page, customers ? "customerList" : "supplierList");
 
-        // The names the list's cells show.
         static List<object> Items(InfiniteListView list) => ((System.Collections.IEnumerable)list.ItemsSource).Cast<object>().ToList();
         static string Shown(InfiniteListView list, object item) => ((Label)((StackLayout)((Frame)((ViewCell)list.CreateCellFor(item)).View).Content).Children[0]).Text;
+        // The names the list's cells show.
         static List<string> Names(InfiniteListView list) => Items(list).Select(i => Shown(list, i)).ToList();
 
         static void WaitForNames(InfiniteListView list, System.Func<List<string>, bool> ok) => WaitUntil(() => ok(Names(list)), "list names");
 
         static NavigationBar Bar(Page page, string container) => Field<Layout<View>>(page, container).Children.OfType<NavigationBar>().First();
+
+        // Contacts tab, on the customers or (Supplier button) the suppliers, once the list has loaded.
+        static (ContactPage, InfiniteListView) OpenList(AppHarness app, bool customer)
+        {
+            var page = OpenContacts(app);
+            if (!customer) Field<Button>(page, "supplierButton").SendClicked();
+            var list = List(page, customer);
+            WaitForNames(list, n => n.Count > 0);
+            return (page, list);
+        }
+
+        static Page EditPage(bool customer) => customer ? WaitForPage<EditCustomerPage>() : WaitForPage<EditSupplierPage>();
+
+        static Page TapContact(InfiniteListView list, bool customer, string name)
+        {
+            WaitForNames(list, n => n.Contains(name));
+            list.SendItemTapped(Items(list).First(i => Shown(list, i) == name));
+            return EditPage(customer);
+        }
 
         static void Tap(CustomItem item) => item.SendTap();
 
@@ -86,12 +105,9 @@ namespace Q6AndroidXamarinClient.Tests
         public async System.Threading.Tasks.Task AddsACustomerOrSupplier(bool customer)
         {
             await using var app = new AppHarness();
-            var page = OpenContacts(app);
-            if (!customer) Field<Button>(page, "supplierButton").SendClicked();
-            var list = List(page, customer);
-            WaitForNames(list, n => n.Count > 0);
+            var (page, list) = OpenList(app, customer);
             Tap(Bar(page, "rootGrid").BtnRight);
-            Page edit = customer ? WaitForPage<EditCustomerPage>() : WaitForPage<EditSupplierPage>();
+            Page edit = EditPage(customer);
             Fill(edit, customer ? "CustomerName" : "SupplierName", "Aardvark Audio", "+61 2 9555 0101", "hello@aardvark.com.au", "15", 2, "New account");
             Tap(Bar(edit, "toolBar").BtnRight);
             WaitForPage<ContactPage>();
@@ -107,12 +123,8 @@ namespace Q6AndroidXamarinClient.Tests
         public async System.Threading.Tasks.Task EditsACustomerOrSupplier(bool customer, string name, string email, string days, int option)
         {
             await using var app = new AppHarness();
-            var page = OpenContacts(app);
-            if (!customer) Field<Button>(page, "supplierButton").SendClicked();
-            var list = List(page, customer);
-            WaitForNames(list, n => n.Contains(name));
-            list.SendItemTapped(Items(list).First(i => Shown(list, i) == name));
-            Page edit = customer ? WaitForPage<EditCustomerPage>() : WaitForPage<EditSupplierPage>();
+            var (_, list) = OpenList(app, customer);
+            Page edit = TapContact(list, customer, name);
             string nameField = customer ? "CustomerName" : "SupplierName";
             Assert.Equal((name, email, days, option), (Field<Entry>(edit, nameField).Text, Field<Entry>(edit, "Email").Text, Field<Entry>(edit, "DueDate").Text, Field<Picker>(edit, "PickerDueDate").SelectedIndex));
             Type(edit, nameField, name + " Renamed");
@@ -131,11 +143,9 @@ namespace Q6AndroidXamarinClient.Tests
         public async System.Threading.Tasks.Task SaveRefusesBadFields(bool customer)
         {
             await using var app = new AppHarness();
-            var page = OpenContacts(app);
-            if (!customer) Field<Button>(page, "supplierButton").SendClicked();
-            WaitForNames(List(page, customer), n => n.Count > 0);
+            var (page, _) = OpenList(app, customer);
             Tap(Bar(page, "rootGrid").BtnRight);
-            Page edit = customer ? WaitForPage<EditCustomerPage>() : WaitForPage<EditSupplierPage>();
+            Page edit = EditPage(customer);
             string who = customer ? "Customer" : "Supplier", range = "You can only input number between 1 and 31 when you choose  of the following(current) month!";
             var cases = new (string phone, string email, string name, string days, int option, string memo, string message)[]
             {
@@ -166,12 +176,8 @@ namespace Q6AndroidXamarinClient.Tests
         public async System.Threading.Tasks.Task CallDialsAfterConfirmation(bool customer, string name)
         {
             await using var app = new AppHarness();
-            var page = OpenContacts(app);
-            if (!customer) Field<Button>(page, "supplierButton").SendClicked();
-            var list = List(page, customer);
-            WaitForNames(list, n => n.Contains(name));
-            list.SendItemTapped(Items(list).First(i => Shown(list, i) == name));
-            Page edit = customer ? WaitForPage<EditCustomerPage>() : WaitForPage<EditSupplierPage>();
+            var (_, list) = OpenList(app, customer);
+            Page edit = TapContact(list, customer, name);
             Type(edit, "Phone", "+61 2 9100 1000");
             StandIn.AlertAnswer = false;
             Field<Button>(edit, "Call").SendClicked();
