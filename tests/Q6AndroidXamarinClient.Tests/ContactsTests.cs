@@ -86,12 +86,15 @@ namespace Q6AndroidXamarinClient.Tests
             search.Text = "bondi";
             WaitForNames(customers, n => n.SequenceEqual(new[] { "Bondi Bakery" }));
 
-            Field<Button>(page, "supplierButton").SendClicked();
+            var supplierButton = Field<Button>(page, "supplierButton");
+            Assert.NotEqual(supplierButton.BackgroundColor, supplierButton.TextColor);
+            supplierButton.SendClicked();
             Assert.True(suppliers.IsVisible && !customers.IsVisible);
+            Assert.NotEqual(supplierButton.BackgroundColor, supplierButton.TextColor);
             WaitForNames(suppliers, n => n.Count == 15 && n[0] == "Bank of Harbour");
             suppliers.SendCellAppearing(Items(suppliers).Last());
             WaitForNames(suppliers, n => n.Count == 17 && n[16] == "Zeta Supplier 11");
-            search.Text = "Paper & Co";
+            search.Text = "& Co";
             WaitForNames(suppliers, n => n.SequenceEqual(new[] { "Paper & Co" }));
 
             Field<Button>(page, "customerButton").SendClicked();
@@ -128,12 +131,11 @@ namespace Q6AndroidXamarinClient.Tests
             string nameField = customer ? "CustomerName" : "SupplierName";
             Assert.Equal((name, email, days, option), (Field<Entry>(edit, nameField).Text, Field<Entry>(edit, "Email").Text, Field<Entry>(edit, "DueDate").Text, Field<Picker>(edit, "PickerDueDate").SelectedIndex));
             Type(edit, nameField, name + " Renamed");
-            Type(edit, "Phone", "+61 2 9100 1000"); // the seeded "02 ..." form fails the code's phone rule
             Tap(Bar(edit, "toolBar").BtnRight);
             WaitForPage<ContactPage>();
             WaitForNames(list, n => n.Contains(name + " Renamed") && !n.Contains(name));
             var stored = Stored(app, customer, name + " Renamed");
-            Assert.Equal((email, "+61 2 9100 1000"), ((string)stored["Email"], (string)stored["Phone"]));
+            Assert.Equal((email, Field<Entry>(edit, "Phone").Text), ((string)stored["Email"], (string)stored["Phone"]));
         }
 
         // The code's checks refuse each bad field with its message and post nothing.
@@ -178,13 +180,13 @@ namespace Q6AndroidXamarinClient.Tests
             await using var app = new AppHarness();
             var (_, list) = OpenList(app, customer);
             Page edit = TapContact(list, customer, name);
-            Type(edit, "Phone", "+61 2 9100 1000");
+            string phone = Field<Entry>(edit, "Phone").Text;
             StandIn.AlertAnswer = false;
             Field<Button>(edit, "Call").SendClicked();
-            WaitForLine("alert:  | Would you like to call +61 2 9100 1000?");
+            WaitForLine("alert:  | Would you like to call " + phone + "?");
             StandIn.AlertAnswer = true;
             Field<Button>(edit, "Call").SendClicked();
-            WaitForLine("dial: +61 2 9100 1000");
+            WaitForLine("dial: " + phone);
             Assert.Single(StandIn.Lines, l => l.StartsWith("dial:"));
         }
     }

@@ -174,7 +174,7 @@ namespace Q6AndroidXamarinClient.Views
         void CustomerButton_Clicked(object sender, EventArgs e)
         {
             customerButton.BackgroundColor = GlobalColor;
-            customerButton.TextColor = GlobalColor;
+            customerButton.TextColor = Color.White;
 
             supplierButton.BackgroundColor = Color.Transparent;
             supplierButton.TextColor = Color.FromHex("#b3b3b3");
@@ -199,7 +199,7 @@ namespace Q6AndroidXamarinClient.Views
             customerButton.TextColor = Color.FromHex("#b3b3b3");
 
             supplierButton.BackgroundColor = GlobalColor;
-            supplierButton.TextColor = GlobalColor;
+            supplierButton.TextColor = Color.White;
 
             customerList.IsVisible = false;
             supplierList.IsVisible = true;

@@ -57,7 +57,7 @@ namespace Q6AndroidXamarinClient.ViewModel
             try
             {
                 var PurchasesTransactionsList = new List<PurchasesTransactionsListView>();
-                string _repositorys = await new ServiceAPI().GetWebApiUrl("Purchase", "GetPurchasesTransactionsList", "&Type=" + Type + "&SearchText=" + Search + "&StartDate=" + StartDate + "&EndDate=" + EndDate + "&PageSize=" + PageSize.ToString() + "&PageIndex=" + PageIndex.ToString());
+                string _repositorys = await new ServiceAPI().GetWebApiUrl("Purchase", "GetPurchasesTransactionsList", "&Type=" + Type + "&SearchText=" + Uri.EscapeDataString(Search ?? "") + "&StartDate=" + StartDate + "&EndDate=" + EndDate + "&PageSize=" + PageSize.ToString() + "&PageIndex=" + PageIndex.ToString());
                 JObject _ReturnMessageData = JObject.Parse(_repositorys);
                 PurchasesTransactionsList = JsonConvert.DeserializeObject<List<PurchasesTransactionsListView>>(_ReturnMessageData["PurchasesTransactionsHeaderList"].ToString());
                 foreach (var purchase in PurchasesTransactionsList)
@@ -81,7 +81,7 @@ namespace Q6AndroidXamarinClient.ViewModel
                 PageIndex = 1;
                 Type = "AllPurchases";
                 var PurchasesTransactionsList = new List<PurchasesTransactionsListView>();
-                string _repositorys = await new ServiceAPI().GetWebApiUrl("Purchase", "GetPurchasesTransactionsList", "&Type=" + Type + "&SearchText=" + Search + "&StartDate=" + StartDate + "&EndDate=" + EndDate + "&PageSize=" + PageSize.ToString() + "&PageIndex=" + PageIndex.ToString());
+                string _repositorys = await new ServiceAPI().GetWebApiUrl("Purchase", "GetPurchasesTransactionsList", "&Type=" + Type + "&SearchText=" + Uri.EscapeDataString(Search ?? "") + "&StartDate=" + StartDate + "&EndDate=" + EndDate + "&PageSize=" + PageSize.ToString() + "&PageIndex=" + PageIndex.ToString());
                 JObject _ReturnMessageData = JObject.Parse(_repositorys);
                 PurchasesTransactionsList = JsonConvert.DeserializeObject<List<PurchasesTransactionsListView>>(_ReturnMessageData["PurchasesTransactionsHeaderList"].ToString());
                 PageCount = int.Parse(_ReturnMessageData["PageCount"].ToString());

@@ -57,7 +57,7 @@ namespace Q6AndroidXamarinClient.ViewModel
             try
             {
                 var SalesTransactionsList = new List<SalesTransactionsListView>();
-                string _repositorys = await new ServiceAPI().GetWebApiUrl("Sale", "GetSaleTransactionsList", "&Type=" + Type + "&SearchText=" + Search + "&StartDate=&EndDate=" + EndDate + "&PageSize=" + PageSize.ToString() + "&PageIndex=" + PageIndex.ToString());
+                string _repositorys = await new ServiceAPI().GetWebApiUrl("Sale", "GetSaleTransactionsList", "&Type=" + Type + "&SearchText=" + Uri.EscapeDataString(Search ?? "") + "&StartDate=&EndDate=" + EndDate + "&PageSize=" + PageSize.ToString() + "&PageIndex=" + PageIndex.ToString());
                 JObject _ReturnMessageData = JObject.Parse(_repositorys);
                 SalesTransactionsList = JsonConvert.DeserializeObject<List<SalesTransactionsListView>>(_ReturnMessageData["SalesTransactionsHeaderList"].ToString());
 
@@ -84,7 +84,7 @@ namespace Q6AndroidXamarinClient.ViewModel
                 Type = "AllSales";
 
                 var SalesTransactionsList = new List<SalesTransactionsListView>();
-                string _repositorys = await new ServiceAPI().GetWebApiUrl("Sale", "GetSaleTransactionsList", "&Type=" + Type + "&SearchText=" + Search + "&StartDate=&EndDate=" + EndDate + "&PageSize=" + PageSize.ToString() + "&PageIndex=" + PageIndex.ToString());
+                string _repositorys = await new ServiceAPI().GetWebApiUrl("Sale", "GetSaleTransactionsList", "&Type=" + Type + "&SearchText=" + Uri.EscapeDataString(Search ?? "") + "&StartDate=&EndDate=" + EndDate + "&PageSize=" + PageSize.ToString() + "&PageIndex=" + PageIndex.ToString());
                 JObject _ReturnMessageData = JObject.Parse(_repositorys);
                 SalesTransactionsList = JsonConvert.DeserializeObject<List<SalesTransactionsListView>>(_ReturnMessageData["SalesTransactionsHeaderList"].ToString());
                 PageCount = int.Parse(_ReturnMessageData["PageCount"].ToString());

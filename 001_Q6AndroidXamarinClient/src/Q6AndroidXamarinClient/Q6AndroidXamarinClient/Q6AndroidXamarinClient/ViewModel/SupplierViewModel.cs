@@ -54,7 +54,7 @@ namespace Q6AndroidXamarinClient.ViewModel
             try
             {
                 var SupplierList = new List<SupplierView>();
-                string _repositorys = await new ServiceAPI().GetWebApiUrl("Purchase", "GetSupplierList", "&Search=" + Search + "&IsLoadInactive=false&PageSize=15&PageIndex=" + PageIndex.ToString());
+                string _repositorys = await new ServiceAPI().GetWebApiUrl("Purchase", "GetSupplierList", "&Search=" + Uri.EscapeDataString(Search ?? "") + "&IsLoadInactive=false&PageSize=15&PageIndex=" + PageIndex.ToString());
                 JObject _ReturnMessageData = JObject.Parse(_repositorys);
                 SupplierList = JsonConvert.DeserializeObject<List<SupplierView>>(_ReturnMessageData["SupplierList"].ToString());
                 foreach (var _Supplier in SupplierList)
@@ -77,7 +77,7 @@ namespace Q6AndroidXamarinClient.ViewModel
             {
                 PageIndex = 1;
                 var SupplierList = new List<SupplierView>();
-                string _repositorys = await new ServiceAPI().GetWebApiUrl("Purchase", "GetSupplierList", "&Search=" + Search + "&IsLoadInactive=false&PageSize=15&PageIndex=" + PageIndex.ToString());
+                string _repositorys = await new ServiceAPI().GetWebApiUrl("Purchase", "GetSupplierList", "&Search=" + Uri.EscapeDataString(Search ?? "") + "&IsLoadInactive=false&PageSize=15&PageIndex=" + PageIndex.ToString());
                 JObject _ReturnMessageData = JObject.Parse(_repositorys);
                 SupplierList = JsonConvert.DeserializeObject<List<SupplierView>>(_ReturnMessageData["SupplierList"].ToString());
                 PageCount = int.Parse(_ReturnMessageData["PageCount"].ToString());
