@@ -1,0 +1,201 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Plugin.Media;
+using Q6AndroidXamarinClient.Common;
+using Q6AndroidXamarinClient.Models;
+using Q6AndroidXamarinClient.Views;
+using Xamarin.Forms;
+using Xunit;
+using static Q6AndroidXamarinClient.Tests.AppHarness;
+
+namespace Q6AndroidXamarinClient.Tests
+{
+    public class PurchasesTests
+    {
+        // ---- small helpers: what a person sees and taps ----
+        static IEnumerable<Element> All(Element e) => new[] { e }.Concat(e.LogicalChildren.SelectMany(All));
+        static void Done(Page page) => All(page).OfType<NavigationBar>().First().BtnRight.SendTap();
+        static void Tap(View view) => view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view);
+        static void TapRow(Page page, string label) =>
+            Tap(All(page).OfType<Frame>().Last(f => All(f).OfType<Label>().Any(l => l.Text == label)));
+        static string Text(Page page, string name) => Field<Label>(page, name).Text;
+        static T Open<T>(Page from, Action tap) where T : Page { tap(); return WaitFor(() => CurrentPage is T p && p != from ? p : null); }
+        static T Back<T>(Page leaving) where T : Page => WaitFor(() => CurrentPage != leaving ? CurrentPage as T : null);
+        static IList<T> Items<T>(ListView list) => (list.ItemsSource?.Cast<object>() ?? new object[0])
+            .SelectMany(x => x is System.Collections.IEnumerable g && x is not string ? g.Cast<object>() : new[] { x }).OfType<T>().ToList();
+        static IList<PurchasesTransactionsListView> Rows(Page page) => Items<PurchasesTransactionsListView>(List(page));
+
+        // Scrolls to the end of the list (the last row appears) until it holds the count wanted.
+        static void ScrollUntil(Page page, int count) => WaitUntil(() =>
+        {
+            if (Rows(page).Count < count) List(page).SendCellAppearing(Rows(page).Last());
+            return Rows(page).Count == count;
+        }, count + " rows");
+
+        // Picks from a list page once it has loaded: the first row matching.
+        static void Pick<T>(Page page, string list, Func<T, bool> match) where T : class
+        {
+            var view = Field<ListView>(page, list);
+            view.SelectedItem = WaitFor(() => Items<T>(view).FirstOrDefault(match));
+        }
+
+        static PurchaseListPage OpenPurchases(AppHarness app)
+        {
+            var main = app.SignIn();
+            main.CurrentPage = main.Children[1];
+            var page = WaitForPage<PurchaseListPage>();
+            WaitUntil(() => Rows(page).Count > 0, "purchase list");
+            return page;
+        }
+
+        static ListView List(Page page) => Field<ListView>(page, "PurchaseList");
+
+        static JsonObject Stored(AppHarness app, Func<JsonObject, bool> match, out List<JsonObject> lines)
+        {
+            lock (app.Server.Data.Gate)
+            {
+                var t = app.Server.Data.Purchases.FirstOrDefault(x => match(x.Header));
+                lines = t?.Lines.ToList();
+                return t?.Header;
+            }
+        }
+
+        // A line added on PurchaseDetailDataLinePage: an item or an account, then quantity and price typed.
+        static void AddLine(EditPurchasePage edit, string item, string account, string quantity, string price, string description = null)
+        {
+            var line = Open<PurchaseDetailDataLinePage>(edit, () => TapRow(edit, "Add an Item"));
+            if (item != null)
+                Pick<InventoryView>(Open<InventoryListPage>(line, () => TapRow(line, "Inventory")), "inventoryListView", i => i.InventoryName == item);
+            else
+                Pick<AccountViewList>(Open<AccountListPage>(line, () => TapRow(line, "Account")), "accountListView", a => a.AccountNameWithAccountNo == account);
+            Back<PurchaseDetailDataLinePage>(null);
+            if (description != null)
+            {
+                var desc = Open<DetailDataLineDescriptionPage>(line, () => TapRow(line, "Description"));
+                Field<Editor>(desc, "descEditor").Text = description;
+                Done(desc);
+                Back<PurchaseDetailDataLinePage>(desc);
+            }
+            Type(line, "quantityEntry", quantity);
+            if (price != null) Type(line, "unitPriceEntry", price);
+            Done(line);
+            Back<EditPurchasePage>(line);
+        }
+
+        static void Type(Page page, string entry, string text)
+        {
+            var e = Field<Entry>(page, entry);
+            e.Focus();
+            e.Text = text;
+            e.Unfocus();
+        }
+
+        // ---- the jobs ----
+
+        [Fact]
+        public async System.Threading.Tasks.Task ListShowsServerPurchasesRefreshesPagesAndSearches()
+        {
+            await using var app = new AppHarness();
+            lock (app.Server.Data.Gate) // enough purchases for a second page of 20
+                for (int i = 0; i < 15; i++)
+                {
+                    var copy = app.Server.Data.Purchases[5];
+                    var h = copy.Header.DeepClone().AsObject();
+                    h["PurchasesTransactionsHeaderID"] = Guid.NewGuid().ToString();
+                    h["Memo"] = "Extra " + i;
+                    app.Server.Data.Purchases.Add(new Q6Api.Txn { Header = h, Lines = copy.Lines });
+                }
+            var page = OpenPurchases(app);
+            var list = List(page);
+            WaitUntil(() => Rows(page).Count == 20, "first page");
+            var paper = Rows(page).First(r => r.ReferenceNo == "00000007");
+            var shown = All(list.CreateCellFor(paper)).OfType<Label>().Select(l => l.Text).ToList();
+            Assert.Equal(new[] { "Paper & Co", "06/11/2026", "Purchase:Paper & Co", "46.75" }, shown);
+
+            // Pull to refresh (the page loads twice: its Refreshing handler and its RefreshCommand), then scroll to page 2.
+            lock (app.Server.Data.Gate) app.Server.Data.Purchases[0].Header["Memo"] = "Renamed on server";
+            int reloads = 0;
+            ((System.Collections.Specialized.INotifyCollectionChanged)list.ItemsSource).CollectionChanged += (s, e) =>
+            { if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Reset) reloads++; };
+            list.BeginRefresh();
+            WaitUntil(() => reloads == 2 && Rows(page).Count == 20 && !list.IsRefreshing, "refresh");
+            Assert.DoesNotContain(Rows(page), r => r.Memo == "Renamed on server");
+            ScrollUntil(page, 24);
+            Assert.Contains(Rows(page), r => r.Memo == "Renamed on server");
+
+            Field<SearchBar>(page, "searchBar").Text = "Paper";
+            WaitUntil(() => Rows(page).Count == 2 && Rows(page).All(r => r.SupplierName == "Paper & Co"), "search");
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task NewPurchaseIsBuiltOnItsPagesAndSaved()
+        {
+            await using var app = new AppHarness();
+            var list = OpenPurchases(app);
+            var edit = Open<EditPurchasePage>(list, () => All(list).OfType<NavigationBar>().First().BtnRight.SendTap());
+            Assert.Equal("Bill", Text(edit, "PurchasesTypeValue"));
+
+            var type = Open<PurchasesTypePage>(edit, () => Tap(Field<Frame>(edit, "purchasesTypeFrame")));
+            Field<ListView>(type, "PurchasesType").SelectedItem = "Order";
+            Back<EditPurchasePage>(type);
+            Assert.Equal("Order", Text(edit, "PurchasesTypeValue"));
+
+            var suppliers = Open<SelectSupplierListPage>(edit, () => Tap(Field<Frame>(edit, "supplierFrame")));
+            Pick<SupplierView>(suppliers, "SupplierListView", s => s.SupplierName == "Paper & Co");
+            Back<EditPurchasePage>(suppliers);
+            Assert.Equal("Paper & Co", Text(edit, "entSupplier"));
+            Assert.Equal(DateTime.Today.AddDays(14).ToString("dd/MM/yyyy"), Text(edit, "DueDateValue")); // 14 days after
+
+            var date = Open<DatePage>(edit, () => TapRow(edit, "Transaction Date"));
+            Field<DatePicker>(date, "datePick").Date = new DateTime(2026, 12, 1);
+            Back<EditPurchasePage>(date);
+            Assert.Equal("01/12/2026", Text(edit, "TransactionDateValue"));
+            Assert.Equal("15/12/2026", Text(edit, "DueDateValue"));
+            date = Open<DatePage>(edit, () => TapRow(edit, "Due Date"));
+            Field<DatePicker>(date, "datePick").Date = new DateTime(2027, 1, 20);
+            Back<EditPurchasePage>(date);
+            Assert.Equal("20/01/2027", Text(edit, "DueDateValue"));
+
+            AddLine(edit, "Printer Paper", null, "2", null, "Paper A4");      // 8.50 + GST = 9.35 each
+            AddLine(edit, null, "6-1000 Office Supplies", "1", "11");
+            AddLine(edit, null, "6-2000 Rent", "1", "110");
+            Assert.Equal(("127.00", "139.70"), (Text(edit, "entSubTotal"), Text(edit, "entTotal")));
+            var detail = Field<ListView>(edit, "detailListView");
+            var rent = Items<PurchasesTransactionsDetailView>(detail).Last();
+            Tap(All(detail.CreateCellFor(rent)).OfType<Image>().First(i => i.GestureRecognizers.Any()));
+            Assert.Equal(("27.00", "29.70"), (Text(edit, "entSubTotal"), Text(edit, "entTotal")));
+
+            var memo = Open<MemoPage>(edit, () => TapRow(edit, "Memo"));
+            Field<Editor>(memo, "descEditor").Text = "  Stationery order ";
+            Done(memo);
+            Back<EditPurchasePage>(memo);
+
+            string photo = Path.Combine(Path.GetTempPath(), "purchase-photo.png");
+            using (var bmp = new SkiaSharp.SKBitmap(40, 30))
+            using (var data = bmp.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100))
+                File.WriteAllBytes(photo, data.ToArray());
+            CrossMedia.PhotoFile = photo;
+            var image = Open<AddImagePage>(edit, () => TapRow(edit, "Add an Image"));
+            Field<Button>(image, "PhotoButton").SendClicked();
+            WaitUntil(() => Field<byte[]>(image, "ImageBtyes") != null, "photo");
+            Done(image);
+            Back<EditPurchasePage>(image);
+            Assert.Equal("Has a linked image!", Text(edit, "imageName"));
+
+            Done(edit);
+            Back<PurchaseListPage>(edit);
+            WaitUntil(() => Rows(list).Any(r => r.Memo == "Stationery order" && r.TotalAmount == 29.70m), "saved row");
+            var h = Stored(app, x => (string)x["Memo"] == "Stationery order", out var lines);
+            Assert.Equal(("Order", "f651c193-6312-51e2-a14e-2a60053fbf46", "2027-01-20", "2026-12-01"),
+                ((string)h["PurchasesType"], (string)h["SupplierID"], ((string)h["DueDate"])[..10], ((string)h["TransactionDate"])[..10]));
+            Assert.NotNull((string)h["LinkDocumentFile"]);
+            Assert.Equal(2, lines.Count);
+            Assert.Equal("Paper A4", (string)lines[0]["Description"]);
+            Assert.Equal(18.70m, (decimal)lines[0]["Amount"]);
+            Assert.Equal("6-1000 Office Supplies", (string)lines[1]["AccountNameWithAccountNo"]);
+        }
+    }
+}
