@@ -197,5 +197,45 @@ namespace Q6AndroidXamarinClient.Tests
             Assert.Equal(18.70m, (decimal)lines[0]["Amount"]);
             Assert.Equal("6-1000 Office Supplies", (string)lines[1]["AccountNameWithAccountNo"]);
         }
+
+        [Fact]
+        public async System.Threading.Tasks.Task TappedPurchaseLoadsAndSavesItsEdits()
+        {
+            await using var app = new AppHarness();
+            byte[] photo = { 1, 2, 3, 4, 5 };
+            var quote = Stored(app, x => (string)x["ReferenceNo"] == "00000005", out _);
+            lock (app.Server.Data.Gate)
+            {
+                quote["UploadedDocumentsID"] = Guid.NewGuid().ToString();
+                quote["LinkDocumentFile"] = Convert.ToBase64String(photo);
+            }
+            var list = OpenPurchases(app);
+            List(list).SendItemTapped(WaitFor(() => Rows(list).FirstOrDefault(r => r.ReferenceNo == "00000005")));
+            var edit = WaitForPage<EditPurchasePage>();
+            var detail = Field<ListView>(edit, "detailListView");
+            WaitUntil(() => Text(edit, "entSupplier") == "Widget Wholesale" && Items<PurchasesTransactionsDetailView>(detail).Count == 2, "purchase loaded");
+            Assert.Equal(new[] { "Quote", "14/11/2026", "15/10/2026", "312.50", "342.50", "Purchase:Widget Wholesale", "Has a linked image!" },
+                new[] { "PurchasesTypeValue", "DueDateValue", "TransactionDateValue", "entSubTotal", "entTotal", "entMemoValue", "imageName" }.Select(n => Text(edit, n)));
+
+            var widgets = Items<PurchasesTransactionsDetailView>(detail)[0];
+            var line = Open<PurchaseDetailDataLinePage>(edit, () => detail.SelectedItem = widgets);
+            Assert.Equal("20.000000", Field<Entry>(line, "quantityEntry").Text);
+            Type(line, "quantityEntry", "10");
+            Done(line);
+            Back<EditPurchasePage>(line);
+            Assert.Equal(("162.50", "177.50"), (Text(edit, "entSubTotal"), Text(edit, "entTotal")));
+            var memo = Open<MemoPage>(edit, () => TapRow(edit, "Memo"));
+            Field<Editor>(memo, "descEditor").Text = "Edited memo";
+            Done(memo);
+            Back<EditPurchasePage>(memo);
+
+            Done(edit);
+            Back<PurchaseListPage>(edit);
+            WaitUntil(() => Rows(list).Any(r => r.ReferenceNo == "00000005" && r.Memo == "Edited memo" && r.TotalAmount == 177.50m), "edited row");
+            var h = Stored(app, x => (string)x["ReferenceNo"] == "00000005", out var lines);
+            Assert.Equal(("10335f7d-73f6-5df9-947b-ba2ad02ddd66", "Widget Wholesale"), ((string)h["SupplierID"], (string)h["SupplierName"]));
+            Assert.Equal((10m, 2), ((decimal)lines[0]["Quantity"], lines.Count));
+            Assert.Equal(photo, Convert.FromBase64String((string)h["LinkDocumentFile"]));
+        }
     }
 }

@@ -263,7 +263,7 @@ namespace Q6AndroidXamarinClient.Views
             TaxRateHeader.ReferenceNo = viewModel.PurchaseHeaderView.ReferenceNo;
             TaxRateHeader.SubTotal = decimal.Parse(entSubTotal.Text);
             TaxRateHeader.TotalAmount = decimal.Parse(entTotal.Text);
-            TaxRateHeader.SupplierID = Supplier.SupplierID;
+            TaxRateHeader.SupplierID = viewModel.PurchaseHeaderView.SupplierID;
             TaxRateHeader.PurchasesType = viewModel.PurchaseHeaderView.PurchasesType;
             TaxRateHeader.TransactionDate = viewModel.PurchaseHeaderView.TransactionDate;
 
