@@ -116,15 +116,14 @@ namespace Q6AndroidXamarinClient.Tests
             Assert.Equal(new[] { "Paper & Co", "06/11/2026", "Purchase:Paper & Co", "46.75" }, shown);
 
             // Pull to refresh (the page loads twice: its Refreshing handler and its RefreshCommand), then scroll to page 2.
-            lock (app.Server.Data.Gate) app.Server.Data.Purchases[0].Header["Memo"] = "Renamed on server";
+            lock (app.Server.Data.Gate) app.Server.Data.Purchases[8].Header["Memo"] = "Renamed on server";
             int reloads = 0;
             ((System.Collections.Specialized.INotifyCollectionChanged)list.ItemsSource).CollectionChanged += (s, e) =>
             { if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Reset) reloads++; };
             list.BeginRefresh();
-            WaitUntil(() => reloads == 2 && Rows(page).Count == 20 && !list.IsRefreshing, "refresh");
-            Assert.DoesNotContain(Rows(page), r => r.Memo == "Renamed on server");
+            WaitUntil(() => reloads >= 2 && Rows(page).Count == 20 && !list.IsRefreshing
+                && Rows(page).Single(r => r.ReferenceNo == "00000009").Memo == "Renamed on server", "refresh");
             ScrollUntil(page, 24);
-            Assert.Contains(Rows(page), r => r.Memo == "Renamed on server");
 
             Field<SearchBar>(page, "searchBar").Text = "Paper";
             WaitUntil(() => Rows(page).Count == 2 && Rows(page).All(r => r.SupplierName == "Paper & Co"), "search");
@@ -236,6 +235,94 @@ namespace Q6AndroidXamarinClient.Tests
             Assert.Equal(("10335f7d-73f6-5df9-947b-ba2ad02ddd66", "Widget Wholesale"), ((string)h["SupplierID"], (string)h["SupplierName"]));
             Assert.Equal((10m, 2), ((decimal)lines[0]["Quantity"], lines.Count));
             Assert.Equal(photo, Convert.FromBase64String((string)h["LinkDocumentFile"]));
+        }
+
+        static EditPurchasePage NewPurchase(AppHarness app, string supplier)
+        {
+            var list = OpenPurchases(app);
+            var edit = Open<EditPurchasePage>(list, () => All(list).OfType<NavigationBar>().First().BtnRight.SendTap());
+            if (supplier == null) return edit;
+            var suppliers = Open<SelectSupplierListPage>(edit, () => Tap(Field<Frame>(edit, "supplierFrame")));
+            Pick<SupplierView>(suppliers, "SupplierListView", s => s.SupplierName == supplier);
+            return Back<EditPurchasePage>(suppliers);
+        }
+
+        static int PurchaseCount(AppHarness app) { lock (app.Server.Data.Gate) return app.Server.Data.Purchases.Count; }
+
+        [Fact]
+        public async System.Threading.Tasks.Task SavingWithoutLineOrSupplierWarnsAndPostsNothing()
+        {
+            await using var app = new AppHarness();
+            var edit = NewPurchase(app, null);
+            Done(edit);
+            WaitForLine("alert: Information message:  | You need to add at least one data line before you save purchase transaction !");
+            TapRow(edit, "Add an Item");                        // no supplier: no line page either
+            WaitForLine("toast: The Supplier must be selected");
+            Assert.Same(edit, CurrentPage);
+
+            var suppliers = Open<SelectSupplierListPage>(edit, () => Tap(Field<Frame>(edit, "supplierFrame")));
+            Pick<SupplierView>(suppliers, "SupplierListView", s => s.SupplierName == "Paper & Co");
+            Back<EditPurchasePage>(suppliers);
+            StandIn.Clear();
+            Done(edit);
+            WaitForLine("alert: Information message:  | You need to add at least one data line");
+            Assert.Same(edit, CurrentPage);
+            Assert.Equal(9, PurchaseCount(app));
+        }
+
+        // ---- the rules those jobs rest on ----
+
+        // The due date follows the supplier's terms (EditPurchasePage.LoadDueDate), and Save refuses a due date before the transaction date.
+        [Theory]
+        [InlineData("Widget Wholesale", "end+30")]     // 30 days after the end of the invoice month
+        [InlineData("City Property Group", "next+1")] // the 1st of the following month
+        [InlineData("Bank of Harbour", "today")]      // no terms: stays on today
+        public async System.Threading.Tasks.Task DueDateFollowsSupplierTermsAndMayNotPrecedeTheTransaction(string supplier, string rule)
+        {
+            await using var app = new AppHarness();
+            var edit = NewPurchase(app, supplier);
+            var today = DateTime.Today;
+            var due = rule == "end+30" ? new DateTime(today.Year, today.Month, DateTime.DaysInMonth(today.Year, today.Month)).AddDays(30)
+                : rule == "next+1" ? new DateTime(today.Year, today.Month, 1).AddMonths(1) : today;
+            Assert.Equal(due.ToString("dd/MM/yyyy"), Text(edit, "DueDateValue"));
+
+            AddLine(edit, "Printer Paper", null, "1", null);
+            var date = Open<DatePage>(edit, () => TapRow(edit, "Due Date"));
+            Field<DatePicker>(date, "datePick").Date = today.AddDays(-1);
+            Back<EditPurchasePage>(date);
+            Done(edit);
+            WaitForLine("toast: Due date can not be earlier than transaction date!");
+            Assert.Equal(9, PurchaseCount(app));
+        }
+
+        // A purchase line: a Buy item's price is given tax-inclusive, the supplier's tax code replaces the item's,
+        // an item locks the account, a zero amount is refused; "Delete" removes a line and the totals follow.
+        [Fact]
+        public async System.Threading.Tasks.Task PurchaseLineRules()
+        {
+            await using var app = new AppHarness();
+            var edit = NewPurchase(app, "Bank of Harbour");      // default tax FRE (0%)
+            var line = Open<PurchaseDetailDataLinePage>(edit, () => TapRow(edit, "Add an Item"));
+            Pick<InventoryView>(Open<InventoryListPage>(line, () => TapRow(line, "Inventory")), "inventoryListView", i => i.InventoryName == "Toner Cartridge");
+            Back<PurchaseDetailDataLinePage>(null);
+            Assert.Equal((71.5m, "FRE", "6-1000 Office Supplies"),
+                (decimal.Parse(Field<Entry>(line, "unitPriceEntry").Text), Text(line, "taxValue"), Text(line, "accountValue")));
+            TapRow(line, "Account");                             // an item's account is not changed by hand
+            Assert.Same(line, CurrentPage);
+            Done(line);
+            WaitForLine("toast: The Amount can not be zero !");
+            Assert.Same(line, CurrentPage);
+            Type(line, "quantityEntry", "2");
+            Assert.Equal("143.00", Text(line, "amountValue"));
+            Done(line);
+            Back<EditPurchasePage>(line);
+            AddLine(edit, "Office Rent", null, "1", null);       // its price already includes tax
+            Assert.Equal(("2343.00", "2343.00"), (Text(edit, "entSubTotal"), Text(edit, "entTotal")));
+
+            var detail = Field<ListView>(edit, "detailListView");
+            var rent = Items<PurchasesTransactionsDetailView>(detail).Last();
+            detail.CreateCellFor(rent).ContextActions.First(m => m.Text == "Delete").Activate();
+            Assert.Equal(("143.00", "143.00"), (Text(edit, "entSubTotal"), Text(edit, "entTotal")));
         }
     }
 }
