@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Collections.Specialized;
+using System.Threading.Tasks;
 using System.Text.Json.Nodes;
 using Plugin.Media;
 using Q6AndroidXamarinClient.Common;
@@ -36,11 +38,8 @@ namespace Q6AndroidXamarinClient.Tests
         }, count + " rows");
 
         // Picks from a list page once it has loaded: the first row matching.
-        static void Pick<T>(Page page, string list, Func<T, bool> match) where T : class
-        {
-            var view = Field<ListView>(page, list);
-            view.SelectedItem = WaitFor(() => Items<T>(view).FirstOrDefault(match));
-        }
+        static void Pick<T>(Page page, string list, Func<T, bool> match) where T : class =>
+            Field<ListView>(page, list).SelectedItem = WaitFor(() => Items<T>(Field<ListView>(page, list)).FirstOrDefault(match));
 
         static PurchaseListPage OpenPurchases(AppHarness app)
         {
@@ -63,8 +62,8 @@ namespace Q6AndroidXamarinClient.Tests
             }
         }
 
-        // A line added on PurchaseDetailDataLinePage: an item or an account, then quantity and price typed.
-        static void AddLine(EditPurchasePage edit, string item, string account, string quantity, string price, string description = null)
+        // A line added on PurchaseDetailDataLinePage: an item or an account, a description, quantity and price typed, a PayTax code.
+        static void AddLine(EditPurchasePage edit, string item, string account, string quantity, string price, string description = null, string tax = null)
         {
             var line = Open<PurchaseDetailDataLinePage>(edit, () => TapRow(edit, "Add an Item"));
             if (item != null)
@@ -81,32 +80,29 @@ namespace Q6AndroidXamarinClient.Tests
             }
             Type(line, "quantityEntry", quantity);
             if (price != null) Type(line, "unitPriceEntry", price);
+            if (tax != null)
+            {
+                Pick<TaxCodeView>(Open<TaxCodePayTaxListPage>(line, () => TapRow(line, "Tax")), "PayTaxListView", t => t.TaxCodeName == tax);
+                Back<PurchaseDetailDataLinePage>(null);
+            }
             Done(line);
             Back<EditPurchasePage>(line);
         }
 
-        static void Type(Page page, string entry, string text)
-        {
-            var e = Field<Entry>(page, entry);
-            e.Focus();
-            e.Text = text;
-            e.Unfocus();
-        }
+        static void Type(Page page, string entry, string text) { var e = Field<Entry>(page, entry); e.Focus(); e.Text = text; e.Unfocus(); }
 
         // ---- the jobs ----
 
         [Fact]
-        public async System.Threading.Tasks.Task ListShowsServerPurchasesRefreshesPagesAndSearches()
+        public async Task ListShowsServerPurchasesRefreshesPagesAndSearches()
         {
             await using var app = new AppHarness();
             lock (app.Server.Data.Gate) // enough purchases for a second page of 20
                 for (int i = 0; i < 15; i++)
                 {
-                    var copy = app.Server.Data.Purchases[5];
-                    var h = copy.Header.DeepClone().AsObject();
+                    var h = app.Server.Data.Purchases[5].Header.DeepClone().AsObject();
                     h["PurchasesTransactionsHeaderID"] = Guid.NewGuid().ToString();
-                    h["Memo"] = "Extra " + i;
-                    app.Server.Data.Purchases.Add(new Q6Api.Txn { Header = h, Lines = copy.Lines });
+                    app.Server.Data.Purchases.Add(new Q6Api.Txn { Header = h });
                 }
             var page = OpenPurchases(app);
             var list = List(page);
@@ -118,8 +114,8 @@ namespace Q6AndroidXamarinClient.Tests
             // Pull to refresh (the page loads twice: its Refreshing handler and its RefreshCommand), then scroll to page 2.
             lock (app.Server.Data.Gate) app.Server.Data.Purchases[8].Header["Memo"] = "Renamed on server";
             int reloads = 0;
-            ((System.Collections.Specialized.INotifyCollectionChanged)list.ItemsSource).CollectionChanged += (s, e) =>
-            { if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Reset) reloads++; };
+            ((INotifyCollectionChanged)list.ItemsSource).CollectionChanged += (s, e) =>
+            { if (e.Action == NotifyCollectionChangedAction.Reset) reloads++; };
             list.BeginRefresh();
             WaitUntil(() => reloads >= 2 && Rows(page).Count == 20 && !list.IsRefreshing
                 && Rows(page).Single(r => r.ReferenceNo == "00000009").Memo == "Renamed on server", "refresh");
@@ -130,11 +126,11 @@ namespace Q6AndroidXamarinClient.Tests
         }
 
         [Fact]
-        public async System.Threading.Tasks.Task NewPurchaseIsBuiltOnItsPagesAndSaved()
+        public async Task NewPurchaseIsBuiltOnItsPagesAndSaved()
         {
             await using var app = new AppHarness();
             var list = OpenPurchases(app);
-            var edit = Open<EditPurchasePage>(list, () => All(list).OfType<NavigationBar>().First().BtnRight.SendTap());
+            var edit = Open<EditPurchasePage>(list, () => Done(list));
             Assert.Equal("Bill", Text(edit, "PurchasesTypeValue"));
 
             var type = Open<PurchasesTypePage>(edit, () => Tap(Field<Frame>(edit, "purchasesTypeFrame")));
@@ -159,7 +155,7 @@ namespace Q6AndroidXamarinClient.Tests
             Assert.Equal("20/01/2027", Text(edit, "DueDateValue"));
 
             AddLine(edit, "Printer Paper", null, "2", null, "Paper A4");      // 8.50 + GST = 9.35 each
-            AddLine(edit, null, "6-1000 Office Supplies", "1", "11");
+            AddLine(edit, null, "6-1000 Office Supplies", "1", "11", null, "CAP");
             AddLine(edit, null, "6-2000 Rent", "1", "110");
             Assert.Equal(("127.00", "139.70"), (Text(edit, "entSubTotal"), Text(edit, "entTotal")));
             var detail = Field<ListView>(edit, "detailListView");
@@ -179,7 +175,7 @@ namespace Q6AndroidXamarinClient.Tests
             CrossMedia.PhotoFile = photo;
             var image = Open<AddImagePage>(edit, () => TapRow(edit, "Add an Image"));
             Field<Button>(image, "PhotoButton").SendClicked();
-            WaitUntil(() => Field<byte[]>(image, "ImageBtyes") != null, "photo");
+            var picked = WaitFor(() => Field<byte[]>(image, "ImageBtyes"));
             Done(image);
             Back<EditPurchasePage>(image);
             Assert.Equal("Has a linked image!", Text(edit, "imageName"));
@@ -190,15 +186,14 @@ namespace Q6AndroidXamarinClient.Tests
             var h = Stored(app, x => (string)x["Memo"] == "Stationery order", out var lines);
             Assert.Equal(("Order", "f651c193-6312-51e2-a14e-2a60053fbf46", "2027-01-20", "2026-12-01"),
                 ((string)h["PurchasesType"], (string)h["SupplierID"], ((string)h["DueDate"])[..10], ((string)h["TransactionDate"])[..10]));
-            Assert.NotNull((string)h["LinkDocumentFile"]);
-            Assert.Equal(2, lines.Count);
-            Assert.Equal("Paper A4", (string)lines[0]["Description"]);
-            Assert.Equal(18.70m, (decimal)lines[0]["Amount"]);
-            Assert.Equal("6-1000 Office Supplies", (string)lines[1]["AccountNameWithAccountNo"]);
+            Assert.Equal(picked, Convert.FromBase64String((string)h["LinkDocumentFile"]));
+            Assert.Equal((2, "Printer Paper", "Paper A4", 18.70m, "GST"),
+                (lines.Count, (string)lines[0]["InventoryName"], (string)lines[0]["Description"], (decimal)lines[0]["Amount"], (string)lines[0]["TaxCodeName"]));
+            Assert.Equal(("6-1000 Office Supplies", "CAP", 10m), ((string)lines[1]["AccountNameWithAccountNo"], (string)lines[1]["TaxCodeName"], (decimal)lines[1]["AmountWithoutTax"]));
         }
 
         [Fact]
-        public async System.Threading.Tasks.Task TappedPurchaseLoadsAndSavesItsEdits()
+        public async Task TappedPurchaseLoadsAndSavesItsEdits()
         {
             await using var app = new AppHarness();
             byte[] photo = { 1, 2, 3, 4, 5 };
@@ -240,7 +235,7 @@ namespace Q6AndroidXamarinClient.Tests
         static EditPurchasePage NewPurchase(AppHarness app, string supplier)
         {
             var list = OpenPurchases(app);
-            var edit = Open<EditPurchasePage>(list, () => All(list).OfType<NavigationBar>().First().BtnRight.SendTap());
+            var edit = Open<EditPurchasePage>(list, () => Done(list));
             if (supplier == null) return edit;
             var suppliers = Open<SelectSupplierListPage>(edit, () => Tap(Field<Frame>(edit, "supplierFrame")));
             Pick<SupplierView>(suppliers, "SupplierListView", s => s.SupplierName == supplier);
@@ -250,7 +245,7 @@ namespace Q6AndroidXamarinClient.Tests
         static int PurchaseCount(AppHarness app) { lock (app.Server.Data.Gate) return app.Server.Data.Purchases.Count; }
 
         [Fact]
-        public async System.Threading.Tasks.Task SavingWithoutLineOrSupplierWarnsAndPostsNothing()
+        public async Task SavingWithoutLineOrSupplierWarnsAndPostsNothing()
         {
             await using var app = new AppHarness();
             var edit = NewPurchase(app, null);
@@ -277,7 +272,7 @@ namespace Q6AndroidXamarinClient.Tests
         [InlineData("Widget Wholesale", "end+30")]     // 30 days after the end of the invoice month
         [InlineData("City Property Group", "next+1")] // the 1st of the following month
         [InlineData("Bank of Harbour", "today")]      // no terms: stays on today
-        public async System.Threading.Tasks.Task DueDateFollowsSupplierTermsAndMayNotPrecedeTheTransaction(string supplier, string rule)
+        public async Task DueDateFollowsSupplierTermsAndMayNotPrecedeTheTransaction(string supplier, string rule)
         {
             await using var app = new AppHarness();
             var edit = NewPurchase(app, supplier);
@@ -298,7 +293,7 @@ namespace Q6AndroidXamarinClient.Tests
         // A purchase line: a Buy item's price is given tax-inclusive, the supplier's tax code replaces the item's,
         // an item locks the account, a zero amount is refused; "Delete" removes a line and the totals follow.
         [Fact]
-        public async System.Threading.Tasks.Task PurchaseLineRules()
+        public async Task PurchaseLineRules()
         {
             await using var app = new AppHarness();
             var edit = NewPurchase(app, "Bank of Harbour");      // default tax FRE (0%)
