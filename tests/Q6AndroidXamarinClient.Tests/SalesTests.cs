@@ -1,5 +1,10 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Threading;
+using Plugin.Media;
+using SkiaSharp;
 using Q6AndroidXamarinClient.Common;
 using Q6AndroidXamarinClient.Models;
 using Q6AndroidXamarinClient.Views;
@@ -11,32 +16,170 @@ namespace Q6AndroidXamarinClient.Tests
 {
     public class SalesTests
     {
-        static IEnumerable<string> Texts(Element e) =>
-            (e is Label l && l.Text != null ? new[] { l.Text } : new string[0]).Concat(e.LogicalChildren.SelectMany(Texts));
+        // Android runs the app's continuations one at a time on its main thread; the stand-ins have none, so the
+        // pages' twin loads (Refreshing and RefreshCommand both load) would fill one list from two threads at once.
+        // This stands in for that thread, and counts the app's pending work (async void handlers, queued continuations).
+        sealed class MainThread : SynchronizationContext
+        {
+            static readonly object Gate = new object();
+            int busy;
+            public static MainThread Current;
+            public override void OperationStarted() => Interlocked.Increment(ref busy);
+            public override void OperationCompleted() => Interlocked.Decrement(ref busy);
+            public override SynchronizationContext CreateCopy() => this;
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                OperationStarted();
+                ThreadPool.QueueUserWorkItem(_ =>
+                {
+                    lock (Gate)
+                    {
+                        SetSynchronizationContext(this);
+                        try { d(state); } finally { SetSynchronizationContext(null); OperationCompleted(); }
+                    }
+                });
+            }
+            public static bool Idle => Volatile.Read(ref Current.busy) == 0;
+        }
+
+        // Waits until the app has settled (nothing pending) with the condition true.
+        static void Settled(Func<bool> condition, string what) => WaitUntil(() => MainThread.Idle && condition(), what);
+
+        static AppHarness SignedIn()
+        {
+            SynchronizationContext.SetSynchronizationContext(MainThread.Current = new MainThread());
+            var app = new AppHarness();
+            app.SignIn();
+            return app;
+        }
+
+        static IEnumerable<Element> All(Element e) => new[] { e }.Concat(e.LogicalChildren.SelectMany(All));
+
+        static IEnumerable<string> Texts(Element e) => All(e).OfType<Label>().Where(l => l.Text != null).Select(l => l.Text);
 
         static List<SalesTransactionsListView> Rows(InfiniteListView list) => ((IEnumerable<SalesTransactionsListView>)list.ItemsSource).ToList();
+
+        // Taps the row (a view with a tap recognizer) that shows the label text, and waits for the page it opens.
+        static T Open<T>(Page from, string text) where T : Page
+        {
+            var row = All(from).OfType<View>().Last(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && Texts(v).Contains(text));
+            row.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(row);
+            return WaitFor(() => CurrentPage as T);
+        }
+
+        static void Right(Page page) => All(page).OfType<NavigationBar>().First().BtnRight.SendTap();
+
+        static void Pick<T>(ListView list, Func<T, bool> which) where T : class =>
+            list.SelectedItem = WaitFor(() => ((System.Collections.IEnumerable)list.ItemsSource).Cast<object>()
+                .SelectMany(x => x is IEnumerable<T> g ? g.Cast<object>() : new[] { x }).OfType<T>().FirstOrDefault(which));
+
+        static void Type(Entry entry, string text) { entry.Focus(); entry.Text = text; entry.Unfocus(); }
+
+        // Adds a line on SaleDetailDataLinePage: choose (item or account ...), then quantity (and price), then Done.
+        static void AddLine(EditSalePage sale, Action<SaleDetailDataLinePage> choose, string quantity, string price = null)
+        {
+            var line = Open<SaleDetailDataLinePage>(sale, "Add an Item");
+            choose(line);
+            WaitForPage<SaleDetailDataLinePage>();
+            if (price != null) Type(Field<Entry>(line, "unitPriceEntry"), price);
+            Type(Field<Entry>(line, "quantityEntry"), quantity);
+            Right(line);
+            WaitForPage<EditSalePage>();
+        }
+
+        static void Item(SaleDetailDataLinePage line, string name) =>
+            Pick<InventoryView>(Field<ListView>(Open<InventoryListPage>(line, "Inventory"), "inventoryListView"), i => i.InventoryName == name);
+
+        static void Date(EditSalePage sale, string row, DateTime date) =>
+            Field<DatePicker>(Open<DatePage>(sale, row), "datePick").Date = date;
 
         [Fact]
         public async System.Threading.Tasks.Task SaleListShowsRefreshesPagesAndSearches()
         {
-            await using var app = new AppHarness();
-            app.SignIn();
+            await using var app = SignedIn();
             var page = WaitForPage<SaleListPage>();
             var list = Field<InfiniteListView>(page, "SaleList");
-            WaitUntil(() => Rows(list).Count == 20 && !list.IsRefreshing, "first page");
+            Settled(() => Rows(list).Count == 20, "first page");
             var top = Rows(list)[0];
             Assert.Equal(new[] { "Redfern Removals", "06/12/2026", "Job 124 for Redfern Removals", top.TotalAmount.ToString("F2") },
                 Texts(((ViewCell)list.CreateCellFor(top)).View));
 
             lock (app.Server.Data.Gate) app.Server.Data.Sales.Last().Header["Memo"] = "Renamed job";
             list.BeginRefresh();
-            WaitUntil(() => Rows(list)[0].Memo == "Renamed job" && !list.IsRefreshing, "refresh");
+            Settled(() => Rows(list)[0].Memo == "Renamed job", "refresh");
 
             list.SendCellAppearing(Rows(list).Last());
             WaitUntil(() => Rows(list).Count == 25, "second page");
 
             Field<SearchBar>(page, "searchBar").Text = "Acme";
             WaitUntil(() => Rows(list).Count == 2 && Rows(list).All(r => r.CustomerName == "Acme Pty Ltd"), "search");
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task NewSaleIsBuiltAndSaved()
+        {
+            await using var app = SignedIn();
+            var list = WaitForPage<SaleListPage>();
+            Settled(() => Rows(Field<InfiniteListView>(list, "SaleList")).Count == 20, "list");
+            Right(list);
+            var sale = WaitForPage<EditSalePage>();
+            Assert.Equal("Invoice", Field<Label>(sale, "SalesTypeValue").Text);
+            Pick<string>(Field<ListView>(Open<SaleTypePage>(sale, "SalesType"), "SaleType"), t => t == "Order");
+            WaitUntil(() => Field<Label>(sale, "SalesTypeValue").Text == "Order", "type");
+
+            var customers = Open<SelectCustomerListPage>(sale, "Customer");
+            var customerList = Field<InfiniteListView>(customers, "CustomerListView");
+            Settled(() => customerList.ItemsSource.Cast<object>().Count() == 15, "customers");
+            customerList.SendCellAppearing(customerList.ItemsSource.Cast<object>().Last());
+            WaitUntil(() => customerList.ItemsSource.Cast<object>().Count() == 19, "more customers");
+            Field<SearchBar>(customers, "searchBar").Text = "acme";
+            WaitUntil(() => customerList.ItemsSource.Cast<object>().Count() == 1, "search customers");
+            Pick<CustomerView>(customerList, c => c.CustomerName == "Acme Pty Ltd");
+            WaitForPage<EditSalePage>();
+            Assert.Equal(DateTime.Today.AddDays(30).ToString("dd/MM/yyyy"), Field<Label>(sale, "DueDateValue").Text);
+            Date(sale, "Transaction Date", new DateTime(2026, 12, 1));
+            WaitUntil(() => Field<Label>(sale, "DueDateValue").Text == "31/12/2026", "due date from terms");
+            Date(sale, "Due Date", new DateTime(2027, 1, 15));
+            WaitUntil(() => Field<Label>(sale, "DueDateValue").Text == "15/01/2027", "due date");
+
+            AddLine(sale, l => Item(l, "Installation"), "2");
+            AddLine(sale, l =>
+            {
+                Pick<AccountViewList>(Field<ListView>(Open<AccountListPage>(l, "Account"), "accountListView"), a => a.AccountName == "Sales - Services");
+                Field<Editor>(Open<DetailDataLineDescriptionPage>(l, "Description"), "descEditor").Text = " Call-out ";
+                Right(CurrentPage);
+                Pick<TaxCodeView>(Field<ListView>(Open<TaxCodePayTaxListPage>(WaitForPage<SaleDetailDataLinePage>(), "Tax"), "PayTaxListView"), t => t.TaxCodeName == "EXP");
+            }, "1", "55");
+            AddLine(sale, l => Item(l, "Blue Widget"), "1");
+            Assert.Equal(("480.00", "522.50"), (Field<Label>(sale, "entSubTotal").Text, Field<Label>(sale, "entTotal").Text));
+            var lines = Field<InfiniteListView>(sale, "SaleDetailListView");
+            var widget = lines.ItemsSource.Cast<SalesTransactionsDetailView>().Single(d => d.InventoryName == "Blue Widget");
+            var minus = All(lines.CreateCellFor(widget)).OfType<Image>().First(i => i.GestureRecognizers.Any());
+            minus.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(minus);
+            Assert.Equal(("455.00", "495.00"), (Field<Label>(sale, "entSubTotal").Text, Field<Label>(sale, "entTotal").Text));
+
+            Field<Editor>(Open<MemoPage>(sale, "Memo"), "descEditor").Text = "  Fit-out  ";
+            Right(CurrentPage);
+            WaitUntil(() => Field<Label>(sale, "entMemoValue").Text == "Fit-out", "memo");
+            var photo = Path.Combine(Android.App.Application.DataFolder, "photo.png");
+            using (var bitmap = new SKBitmap(1300, 500)) File.WriteAllBytes(photo, bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray());
+            CrossMedia.PhotoFile = photo;
+            var image = Open<AddImagePage>(sale, "Add an Image");
+            Field<Button>(image, "PhotoButton").SendClicked();
+            WaitUntil(() => Field<byte[]>(image, "ImageBtyes") != null, "photo");
+            Right(image);
+            WaitUntil(() => Field<Label>(sale, "imageName").Text == "Has a linked image!", "image");
+
+            Right(sale);
+            WaitUntil(() => Rows(Field<InfiniteListView>(WaitForPage<SaleListPage>(), "SaleList")).Any(r => r.Memo == "Fit-out" && r.TotalAmount == 495m), "new sale listed");
+            lock (app.Server.Data.Gate)
+            {
+                var saved = app.Server.Data.Sales.Last();
+                Assert.Equal(("Order", "2027-01-15", "2026-12-01"), ((string)saved.Header["SalesType"], saved.Header["DueDate"].ToString()[..10], saved.Header["TransactionDate"].ToString()[..10]));
+                Assert.Equal(new[] { "Installation:440", "Call-out:55" }, saved.Lines.Select(l => $"{l["Description"]}{l["InventoryName"]}:{(decimal)l["Amount"]:0.##}"));
+                using var stored = SKBitmap.Decode(Convert.FromBase64String((string)saved.Header["LinkDocumentFile"]));
+                Assert.Equal((650, 250), (stored.Width, stored.Height));
+            }
         }
     }
 }

@@ -419,7 +419,7 @@ namespace Q6AndroidXamarinClient.Views
                 SaleDetailDataLinePage _SaleDetailDataLinePage = new SaleDetailDataLinePage(operateTypeForDetail, true)
                 {
                     Customer = Customer,
-                    _SalesTransactionsHeader = _SalesTransactionsHeader,
+                    _SalesTransactionsHeader = viewModel._SaleHeader,
                     addItemSalesTransaction = new AddItemSalesTransaction((SalesTransactionsDetailView selectedSalesTransactionDetail, SalesTransactionsHeader selectedSalesTransactionHeader) =>
                     {
                         this._SalesTransactionsDetailView = selectedSalesTransactionDetail;
