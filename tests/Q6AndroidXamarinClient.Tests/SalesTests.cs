@@ -181,5 +181,42 @@ namespace Q6AndroidXamarinClient.Tests
                 Assert.Equal((650, 250), (stored.Width, stored.Height));
             }
         }
+
+        [Fact]
+        public async System.Threading.Tasks.Task SaleIsOpenedEditedAndSaved()
+        {
+            await using var app = SignedIn();
+            var list = Field<InfiniteListView>(WaitForPage<SaleListPage>(), "SaleList");
+            Settled(() => Rows(list).Count == 20, "list");
+            var photo = new byte[] { 1, 2, 3 };
+            lock (app.Server.Data.Gate)
+            {
+                var h = app.Server.Data.Sales.Last().Header;
+                (h["UploadedDocumentsID"], h["LinkDocumentFile"], h["HasLinkedDoc"]) = (Guid.NewGuid().ToString(), Convert.ToBase64String(photo), true);
+            }
+            list.SelectedItem = Rows(list)[0];
+            var sale = WaitForPage<EditSalePage>();
+            Settled(() => Field<Label>(sale, "entCustomer").Text == "Redfern Removals", "sale loaded");
+            Assert.Equal(("Order", "13/12/2026", "06/12/2026", "149.00", "154.00", "Job 124 for Redfern Removals", "Has a linked image!"),
+                (Field<Label>(sale, "SalesTypeValue").Text, Field<Label>(sale, "DueDateValue").Text, Field<Label>(sale, "TransactionDateValue").Text,
+                 Field<Label>(sale, "entSubTotal").Text, Field<Label>(sale, "entTotal").Text, Field<Label>(sale, "entMemoValue").Text, Field<Label>(sale, "imageName").Text));
+            var lines = Field<InfiniteListView>(sale, "SaleDetailListView");
+            lines.SelectedItem = lines.ItemsSource.Cast<SalesTransactionsDetailView>().Single(l => l.Description == "Call-out fee");
+            var line = WaitForPage<SaleDetailDataLinePage>();
+            Type(Field<Entry>(line, "quantityEntry"), "2");
+            Right(line);
+            WaitForPage<EditSalePage>();
+            Assert.Equal(("199.00", "209.00"), (Field<Label>(sale, "entSubTotal").Text, Field<Label>(sale, "entTotal").Text));
+            Field<Editor>(Open<MemoPage>(sale, "Memo"), "descEditor").Text = "Moved job";
+            Right(CurrentPage);
+            Right(WaitForPage<EditSalePage>());
+            Settled(() => Rows(Field<InfiniteListView>(WaitForPage<SaleListPage>(), "SaleList"))[0] is { Memo: "Moved job", TotalAmount: 209m }, "edited sale listed");
+            lock (app.Server.Data.Gate)
+            {
+                var saved = app.Server.Data.Sales.Last();
+                Assert.Equal(new[] { 1m, 2m }, saved.Lines.Select(l => (decimal)l["Quantity"]));
+                Assert.Equal(photo, Convert.FromBase64String((string)saved.Header["LinkDocumentFile"]));
+            }
+        }
     }
 }
