@@ -60,12 +60,13 @@ namespace Q6AndroidXamarinClient.Tests
         static List<SalesTransactionsListView> Rows(InfiniteListView list) => ((IEnumerable<SalesTransactionsListView>)list.ItemsSource).ToList();
 
         // Taps the row (a view with a tap recognizer) that shows the label text, and waits for the page it opens.
-        static T Open<T>(Page from, string text) where T : Page
+        static void Tap(Page from, string text)
         {
             var row = All(from).OfType<View>().Last(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && Texts(v).Contains(text));
             row.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(row);
-            return WaitFor(() => CurrentPage as T);
         }
+
+        static T Open<T>(Page from, string text) where T : Page { Tap(from, text); return WaitFor(() => CurrentPage as T); }
 
         static void Right(Page page) => All(page).OfType<NavigationBar>().First().BtnRight.SendTap();
 
@@ -84,6 +85,20 @@ namespace Q6AndroidXamarinClient.Tests
             if (price != null) Type(Field<Entry>(line, "unitPriceEntry"), price);
             Type(Field<Entry>(line, "quantityEntry"), quantity);
             Right(line);
+            WaitForPage<EditSalePage>();
+        }
+
+        static EditSalePage NewSale()
+        {
+            var list = WaitForPage<SaleListPage>();
+            Settled(() => Rows(Field<InfiniteListView>(list, "SaleList")).Count == 20, "list");
+            Right(list);
+            return WaitForPage<EditSalePage>();
+        }
+
+        static void Choose(EditSalePage sale, string customer)
+        {
+            Pick<CustomerView>(Field<ListView>(Open<SelectCustomerListPage>(sale, "Customer"), "CustomerListView"), c => c.CustomerName == customer);
             WaitForPage<EditSalePage>();
         }
 
@@ -119,10 +134,7 @@ namespace Q6AndroidXamarinClient.Tests
         public async System.Threading.Tasks.Task NewSaleIsBuiltAndSaved()
         {
             await using var app = SignedIn();
-            var list = WaitForPage<SaleListPage>();
-            Settled(() => Rows(Field<InfiniteListView>(list, "SaleList")).Count == 20, "list");
-            Right(list);
-            var sale = WaitForPage<EditSalePage>();
+            var sale = NewSale();
             Assert.Equal("Invoice", Field<Label>(sale, "SalesTypeValue").Text);
             Pick<string>(Field<ListView>(Open<SaleTypePage>(sale, "SalesType"), "SaleType"), t => t == "Order");
             WaitUntil(() => Field<Label>(sale, "SalesTypeValue").Text == "Order", "type");
@@ -217,6 +229,66 @@ namespace Q6AndroidXamarinClient.Tests
                 Assert.Equal(new[] { 1m, 2m }, saved.Lines.Select(l => (decimal)l["Quantity"]));
                 Assert.Equal(photo, Convert.FromBase64String((string)saved.Header["LinkDocumentFile"]));
             }
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task SaveRefusesASaleWithoutLinesOrCustomer()
+        {
+            await using var app = SignedIn();
+            var sale = NewSale();
+            Right(sale);
+            WaitForLine("alert: Information message:  | You need to add at least one data line before you save sale transaction !");
+            Tap(sale, "Add an Item");
+            WaitForLine("toast: The Customer must be selected");
+            Choose(sale, "Acme Pty Ltd");
+            StandIn.Clear();
+            Right(sale);
+            WaitForLine("You need to add at least one data line");
+            AddLine(sale, l => Item(l, "Installation"), "1");
+            Date(sale, "Due Date", DateTime.Today.AddDays(-1));
+            WaitForPage<EditSalePage>();
+            Right(sale);
+            WaitForLine("toast: Due date can not be earlier than transaction date!");
+            Settled(() => CurrentPage == sale, "stays");
+            lock (app.Server.Data.Gate) Assert.Equal(25, app.Server.Data.Sales.Count);
+        }
+
+        [Fact]
+        public void DueDatesFollowTheCustomersTerms()
+        {
+            Assert.Equal(new DateTime(2027, 2, 28), ProcessingDate.OfTheFollowingMonth(31, new DateTime(2027, 1, 15, 9, 30, 0)));
+            Assert.Equal(new DateTime(2026, 12, 31), ProcessingDate.DaysAfterTheInvoiceDate(30, new DateTime(2026, 12, 1, 9, 30, 0)));
+            Assert.Equal(new DateTime(2027, 1, 7), ProcessingDate.DaysAfterTheEndOfTheInvoiceMonth(7, new DateTime(2026, 12, 10)));
+            Assert.Equal(new DateTime(2026, 2, 28), ProcessingDate.OfTheCurrentMonth(31, new DateTime(2026, 2, 3)));
+            Assert.Equal(new DateTime(2026, 2, 20), ProcessingDate.OfTheCurrentMonth(20, new DateTime(2026, 2, 3)));
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task LineAmountFollowsQuantityAndPriceAndDoneRefusesBadLines()
+        {
+            await using var app = SignedIn();
+            var sale = NewSale();
+            Choose(sale, "Acme Pty Ltd");
+            var line = Open<SaleDetailDataLinePage>(sale, "Add an Item");
+            var (price, quantity, amount) = (Field<Entry>(line, "unitPriceEntry"), Field<Entry>(line, "quantityEntry"), Field<Label>(line, "amountValue"));
+            Type(price, "12.3456");
+            price.Text = "12.34567";
+            quantity.Text = "-2.123456";
+            quantity.Text = "-2.1234567";
+            Assert.Equal(("12.3456", "-2.123456"), (price.Text, quantity.Text));
+            Type(quantity, "-2");
+            Assert.Equal("-24.69", amount.Text);
+            Right(line);
+            WaitForLine("toast: Inventory Name or Account can not be empty !");
+            Type(quantity, "0");
+            Right(line);
+            WaitForLine("toast: The Amount can not be zero !");
+            Item(line, "Blue Widget");
+            WaitForPage<SaleDetailDataLinePage>();
+            Type(quantity, "3");
+            Right(line);
+            WaitForPage<EditSalePage>();
+            Assert.Equal(("75.00", "82.50"), (Field<Label>(sale, "entSubTotal").Text, Field<Label>(sale, "entTotal").Text));
         }
     }
 }
