@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Plugin.Media;
 using SkiaSharp;
 using Q6AndroidXamarinClient.Common;
@@ -16,14 +17,15 @@ namespace Q6AndroidXamarinClient.Tests
 {
     public class SalesTests
     {
-        // Android runs the app's continuations one at a time on its main thread; the stand-ins have none, so the
-        // pages' twin loads (Refreshing and RefreshCommand both load) would fill one list from two threads at once.
-        // This stands in for that thread, and counts the app's pending work (async void handlers, queued continuations).
+        // Android runs the app's continuations one at a time on its main thread; the stand-ins have none, and the lists'
+        // twin loads (Refreshing and RefreshCommand) would fill one list from two threads. This stands in for that thread
+        // and counts the app's pending work (async void handlers, queued continuations).
         sealed class MainThread : SynchronizationContext
         {
             static readonly object Gate = new object();
             int busy;
             public static MainThread Current;
+            public static bool Idle => Volatile.Read(ref Current.busy) == 0;
             public override void OperationStarted() => Interlocked.Increment(ref busy);
             public override void OperationCompleted() => Interlocked.Decrement(ref busy);
             public override SynchronizationContext CreateCopy() => this;
@@ -39,10 +41,8 @@ namespace Q6AndroidXamarinClient.Tests
                     }
                 });
             }
-            public static bool Idle => Volatile.Read(ref Current.busy) == 0;
         }
 
-        // Waits until the app has settled (nothing pending) with the condition true.
         static void Settled(Func<bool> condition, string what) => WaitUntil(() => MainThread.Idle && condition(), what);
 
         static AppHarness SignedIn()
@@ -54,29 +54,41 @@ namespace Q6AndroidXamarinClient.Tests
         }
 
         static IEnumerable<Element> All(Element e) => new[] { e }.Concat(e.LogicalChildren.SelectMany(All));
-
         static IEnumerable<string> Texts(Element e) => All(e).OfType<Label>().Where(l => l.Text != null).Select(l => l.Text);
+        static string L(Page page, string name) => Field<Label>(page, name).Text;
+        static (string, string) Totals(Page sale) => (L(sale, "entSubTotal"), L(sale, "entTotal"));
+        static InfiniteListView List(Page page, string name) => Field<InfiniteListView>(page, name);
+        static List<T> Items<T>(ListView list) => ((System.Collections.IEnumerable)list.ItemsSource).Cast<object>()
+            .SelectMany(x => x is IEnumerable<T> g ? g.Cast<object>() : new[] { x }).OfType<T>().ToList();
+        static List<SalesTransactionsListView> Rows(Page page) => Items<SalesTransactionsListView>(List(page, "SaleList"));
 
-        static List<SalesTransactionsListView> Rows(InfiniteListView list) => ((IEnumerable<SalesTransactionsListView>)list.ItemsSource).ToList();
-
-        // Taps the row (a view with a tap recognizer) that shows the label text, and waits for the page it opens.
+        // Taps the row (a view with a tap recognizer) showing the text.
         static void Tap(Page from, string text)
         {
             var row = All(from).OfType<View>().Last(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && Texts(v).Contains(text));
             row.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(row);
         }
-
-        static T Open<T>(Page from, string text) where T : Page { Tap(from, text); return WaitFor(() => CurrentPage as T); }
-
+        static T Open<T>(Page from, string text) where T : Page { Tap(from, text); return WaitForPage<T>(); }
         static void Right(Page page) => All(page).OfType<NavigationBar>().First().BtnRight.SendTap();
-
-        static void Pick<T>(ListView list, Func<T, bool> which) where T : class =>
-            list.SelectedItem = WaitFor(() => ((System.Collections.IEnumerable)list.ItemsSource).Cast<object>()
-                .SelectMany(x => x is IEnumerable<T> g ? g.Cast<object>() : new[] { x }).OfType<T>().FirstOrDefault(which));
-
+        static void Pick<T>(ListView list, Func<T, bool> which) where T : class => list.SelectedItem = WaitFor(() => Items<T>(list).FirstOrDefault(which));
         static void Type(Entry entry, string text) { entry.Focus(); entry.Text = text; entry.Unfocus(); }
+        static void Write<T>(Page from, string row, string text) where T : Page { var p = Open<T>(from, row); Field<Editor>(p, "descEditor").Text = text; Right(p); }
 
-        // Adds a line on SaleDetailDataLinePage: choose (item or account ...), then quantity (and price), then Done.
+        static EditSalePage NewSale()
+        {
+            var list = WaitForPage<SaleListPage>();
+            Settled(() => Rows(list).Count == 20, "list");
+            Right(list);
+            return WaitForPage<EditSalePage>();
+        }
+
+        static void Choose(EditSalePage sale, string customer)
+        {
+            Pick<CustomerView>(List(Open<SelectCustomerListPage>(sale, "Customer"), "CustomerListView"), c => c.CustomerName == customer);
+            WaitForPage<EditSalePage>();
+        }
+
+        // A line on SaleDetailDataLinePage: choose (item or account ...), quantity (and price), Done.
         static void AddLine(EditSalePage sale, Action<SaleDetailDataLinePage> choose, string quantity, string price = null)
         {
             var line = Open<SaleDetailDataLinePage>(sale, "Add an Item");
@@ -88,106 +100,84 @@ namespace Q6AndroidXamarinClient.Tests
             WaitForPage<EditSalePage>();
         }
 
-        static EditSalePage NewSale()
-        {
-            var list = WaitForPage<SaleListPage>();
-            Settled(() => Rows(Field<InfiniteListView>(list, "SaleList")).Count == 20, "list");
-            Right(list);
-            return WaitForPage<EditSalePage>();
-        }
-
-        static void Choose(EditSalePage sale, string customer)
-        {
-            Pick<CustomerView>(Field<ListView>(Open<SelectCustomerListPage>(sale, "Customer"), "CustomerListView"), c => c.CustomerName == customer);
-            WaitForPage<EditSalePage>();
-        }
-
         static void Item(SaleDetailDataLinePage line, string name) =>
-            Pick<InventoryView>(Field<ListView>(Open<InventoryListPage>(line, "Inventory"), "inventoryListView"), i => i.InventoryName == name);
+            Pick<InventoryView>(List(Open<InventoryListPage>(line, "Inventory"), "inventoryListView"), i => i.InventoryName == name);
 
-        static void Date(EditSalePage sale, string row, DateTime date) =>
-            Field<DatePicker>(Open<DatePage>(sale, row), "datePick").Date = date;
+        static void Date(EditSalePage sale, string row, DateTime date) => Field<DatePicker>(Open<DatePage>(sale, row), "datePick").Date = date;
 
         [Fact]
-        public async System.Threading.Tasks.Task SaleListShowsRefreshesPagesAndSearches()
+        public async Task SaleListShowsRefreshesPagesAndSearches()
         {
             await using var app = SignedIn();
             var page = WaitForPage<SaleListPage>();
-            var list = Field<InfiniteListView>(page, "SaleList");
-            Settled(() => Rows(list).Count == 20, "first page");
-            var top = Rows(list)[0];
+            var list = List(page, "SaleList");
+            Settled(() => Rows(page).Count == 20, "first page");
+            var top = Rows(page)[0];
             Assert.Equal(new[] { "Redfern Removals", "06/12/2026", "Job 124 for Redfern Removals", top.TotalAmount.ToString("F2") },
-                Texts(((ViewCell)list.CreateCellFor(top)).View));
-
+                Texts(list.CreateCellFor(top)));
             lock (app.Server.Data.Gate) app.Server.Data.Sales.Last().Header["Memo"] = "Renamed job";
             list.BeginRefresh();
-            Settled(() => Rows(list)[0].Memo == "Renamed job", "refresh");
-
-            list.SendCellAppearing(Rows(list).Last());
-            WaitUntil(() => Rows(list).Count == 25, "second page");
-
+            Settled(() => Rows(page)[0].Memo == "Renamed job", "refresh");
+            list.SendCellAppearing(Rows(page).Last());
+            WaitUntil(() => Rows(page).Count == 25, "second page");
             Field<SearchBar>(page, "searchBar").Text = "Acme";
-            WaitUntil(() => Rows(list).Count == 2 && Rows(list).All(r => r.CustomerName == "Acme Pty Ltd"), "search");
+            WaitUntil(() => Rows(page).Count == 2 && Rows(page).All(r => r.CustomerName == "Acme Pty Ltd"), "search");
         }
 
         [Fact]
-        public async System.Threading.Tasks.Task NewSaleIsBuiltAndSaved()
+        public async Task NewSaleIsBuiltAndSaved()
         {
             await using var app = SignedIn();
             var sale = NewSale();
-            Assert.Equal("Invoice", Field<Label>(sale, "SalesTypeValue").Text);
+            Assert.Equal("Invoice", L(sale, "SalesTypeValue"));
             Pick<string>(Field<ListView>(Open<SaleTypePage>(sale, "SalesType"), "SaleType"), t => t == "Order");
-            WaitUntil(() => Field<Label>(sale, "SalesTypeValue").Text == "Order", "type");
+            WaitUntil(() => L(sale, "SalesTypeValue") == "Order", "type");
 
             var customers = Open<SelectCustomerListPage>(sale, "Customer");
-            var customerList = Field<InfiniteListView>(customers, "CustomerListView");
-            Settled(() => customerList.ItemsSource.Cast<object>().Count() == 15, "customers");
-            customerList.SendCellAppearing(customerList.ItemsSource.Cast<object>().Last());
-            WaitUntil(() => customerList.ItemsSource.Cast<object>().Count() == 19, "more customers");
+            var list = List(customers, "CustomerListView");
+            Settled(() => Items<CustomerView>(list).Count == 15, "customers");
+            list.SendCellAppearing(Items<CustomerView>(list).Last());
+            WaitUntil(() => Items<CustomerView>(list).Count == 19, "more customers");
             Field<SearchBar>(customers, "searchBar").Text = "acme";
-            WaitUntil(() => customerList.ItemsSource.Cast<object>().Count() == 1, "search customers");
-            Pick<CustomerView>(customerList, c => c.CustomerName == "Acme Pty Ltd");
+            Settled(() => Items<CustomerView>(list).Count == 1, "search customers");
+            Pick<CustomerView>(list, c => c.CustomerName == "Acme Pty Ltd");
             WaitForPage<EditSalePage>();
-            Assert.Equal(DateTime.Today.AddDays(30).ToString("dd/MM/yyyy"), Field<Label>(sale, "DueDateValue").Text);
+            Assert.Equal(DateTime.Today.AddDays(30).ToString("dd/MM/yyyy"), L(sale, "DueDateValue"));
             Date(sale, "Transaction Date", new DateTime(2026, 12, 1));
-            WaitUntil(() => Field<Label>(sale, "DueDateValue").Text == "31/12/2026", "due date from terms");
+            WaitUntil(() => L(sale, "DueDateValue") == "31/12/2026", "due date from terms");
             Date(sale, "Due Date", new DateTime(2027, 1, 15));
-            WaitUntil(() => Field<Label>(sale, "DueDateValue").Text == "15/01/2027", "due date");
+            WaitUntil(() => L(sale, "DueDateValue") == "15/01/2027", "due date");
 
             AddLine(sale, l => Item(l, "Installation"), "2");
             AddLine(sale, l =>
             {
-                Pick<AccountViewList>(Field<ListView>(Open<AccountListPage>(l, "Account"), "accountListView"), a => a.AccountName == "Sales - Services");
-                Field<Editor>(Open<DetailDataLineDescriptionPage>(l, "Description"), "descEditor").Text = " Call-out ";
-                Right(CurrentPage);
-                Pick<TaxCodeView>(Field<ListView>(Open<TaxCodePayTaxListPage>(WaitForPage<SaleDetailDataLinePage>(), "Tax"), "PayTaxListView"), t => t.TaxCodeName == "EXP");
+                Pick<AccountViewList>(List(Open<AccountListPage>(l, "Account"), "accountListView"), a => a.AccountName == "Sales - Services");
+                Write<DetailDataLineDescriptionPage>(WaitForPage<SaleDetailDataLinePage>(), "Description", " Call-out ");
+                Pick<TaxCodeView>(List(Open<TaxCodePayTaxListPage>(WaitForPage<SaleDetailDataLinePage>(), "Tax"), "PayTaxListView"), t => t.TaxCodeName == "EXP");
             }, "1", "55");
             AddLine(sale, l => Item(l, "Blue Widget"), "1");
-            Assert.Equal(("480.00", "522.50"), (Field<Label>(sale, "entSubTotal").Text, Field<Label>(sale, "entTotal").Text));
-            var lines = Field<InfiniteListView>(sale, "SaleDetailListView");
-            var widget = lines.ItemsSource.Cast<SalesTransactionsDetailView>().Single(d => d.InventoryName == "Blue Widget");
-            var minus = All(lines.CreateCellFor(widget)).OfType<Image>().First(i => i.GestureRecognizers.Any());
+            Assert.Equal(("480.00", "522.50"), Totals(sale));
+            var lines = List(sale, "SaleDetailListView");
+            var minus = All(lines.CreateCellFor(Items<SalesTransactionsDetailView>(lines)[2])).OfType<Image>().First(i => i.GestureRecognizers.Any());
             minus.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(minus);
-            Assert.Equal(("455.00", "495.00"), (Field<Label>(sale, "entSubTotal").Text, Field<Label>(sale, "entTotal").Text));
+            Assert.Equal(("455.00", "495.00"), Totals(sale));
 
-            Field<Editor>(Open<MemoPage>(sale, "Memo"), "descEditor").Text = "  Fit-out  ";
-            Right(CurrentPage);
-            WaitUntil(() => Field<Label>(sale, "entMemoValue").Text == "Fit-out", "memo");
-            var photo = Path.Combine(Android.App.Application.DataFolder, "photo.png");
-            using (var bitmap = new SKBitmap(1300, 500)) File.WriteAllBytes(photo, bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray());
-            CrossMedia.PhotoFile = photo;
+            Write<MemoPage>(sale, "Memo", "  Fit-out  ");
+            WaitUntil(() => L(sale, "entMemoValue") == "Fit-out", "memo");
+            CrossMedia.PhotoFile = Path.Combine(Android.App.Application.DataFolder, "photo.png");
+            using (var bitmap = new SKBitmap(1300, 500)) File.WriteAllBytes(CrossMedia.PhotoFile, bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray());
             var image = Open<AddImagePage>(sale, "Add an Image");
             Field<Button>(image, "PhotoButton").SendClicked();
             WaitUntil(() => Field<byte[]>(image, "ImageBtyes") != null, "photo");
             Right(image);
-            WaitUntil(() => Field<Label>(sale, "imageName").Text == "Has a linked image!", "image");
+            WaitUntil(() => L(sale, "imageName") == "Has a linked image!", "image");
 
             Right(sale);
-            WaitUntil(() => Rows(Field<InfiniteListView>(WaitForPage<SaleListPage>(), "SaleList")).Any(r => r.Memo == "Fit-out" && r.TotalAmount == 495m), "new sale listed");
+            Settled(() => Rows(WaitForPage<SaleListPage>()).Any(r => r.Memo == "Fit-out" && r.TotalAmount == 495m), "new sale listed");
             lock (app.Server.Data.Gate)
             {
                 var saved = app.Server.Data.Sales.Last();
-                Assert.Equal(("Order", "2027-01-15", "2026-12-01"), ((string)saved.Header["SalesType"], saved.Header["DueDate"].ToString()[..10], saved.Header["TransactionDate"].ToString()[..10]));
+                Assert.Equal("Order 2027-01-15 2026-12-01", $"{saved.Header["SalesType"]} {saved.Header["DueDate"].ToString()[..10]} {saved.Header["TransactionDate"].ToString()[..10]}");
                 Assert.Equal(new[] { "Installation:440", "Call-out:55" }, saved.Lines.Select(l => $"{l["Description"]}{l["InventoryName"]}:{(decimal)l["Amount"]:0.##}"));
                 using var stored = SKBitmap.Decode(Convert.FromBase64String((string)saved.Header["LinkDocumentFile"]));
                 Assert.Equal((650, 250), (stored.Width, stored.Height));
@@ -195,34 +185,32 @@ namespace Q6AndroidXamarinClient.Tests
         }
 
         [Fact]
-        public async System.Threading.Tasks.Task SaleIsOpenedEditedAndSaved()
+        public async Task SaleIsOpenedEditedAndSaved()
         {
             await using var app = SignedIn();
-            var list = Field<InfiniteListView>(WaitForPage<SaleListPage>(), "SaleList");
-            Settled(() => Rows(list).Count == 20, "list");
+            var page = WaitForPage<SaleListPage>();
+            Settled(() => Rows(page).Count == 20, "list");
             var photo = new byte[] { 1, 2, 3 };
             lock (app.Server.Data.Gate)
             {
                 var h = app.Server.Data.Sales.Last().Header;
                 (h["UploadedDocumentsID"], h["LinkDocumentFile"], h["HasLinkedDoc"]) = (Guid.NewGuid().ToString(), Convert.ToBase64String(photo), true);
             }
-            list.SelectedItem = Rows(list)[0];
+            List(page, "SaleList").SelectedItem = Rows(page)[0];
             var sale = WaitForPage<EditSalePage>();
-            Settled(() => Field<Label>(sale, "entCustomer").Text == "Redfern Removals", "sale loaded");
-            Assert.Equal(("Order", "13/12/2026", "06/12/2026", "149.00", "154.00", "Job 124 for Redfern Removals", "Has a linked image!"),
-                (Field<Label>(sale, "SalesTypeValue").Text, Field<Label>(sale, "DueDateValue").Text, Field<Label>(sale, "TransactionDateValue").Text,
-                 Field<Label>(sale, "entSubTotal").Text, Field<Label>(sale, "entTotal").Text, Field<Label>(sale, "entMemoValue").Text, Field<Label>(sale, "imageName").Text));
-            var lines = Field<InfiniteListView>(sale, "SaleDetailListView");
-            lines.SelectedItem = lines.ItemsSource.Cast<SalesTransactionsDetailView>().Single(l => l.Description == "Call-out fee");
+            Settled(() => L(sale, "entCustomer") == "Redfern Removals", "sale loaded");
+            Assert.Equal(new[] { "Order", "13/12/2026", "06/12/2026", "149.00", "154.00", "Job 124 for Redfern Removals", "Has a linked image!" },
+                new[] { "SalesTypeValue", "DueDateValue", "TransactionDateValue", "entSubTotal", "entTotal", "entMemoValue", "imageName" }.Select(n => L(sale, n)));
+            var lines = List(sale, "SaleDetailListView");
+            lines.SelectedItem = Items<SalesTransactionsDetailView>(lines).Single(l => l.Description == "Call-out fee");
             var line = WaitForPage<SaleDetailDataLinePage>();
             Type(Field<Entry>(line, "quantityEntry"), "2");
             Right(line);
             WaitForPage<EditSalePage>();
-            Assert.Equal(("199.00", "209.00"), (Field<Label>(sale, "entSubTotal").Text, Field<Label>(sale, "entTotal").Text));
-            Field<Editor>(Open<MemoPage>(sale, "Memo"), "descEditor").Text = "Moved job";
-            Right(CurrentPage);
+            Assert.Equal(("199.00", "209.00"), Totals(sale));
+            Write<MemoPage>(sale, "Memo", "Moved job");
             Right(WaitForPage<EditSalePage>());
-            Settled(() => Rows(Field<InfiniteListView>(WaitForPage<SaleListPage>(), "SaleList"))[0] is { Memo: "Moved job", TotalAmount: 209m }, "edited sale listed");
+            Settled(() => Rows(WaitForPage<SaleListPage>())[0] is { Memo: "Moved job", TotalAmount: 209m }, "edited sale listed");
             lock (app.Server.Data.Gate)
             {
                 var saved = app.Server.Data.Sales.Last();
@@ -232,7 +220,7 @@ namespace Q6AndroidXamarinClient.Tests
         }
 
         [Fact]
-        public async System.Threading.Tasks.Task SaveRefusesASaleWithoutLinesOrCustomer()
+        public async Task SaveRefusesASaleWithoutLinesOrCustomer()
         {
             await using var app = SignedIn();
             var sale = NewSale();
@@ -246,8 +234,7 @@ namespace Q6AndroidXamarinClient.Tests
             WaitForLine("You need to add at least one data line");
             AddLine(sale, l => Item(l, "Installation"), "1");
             Date(sale, "Due Date", DateTime.Today.AddDays(-1));
-            WaitForPage<EditSalePage>();
-            Right(sale);
+            Right(WaitForPage<EditSalePage>());
             WaitForLine("toast: Due date can not be earlier than transaction date!");
             Settled(() => CurrentPage == sale, "stays");
             lock (app.Server.Data.Gate) Assert.Equal(25, app.Server.Data.Sales.Count);
@@ -264,31 +251,30 @@ namespace Q6AndroidXamarinClient.Tests
         }
 
         [Fact]
-        public async System.Threading.Tasks.Task LineAmountFollowsQuantityAndPriceAndDoneRefusesBadLines()
+        public async Task LineAmountFollowsQuantityAndPriceAndDoneRefusesBadLines()
         {
             await using var app = SignedIn();
             var sale = NewSale();
             Choose(sale, "Acme Pty Ltd");
             var line = Open<SaleDetailDataLinePage>(sale, "Add an Item");
-            var (price, quantity, amount) = (Field<Entry>(line, "unitPriceEntry"), Field<Entry>(line, "quantityEntry"), Field<Label>(line, "amountValue"));
+            var (price, quantity) = (Field<Entry>(line, "unitPriceEntry"), Field<Entry>(line, "quantityEntry"));
             Type(price, "12.3456");
             price.Text = "12.34567";
             quantity.Text = "-2.123456";
             quantity.Text = "-2.1234567";
             Assert.Equal(("12.3456", "-2.123456"), (price.Text, quantity.Text));
             Type(quantity, "-2");
-            Assert.Equal("-24.69", amount.Text);
+            Assert.Equal("-24.69", L(line, "amountValue"));
             Right(line);
             WaitForLine("toast: Inventory Name or Account can not be empty !");
             Type(quantity, "0");
             Right(line);
             WaitForLine("toast: The Amount can not be zero !");
             Item(line, "Blue Widget");
-            WaitForPage<SaleDetailDataLinePage>();
             Type(quantity, "3");
-            Right(line);
+            Right(WaitForPage<SaleDetailDataLinePage>());
             WaitForPage<EditSalePage>();
-            Assert.Equal(("75.00", "82.50"), (Field<Label>(sale, "entSubTotal").Text, Field<Label>(sale, "entTotal").Text));
+            Assert.Equal(("75.00", "82.50"), Totals(sale));
         }
     }
 }
