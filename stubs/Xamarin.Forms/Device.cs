@@ -24,8 +24,11 @@ namespace Xamarin.Forms
         public static TargetIdiom Idiom { get; set; } = TargetIdiom.Phone;
         public static bool IsInvokeRequired => false;
 
-        /// <summary>There is no UI thread: runs the action at once on the calling thread.</summary>
-        public static void BeginInvokeOnMainThread(Action action) => action();
+        /// <summary>The app's main thread, if a test gives one (as a SynchronizationContext); null: there is none.</summary>
+        public static System.Threading.SynchronizationContext MainThread { get; set; }
+
+        /// <summary>Posts the action to MainThread as Android does; with none, runs it at once on the calling thread.</summary>
+        public static void BeginInvokeOnMainThread(Action action) { if (MainThread != null) MainThread.Post(_ => action(), null); else action(); }
 
         /// <summary>Calls <paramref name="callback"/> every <paramref name="interval"/> on a background timer while it returns true.</summary>
         public static void StartTimer(TimeSpan interval, Func<bool> callback)

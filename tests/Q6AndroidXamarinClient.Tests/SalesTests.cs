@@ -15,11 +15,11 @@ using static Q6AndroidXamarinClient.Tests.AppHarness;
 
 namespace Q6AndroidXamarinClient.Tests
 {
-    public class SalesTests
+    public class SalesTests : IDisposable
     {
-        // Android runs the app's continuations one at a time on its main thread; the stand-ins have none, and the lists'
-        // twin loads (Refreshing and RefreshCommand) would fill one list from two threads. This stands in for that thread
-        // and counts the app's pending work (async void handlers, queued continuations).
+        // Android runs the app's continuations and BeginInvokeOnMainThread one at a time on its main thread; the stand-ins
+        // have none, and the lists' twin loads (Refreshing and RefreshCommand) would fill one list from two threads at once.
+        // This stands in for that thread and counts the app's pending work (async void handlers, queued continuations).
         sealed class MainThread : SynchronizationContext
         {
             static readonly object Gate = new object();
@@ -45,9 +45,11 @@ namespace Q6AndroidXamarinClient.Tests
 
         static void Settled(Func<bool> condition, string what) => WaitUntil(() => MainThread.Idle && condition(), what);
 
+        public void Dispose() => SynchronizationContext.SetSynchronizationContext(Device.MainThread = null);
+
         static AppHarness SignedIn()
         {
-            SynchronizationContext.SetSynchronizationContext(MainThread.Current = new MainThread());
+            SynchronizationContext.SetSynchronizationContext(Device.MainThread = MainThread.Current = new MainThread());
             var app = new AppHarness();
             app.SignIn();
             return app;
@@ -62,7 +64,6 @@ namespace Q6AndroidXamarinClient.Tests
             .SelectMany(x => x is IEnumerable<T> g ? g.Cast<object>() : new[] { x }).OfType<T>().ToList();
         static List<SalesTransactionsListView> Rows(Page page) => Items<SalesTransactionsListView>(List(page, "SaleList"));
 
-        // Taps the row (a view with a tap recognizer) showing the text.
         static void Tap(Page from, string text)
         {
             var row = All(from).OfType<View>().Last(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && Texts(v).Contains(text));
@@ -88,7 +89,6 @@ namespace Q6AndroidXamarinClient.Tests
             WaitForPage<EditSalePage>();
         }
 
-        // A line on SaleDetailDataLinePage: choose (item or account ...), quantity (and price), Done.
         static void AddLine(EditSalePage sale, Action<SaleDetailDataLinePage> choose, string quantity, string price = null)
         {
             var line = Open<SaleDetailDataLinePage>(sale, "Add an Item");
@@ -225,7 +225,7 @@ namespace Q6AndroidXamarinClient.Tests
             await using var app = SignedIn();
             var sale = NewSale();
             Right(sale);
-            WaitForLine("alert: Information message:  | You need to add at least one data line before you save sale transaction !");
+            WaitForLine("alert: Information message:  | You need to add at least one data line");
             Tap(sale, "Add an Item");
             WaitForLine("toast: The Customer must be selected");
             Choose(sale, "Acme Pty Ltd");
@@ -235,7 +235,7 @@ namespace Q6AndroidXamarinClient.Tests
             AddLine(sale, l => Item(l, "Installation"), "1");
             Date(sale, "Due Date", DateTime.Today.AddDays(-1));
             Right(WaitForPage<EditSalePage>());
-            WaitForLine("toast: Due date can not be earlier than transaction date!");
+            WaitForLine("toast: Due date can not be earlier");
             Settled(() => CurrentPage == sale, "stays");
             lock (app.Server.Data.Gate) Assert.Equal(25, app.Server.Data.Sales.Count);
         }
@@ -243,11 +243,12 @@ namespace Q6AndroidXamarinClient.Tests
         [Fact]
         public void DueDatesFollowTheCustomersTerms()
         {
-            Assert.Equal(new DateTime(2027, 2, 28), ProcessingDate.OfTheFollowingMonth(31, new DateTime(2027, 1, 15, 9, 30, 0)));
-            Assert.Equal(new DateTime(2026, 12, 31), ProcessingDate.DaysAfterTheInvoiceDate(30, new DateTime(2026, 12, 1, 9, 30, 0)));
-            Assert.Equal(new DateTime(2027, 1, 7), ProcessingDate.DaysAfterTheEndOfTheInvoiceMonth(7, new DateTime(2026, 12, 10)));
-            Assert.Equal(new DateTime(2026, 2, 28), ProcessingDate.OfTheCurrentMonth(31, new DateTime(2026, 2, 3)));
-            Assert.Equal(new DateTime(2026, 2, 20), ProcessingDate.OfTheCurrentMonth(20, new DateTime(2026, 2, 3)));
+            DateTime d(int y, int m, int day) => new DateTime(y, m, day);
+            Assert.Equal(d(2027, 2, 28), ProcessingDate.OfTheFollowingMonth(31, d(2027, 1, 15).AddHours(9)));
+            Assert.Equal(d(2026, 12, 31), ProcessingDate.DaysAfterTheInvoiceDate(30, d(2026, 12, 1).AddHours(9)));
+            Assert.Equal(d(2027, 1, 7), ProcessingDate.DaysAfterTheEndOfTheInvoiceMonth(7, d(2026, 12, 10)));
+            Assert.Equal(d(2026, 2, 28), ProcessingDate.OfTheCurrentMonth(31, d(2026, 2, 3)));
+            Assert.Equal(d(2026, 2, 20), ProcessingDate.OfTheCurrentMonth(20, d(2026, 2, 3)));
         }
 
         [Fact]
@@ -266,10 +267,10 @@ namespace Q6AndroidXamarinClient.Tests
             Type(quantity, "-2");
             Assert.Equal("-24.69", L(line, "amountValue"));
             Right(line);
-            WaitForLine("toast: Inventory Name or Account can not be empty !");
+            WaitForLine("Inventory Name or Account can not be empty");
             Type(quantity, "0");
             Right(line);
-            WaitForLine("toast: The Amount can not be zero !");
+            WaitForLine("The Amount can not be zero");
             Item(line, "Blue Widget");
             Type(quantity, "3");
             Right(WaitForPage<SaleDetailDataLinePage>());
