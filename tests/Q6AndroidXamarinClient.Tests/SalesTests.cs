@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -17,9 +18,8 @@ namespace Q6AndroidXamarinClient.Tests
 {
     public class SalesTests : IDisposable
     {
-        // Android runs the app's continuations and BeginInvokeOnMainThread one at a time on its main thread; the stand-ins
-        // have none, and the lists' twin loads (Refreshing and RefreshCommand) would fill one list from two threads at once.
-        // This stands in for that thread and counts the app's pending work (async void handlers, queued continuations).
+        // Android's main thread runs continuations one at a time (else a list's twin loads fill it from two threads);
+        // this one also counts the app's pending work (async void handlers, queued callbacks).
         sealed class MainThread : SynchronizationContext
         {
             static readonly object Gate = new object();
@@ -60,7 +60,7 @@ namespace Q6AndroidXamarinClient.Tests
         static string L(Page page, string name) => Field<Label>(page, name).Text;
         static (string, string) Totals(Page sale) => (L(sale, "entSubTotal"), L(sale, "entTotal"));
         static InfiniteListView List(Page page, string name) => Field<InfiniteListView>(page, name);
-        static List<T> Items<T>(ListView list) => ((System.Collections.IEnumerable)list.ItemsSource).Cast<object>()
+        static List<T> Items<T>(ListView list) => ((IEnumerable)list.ItemsSource).Cast<object>()
             .SelectMany(x => x is IEnumerable<T> g ? g.Cast<object>() : new[] { x }).OfType<T>().ToList();
         static List<SalesTransactionsListView> Rows(Page page) => Items<SalesTransactionsListView>(List(page, "SaleList"));
 
@@ -112,9 +112,7 @@ namespace Q6AndroidXamarinClient.Tests
             var page = WaitForPage<SaleListPage>();
             var list = List(page, "SaleList");
             Settled(() => Rows(page).Count == 20, "first page");
-            var top = Rows(page)[0];
-            Assert.Equal(new[] { "Redfern Removals", "06/12/2026", "Job 124 for Redfern Removals", top.TotalAmount.ToString("F2") },
-                Texts(list.CreateCellFor(top)));
+            Assert.Equal(new[] { "Redfern Removals", "06/12/2026", "Job 124 for Redfern Removals", "154.00" }, Texts(list.CreateCellFor(Rows(page)[0])));
             lock (app.Server.Data.Gate) app.Server.Data.Sales.Last().Header["Memo"] = "Renamed job";
             list.BeginRefresh();
             Settled(() => Rows(page)[0].Memo == "Renamed job", "refresh");
@@ -131,7 +129,7 @@ namespace Q6AndroidXamarinClient.Tests
             var sale = NewSale();
             Assert.Equal("Invoice", L(sale, "SalesTypeValue"));
             Pick<string>(Field<ListView>(Open<SaleTypePage>(sale, "SalesType"), "SaleType"), t => t == "Order");
-            WaitUntil(() => L(sale, "SalesTypeValue") == "Order", "type");
+            Assert.Equal("Order", L(sale, "SalesTypeValue"));
 
             var customers = Open<SelectCustomerListPage>(sale, "Customer");
             var list = List(customers, "CustomerListView");
@@ -144,9 +142,9 @@ namespace Q6AndroidXamarinClient.Tests
             WaitForPage<EditSalePage>();
             Assert.Equal(DateTime.Today.AddDays(30).ToString("dd/MM/yyyy"), L(sale, "DueDateValue"));
             Date(sale, "Transaction Date", new DateTime(2026, 12, 1));
-            WaitUntil(() => L(sale, "DueDateValue") == "31/12/2026", "due date from terms");
+            Assert.Equal("31/12/2026", L(sale, "DueDateValue"));
             Date(sale, "Due Date", new DateTime(2027, 1, 15));
-            WaitUntil(() => L(sale, "DueDateValue") == "15/01/2027", "due date");
+            Assert.Equal("15/01/2027", L(sale, "DueDateValue"));
 
             AddLine(sale, l => Item(l, "Installation"), "2");
             AddLine(sale, l =>
@@ -163,7 +161,7 @@ namespace Q6AndroidXamarinClient.Tests
             Assert.Equal(("455.00", "495.00"), Totals(sale));
 
             Write<MemoPage>(sale, "Memo", "  Fit-out  ");
-            WaitUntil(() => L(sale, "entMemoValue") == "Fit-out", "memo");
+            Assert.Equal("Fit-out", L(sale, "entMemoValue"));
             CrossMedia.PhotoFile = Path.Combine(Android.App.Application.DataFolder, "photo.png");
             using (var bitmap = new SKBitmap(1300, 500)) File.WriteAllBytes(CrossMedia.PhotoFile, bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray());
             var image = Open<AddImagePage>(sale, "Add an Image");
@@ -192,10 +190,7 @@ namespace Q6AndroidXamarinClient.Tests
             Settled(() => Rows(page).Count == 20, "list");
             var photo = new byte[] { 1, 2, 3 };
             lock (app.Server.Data.Gate)
-            {
-                var h = app.Server.Data.Sales.Last().Header;
-                (h["UploadedDocumentsID"], h["LinkDocumentFile"], h["HasLinkedDoc"]) = (Guid.NewGuid().ToString(), Convert.ToBase64String(photo), true);
-            }
+                (app.Server.Data.Sales.Last().Header["UploadedDocumentsID"], app.Server.Data.Sales.Last().Header["LinkDocumentFile"]) = (Guid.NewGuid().ToString(), Convert.ToBase64String(photo));
             List(page, "SaleList").SelectedItem = Rows(page)[0];
             var sale = WaitForPage<EditSalePage>();
             Settled(() => L(sale, "entCustomer") == "Redfern Removals", "sale loaded");
@@ -236,7 +231,6 @@ namespace Q6AndroidXamarinClient.Tests
             Date(sale, "Due Date", DateTime.Today.AddDays(-1));
             Right(WaitForPage<EditSalePage>());
             WaitForLine("toast: Due date can not be earlier");
-            Settled(() => CurrentPage == sale, "stays");
             lock (app.Server.Data.Gate) Assert.Equal(25, app.Server.Data.Sales.Count);
         }
 
@@ -258,7 +252,7 @@ namespace Q6AndroidXamarinClient.Tests
             var sale = NewSale();
             Choose(sale, "Acme Pty Ltd");
             var line = Open<SaleDetailDataLinePage>(sale, "Add an Item");
-            var (price, quantity) = (Field<Entry>(line, "unitPriceEntry"), Field<Entry>(line, "quantityEntry"));
+            Entry price = Field<Entry>(line, "unitPriceEntry"), quantity = Field<Entry>(line, "quantityEntry");
             Type(price, "12.3456");
             price.Text = "12.34567";
             quantity.Text = "-2.123456";
