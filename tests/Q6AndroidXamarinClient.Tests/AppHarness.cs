@@ -25,8 +25,33 @@ namespace Q6AndroidXamarinClient.Tests
 
         public ApiServer Server { get; }
 
+        // Android's main thread runs callbacks and continuations one at a time (else a list's twin loads fill it from
+        // two threads); this one also counts the app's pending work (async void handlers, queued callbacks).
+        sealed class MainThread : SynchronizationContext
+        {
+            static readonly object Gate = new object();
+            int busy;
+            public bool Idle => Volatile.Read(ref busy) == 0;
+            public override void OperationStarted() => Interlocked.Increment(ref busy);
+            public override void OperationCompleted() => Interlocked.Decrement(ref busy);
+            public override SynchronizationContext CreateCopy() => this;
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                OperationStarted();
+                ThreadPool.QueueUserWorkItem(_ =>
+                {
+                    lock (Gate)
+                    {
+                        SetSynchronizationContext(this);
+                        try { d(state); } finally { SetSynchronizationContext(null); OperationCompleted(); }
+                    }
+                });
+            }
+        }
+
         public AppHarness()
         {
+            SynchronizationContext.SetSynchronizationContext(Device.MainThread = new MainThread());
             Server = ApiServer.Start("http://127.0.0.1:0");
             UserInfo.APIurl = Server.Url;
             Android.App.Application.DataFolder = Directory.CreateTempSubdirectory("q6-test-").FullName;
@@ -99,6 +124,10 @@ namespace Q6AndroidXamarinClient.Tests
             }
         }
 
+        // Waits until the condition holds and the app has no pending work on its main thread.
+        public static void WaitSettled(Func<bool> condition, string what) =>
+            WaitUntil(() => ((MainThread)Device.MainThread).Idle && condition(), what);
+
         public static void WaitForLine(string text) =>
             WaitUntil(() => StandIn.Lines.Any(l => l.Contains(text)), "line '" + text + "'");
 
@@ -115,6 +144,10 @@ namespace Q6AndroidXamarinClient.Tests
             throw new MissingMemberException(owner.GetType().Name, name);
         }
 
-        public async ValueTask DisposeAsync() => await Server.DisposeAsync();
+        public async ValueTask DisposeAsync()
+        {
+            SynchronizationContext.SetSynchronizationContext(Device.MainThread = null);
+            await Server.DisposeAsync();
+        }
     }
 }

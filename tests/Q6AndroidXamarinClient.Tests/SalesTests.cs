@@ -16,40 +16,10 @@ using static Q6AndroidXamarinClient.Tests.AppHarness;
 
 namespace Q6AndroidXamarinClient.Tests
 {
-    public class SalesTests : IDisposable
+    public class SalesTests
     {
-        // Android's main thread runs continuations one at a time (else a list's twin loads fill it from two threads);
-        // this one also counts the app's pending work (async void handlers, queued callbacks).
-        sealed class MainThread : SynchronizationContext
-        {
-            static readonly object Gate = new object();
-            int busy;
-            public static MainThread Current;
-            public static bool Idle => Volatile.Read(ref Current.busy) == 0;
-            public override void OperationStarted() => Interlocked.Increment(ref busy);
-            public override void OperationCompleted() => Interlocked.Decrement(ref busy);
-            public override SynchronizationContext CreateCopy() => this;
-            public override void Post(SendOrPostCallback d, object state)
-            {
-                OperationStarted();
-                ThreadPool.QueueUserWorkItem(_ =>
-                {
-                    lock (Gate)
-                    {
-                        SetSynchronizationContext(this);
-                        try { d(state); } finally { SetSynchronizationContext(null); OperationCompleted(); }
-                    }
-                });
-            }
-        }
-
-        static void Settled(Func<bool> condition, string what) => WaitUntil(() => MainThread.Idle && condition(), what);
-
-        public void Dispose() => SynchronizationContext.SetSynchronizationContext(Device.MainThread = null);
-
         static AppHarness SignedIn()
         {
-            SynchronizationContext.SetSynchronizationContext(Device.MainThread = MainThread.Current = new MainThread());
             var app = new AppHarness();
             app.SignIn();
             return app;
@@ -78,7 +48,7 @@ namespace Q6AndroidXamarinClient.Tests
         static EditSalePage NewSale()
         {
             var list = WaitForPage<SaleListPage>();
-            Settled(() => Rows(list).Count == 20, "list");
+            WaitSettled(() => Rows(list).Count == 20, "list");
             Right(list);
             return WaitForPage<EditSalePage>();
         }
@@ -111,11 +81,11 @@ namespace Q6AndroidXamarinClient.Tests
             await using var app = SignedIn();
             var page = WaitForPage<SaleListPage>();
             var list = List(page, "SaleList");
-            Settled(() => Rows(page).Count == 20, "first page");
+            WaitSettled(() => Rows(page).Count == 20, "first page");
             Assert.Equal(new[] { "Redfern Removals", "06/12/2026", "Job 124 for Redfern Removals", "154.00" }, Texts(list.CreateCellFor(Rows(page)[0])));
             lock (app.Server.Data.Gate) app.Server.Data.Sales.Last().Header["Memo"] = "Renamed job";
             list.BeginRefresh();
-            Settled(() => Rows(page)[0].Memo == "Renamed job", "refresh");
+            WaitSettled(() => Rows(page)[0].Memo == "Renamed job", "refresh");
             list.SendCellAppearing(Rows(page).Last());
             WaitUntil(() => Rows(page).Count == 25, "second page");
             Field<SearchBar>(page, "searchBar").Text = "Acme";
@@ -133,11 +103,11 @@ namespace Q6AndroidXamarinClient.Tests
 
             var customers = Open<SelectCustomerListPage>(sale, "Customer");
             var list = List(customers, "CustomerListView");
-            Settled(() => Items<CustomerView>(list).Count == 15, "customers");
+            WaitSettled(() => Items<CustomerView>(list).Count == 15, "customers");
             list.SendCellAppearing(Items<CustomerView>(list).Last());
             WaitUntil(() => Items<CustomerView>(list).Count == 19, "more customers");
             Field<SearchBar>(customers, "searchBar").Text = "acme";
-            Settled(() => Items<CustomerView>(list).Count == 1, "search customers");
+            WaitSettled(() => Items<CustomerView>(list).Count == 1, "search customers");
             Pick<CustomerView>(list, c => c.CustomerName == "Acme Pty Ltd");
             WaitForPage<EditSalePage>();
             Assert.Equal(DateTime.Today.AddDays(30).ToString("dd/MM/yyyy"), L(sale, "DueDateValue"));
@@ -171,7 +141,7 @@ namespace Q6AndroidXamarinClient.Tests
             WaitUntil(() => L(sale, "imageName") == "Has a linked image!", "image");
 
             Right(sale);
-            Settled(() => Rows(WaitForPage<SaleListPage>()).Any(r => r.Memo == "Fit-out" && r.TotalAmount == 495m), "new sale listed");
+            WaitSettled(() => Rows(WaitForPage<SaleListPage>()).Any(r => r.Memo == "Fit-out" && r.TotalAmount == 495m), "new sale listed");
             lock (app.Server.Data.Gate)
             {
                 var saved = app.Server.Data.Sales.Last();
@@ -187,13 +157,13 @@ namespace Q6AndroidXamarinClient.Tests
         {
             await using var app = SignedIn();
             var page = WaitForPage<SaleListPage>();
-            Settled(() => Rows(page).Count == 20, "list");
+            WaitSettled(() => Rows(page).Count == 20, "list");
             var photo = new byte[] { 1, 2, 3 };
             lock (app.Server.Data.Gate)
                 (app.Server.Data.Sales.Last().Header["UploadedDocumentsID"], app.Server.Data.Sales.Last().Header["LinkDocumentFile"]) = (Guid.NewGuid().ToString(), Convert.ToBase64String(photo));
             List(page, "SaleList").SelectedItem = Rows(page)[0];
             var sale = WaitForPage<EditSalePage>();
-            Settled(() => L(sale, "entCustomer") == "Redfern Removals", "sale loaded");
+            WaitSettled(() => L(sale, "entCustomer") == "Redfern Removals", "sale loaded");
             Assert.Equal(new[] { "Order", "13/12/2026", "06/12/2026", "149.00", "154.00", "Job 124 for Redfern Removals", "Has a linked image!" },
                 new[] { "SalesTypeValue", "DueDateValue", "TransactionDateValue", "entSubTotal", "entTotal", "entMemoValue", "imageName" }.Select(n => L(sale, n)));
             var lines = List(sale, "SaleDetailListView");
@@ -205,7 +175,7 @@ namespace Q6AndroidXamarinClient.Tests
             Assert.Equal(("199.00", "209.00"), Totals(sale));
             Write<MemoPage>(sale, "Memo", "Moved job");
             Right(WaitForPage<EditSalePage>());
-            Settled(() => Rows(WaitForPage<SaleListPage>())[0] is { Memo: "Moved job", TotalAmount: 209m }, "edited sale listed");
+            WaitSettled(() => Rows(WaitForPage<SaleListPage>())[0] is { Memo: "Moved job", TotalAmount: 209m }, "edited sale listed");
             lock (app.Server.Data.Gate)
             {
                 var saved = app.Server.Data.Sales.Last();

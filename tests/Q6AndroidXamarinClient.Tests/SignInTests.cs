@@ -127,7 +127,8 @@ namespace Q6AndroidXamarinClient.Tests
             using (var child = Process.Start(start))
             {
                 var seen = Task.Run(() => { string l; while ((l = child.StandardOutput.ReadLine()) != null && l != "page: PasscodePage") { } return l; });
-                Assert.Equal("page: PasscodePage", await seen.WaitAsync(TimeSpan.FromSeconds(30)));
+                Assert.True(seen.Wait(TimeSpan.FromSeconds(30)));
+                Assert.Equal("page: PasscodePage", seen.Result);
                 child.StandardInput.Close();
                 if (!child.WaitForExit(10000)) child.Kill();
             }
