@@ -124,10 +124,7 @@ namespace Q6AndroidXamarinClient.Views
 
         private async void PurchaseList_Refreshing(object sender, EventArgs e)
         {
-            await Task.Run(() =>
-            {
                 viewModel.LoadItemsCommand.Execute(null);
-            });
         }
 
         private async void SearchBar_SearchButtonPressed(object sender, EventArgs e)
