@@ -106,6 +106,7 @@ namespace Q6AndroidXamarinClient.Tests
             return found;
         }
 
+        // Waits until the condition holds and the app has no pending work on its main thread.
         public static void WaitUntil(Func<bool> condition, string what, int milliseconds = 15000)
         {
             var deadline = DateTime.UtcNow.AddMilliseconds(milliseconds);
@@ -113,7 +114,7 @@ namespace Q6AndroidXamarinClient.Tests
             {
                 try
                 {
-                    if (condition()) return;
+                    if (((MainThread)Device.MainThread).Idle && condition()) return;
                 }
                 catch (Exception) when (DateTime.UtcNow < deadline)
                 {
@@ -123,10 +124,6 @@ namespace Q6AndroidXamarinClient.Tests
                 Thread.Sleep(25);
             }
         }
-
-        // Waits until the condition holds and the app has no pending work on its main thread.
-        public static void WaitSettled(Func<bool> condition, string what) =>
-            WaitUntil(() => ((MainThread)Device.MainThread).Idle && condition(), what);
 
         public static void WaitForLine(string text) =>
             WaitUntil(() => StandIn.Lines.Any(l => l.Contains(text)), "line '" + text + "'");

@@ -217,7 +217,7 @@ namespace Q6AndroidXamarinClient.Tests
             Type(line, "quantityEntry", "10");
             Done(line);
             Back<EditPurchasePage>(line);
-            Assert.Equal(("162.50", "177.50"), (Text(edit, "entSubTotal"), Text(edit, "entTotal")));
+            WaitUntil(() => (Text(edit, "entSubTotal"), Text(edit, "entTotal")) == ("162.50", "177.50"), "totals");
             var memo = Open<MemoPage>(edit, () => TapRow(edit, "Memo"));
             Field<Editor>(memo, "descEditor").Text = "Edited memo";
             Done(memo);

@@ -48,7 +48,7 @@ namespace Q6AndroidXamarinClient.Tests
         static EditSalePage NewSale()
         {
             var list = WaitForPage<SaleListPage>();
-            WaitSettled(() => Rows(list).Count == 20, "list");
+            WaitUntil(() => Rows(list).Count == 20, "list");
             Right(list);
             return WaitForPage<EditSalePage>();
         }
@@ -81,11 +81,11 @@ namespace Q6AndroidXamarinClient.Tests
             await using var app = SignedIn();
             var page = WaitForPage<SaleListPage>();
             var list = List(page, "SaleList");
-            WaitSettled(() => Rows(page).Count == 20, "first page");
+            WaitUntil(() => Rows(page).Count == 20, "first page");
             Assert.Equal(new[] { "Redfern Removals", "06/12/2026", "Job 124 for Redfern Removals", "154.00" }, Texts(list.CreateCellFor(Rows(page)[0])));
             lock (app.Server.Data.Gate) app.Server.Data.Sales.Last().Header["Memo"] = "Renamed job";
             list.BeginRefresh();
-            WaitSettled(() => Rows(page)[0].Memo == "Renamed job", "refresh");
+            WaitUntil(() => Rows(page)[0].Memo == "Renamed job", "refresh");
             list.SendCellAppearing(Rows(page).Last());
             WaitUntil(() => Rows(page).Count == 25, "second page");
             Field<SearchBar>(page, "searchBar").Text = "Acme";
@@ -103,11 +103,11 @@ namespace Q6AndroidXamarinClient.Tests
 
             var customers = Open<SelectCustomerListPage>(sale, "Customer");
             var list = List(customers, "CustomerListView");
-            WaitSettled(() => Items<CustomerView>(list).Count == 15, "customers");
+            WaitUntil(() => Items<CustomerView>(list).Count == 15, "customers");
             list.SendCellAppearing(Items<CustomerView>(list).Last());
             WaitUntil(() => Items<CustomerView>(list).Count == 19, "more customers");
             Field<SearchBar>(customers, "searchBar").Text = "acme";
-            WaitSettled(() => Items<CustomerView>(list).Count == 1, "search customers");
+            WaitUntil(() => Items<CustomerView>(list).Count == 1, "search customers");
             Pick<CustomerView>(list, c => c.CustomerName == "Acme Pty Ltd");
             WaitForPage<EditSalePage>();
             Assert.Equal(DateTime.Today.AddDays(30).ToString("dd/MM/yyyy"), L(sale, "DueDateValue"));
@@ -141,7 +141,7 @@ namespace Q6AndroidXamarinClient.Tests
             WaitUntil(() => L(sale, "imageName") == "Has a linked image!", "image");
 
             Right(sale);
-            WaitSettled(() => Rows(WaitForPage<SaleListPage>()).Any(r => r.Memo == "Fit-out" && r.TotalAmount == 495m), "new sale listed");
+            WaitUntil(() => Rows(WaitForPage<SaleListPage>()).Any(r => r.Memo == "Fit-out" && r.TotalAmount == 495m), "new sale listed");
             lock (app.Server.Data.Gate)
             {
                 var saved = app.Server.Data.Sales.Last();
@@ -157,13 +157,13 @@ namespace Q6AndroidXamarinClient.Tests
         {
             await using var app = SignedIn();
             var page = WaitForPage<SaleListPage>();
-            WaitSettled(() => Rows(page).Count == 20, "list");
+            WaitUntil(() => Rows(page).Count == 20, "list");
             var photo = new byte[] { 1, 2, 3 };
             lock (app.Server.Data.Gate)
                 (app.Server.Data.Sales.Last().Header["UploadedDocumentsID"], app.Server.Data.Sales.Last().Header["LinkDocumentFile"]) = (Guid.NewGuid().ToString(), Convert.ToBase64String(photo));
             List(page, "SaleList").SelectedItem = Rows(page)[0];
             var sale = WaitForPage<EditSalePage>();
-            WaitSettled(() => L(sale, "entCustomer") == "Redfern Removals", "sale loaded");
+            WaitUntil(() => L(sale, "entCustomer") == "Redfern Removals", "sale loaded");
             Assert.Equal(new[] { "Order", "13/12/2026", "06/12/2026", "149.00", "154.00", "Job 124 for Redfern Removals", "Has a linked image!" },
                 new[] { "SalesTypeValue", "DueDateValue", "TransactionDateValue", "entSubTotal", "entTotal", "entMemoValue", "imageName" }.Select(n => L(sale, n)));
             var lines = List(sale, "SaleDetailListView");
@@ -175,7 +175,7 @@ namespace Q6AndroidXamarinClient.Tests
             Assert.Equal(("199.00", "209.00"), Totals(sale));
             Write<MemoPage>(sale, "Memo", "Moved job");
             Right(WaitForPage<EditSalePage>());
-            WaitSettled(() => Rows(WaitForPage<SaleListPage>())[0] is { Memo: "Moved job", TotalAmount: 209m }, "edited sale listed");
+            WaitUntil(() => Rows(WaitForPage<SaleListPage>())[0] is { Memo: "Moved job", TotalAmount: 209m }, "edited sale listed");
             lock (app.Server.Data.Gate)
             {
                 var saved = app.Server.Data.Sales.Last();

@@ -78,7 +78,7 @@ namespace Q6AndroidXamarinClient.Tests
 
             SignInWith(login, Email, Password);
             var passcode = WaitForPage<PasscodePage>();
-            Assert.Equal("Create Pass Code", Title(passcode));
+            WaitUntil(() => Title(passcode) == "Create Pass Code", "the create title");
             Assert.Equal(Email, Stored.GetValueForKeyString("AccountName"));
             Assert.Equal(Password, Stored.GetValueForKeyString("Password"));
             Assert.Equal(app.Server.Data.User["CompanyID"].ToString(), Stored.GetValueForKeyString("CompanyID"));
@@ -134,7 +134,7 @@ namespace Q6AndroidXamarinClient.Tests
             }
 
             var passcode = Restart(app);
-            Assert.Equal("Validate Pass Code", Title(passcode));
+            WaitUntil(() => Title(passcode) == "Validate Pass Code", "the validate title");
             TypePassCode(passcode, "4321");
             WaitForLine("toast: Your Pass Code is not right, please reenter again");
             WaitUntil(() => BoxesEmpty(passcode), "the boxes cleared");
