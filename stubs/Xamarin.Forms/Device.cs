@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms (not served here): Device (Android, main thread = calling thread, timers, named sizes, built-in styles), MessagingCenter, Command, DependencyService.
+// Stand-in for Xamarin.Forms (not served here): Device (Android, the main thread the Android stand-in gives, timers, named sizes, built-in styles), MessagingCenter, Command, DependencyService.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,7 +24,7 @@ namespace Xamarin.Forms
         public static TargetIdiom Idiom { get; set; } = TargetIdiom.Phone;
         public static bool IsInvokeRequired => false;
 
-        /// <summary>The app's main thread, if a test gives one (as a SynchronizationContext); null: there is none.</summary>
+        /// <summary>The app's main thread, set when the Android stand-in launches the app; null: not launched.</summary>
         public static System.Threading.SynchronizationContext MainThread { get; set; }
 
         /// <summary>Posts the action to MainThread as Android does; with none, runs it at once on the calling thread.</summary>

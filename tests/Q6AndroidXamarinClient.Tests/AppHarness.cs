@@ -25,33 +25,8 @@ namespace Q6AndroidXamarinClient.Tests
 
         public ApiServer Server { get; }
 
-        // Android's main thread runs callbacks and continuations one at a time (else a list's twin loads fill it from
-        // two threads); this one also counts the app's pending work (async void handlers, queued callbacks).
-        sealed class MainThread : SynchronizationContext
-        {
-            static readonly object Gate = new object();
-            int busy;
-            public bool Idle => Volatile.Read(ref busy) == 0;
-            public override void OperationStarted() => Interlocked.Increment(ref busy);
-            public override void OperationCompleted() => Interlocked.Decrement(ref busy);
-            public override SynchronizationContext CreateCopy() => this;
-            public override void Post(SendOrPostCallback d, object state)
-            {
-                OperationStarted();
-                ThreadPool.QueueUserWorkItem(_ =>
-                {
-                    lock (Gate)
-                    {
-                        SetSynchronizationContext(this);
-                        try { d(state); } finally { SetSynchronizationContext(null); OperationCompleted(); }
-                    }
-                });
-            }
-        }
-
         public AppHarness()
         {
-            SynchronizationContext.SetSynchronizationContext(Device.MainThread = new MainThread());
             Server = ApiServer.Start("http://127.0.0.1:0");
             UserInfo.APIurl = Server.Url;
             Android.App.Application.DataFolder = Directory.CreateTempSubdirectory("q6-test-").FullName;
@@ -61,6 +36,9 @@ namespace Q6AndroidXamarinClient.Tests
         }
 
         public void Launch() => Android.App.Launcher.Start(typeof(SplashActivity).Assembly);
+
+        // What a person does reaches the app on its main thread, as a touch does on Android.
+        public static void OnMainThread(Action action) => Device.MainThread.Send(_ => action(), null);
 
         // Signs in as a returning user: the stored account and pass code are found, then the code is typed.
         public MainPage SignIn(string passCode = "1234")
@@ -79,7 +57,7 @@ namespace Q6AndroidXamarinClient.Tests
         {
             string[] boxes = { "FirstEntry", "SecondEntry", "ThirdEntry", "FourthEntry" };
             for (int i = 0; i < 4; i++)
-                Field<Entry>(page, boxes[i]).Text = code[i].ToString();
+                OnMainThread(() => Field<Entry>(page, boxes[i]).Text = code[i].ToString());
         }
 
         // The page a person sees: through tabs and navigation stacks.
@@ -114,7 +92,10 @@ namespace Q6AndroidXamarinClient.Tests
             {
                 try
                 {
-                    if (((MainThread)Device.MainThread).Idle && condition()) return;
+                    bool holds = false;
+                    if (((Android.App.MainThread)Device.MainThread).Idle)
+                        OnMainThread(() => holds = condition());
+                    if (holds) return;
                 }
                 catch (Exception) when (DateTime.UtcNow < deadline)
                 {
@@ -143,7 +124,6 @@ namespace Q6AndroidXamarinClient.Tests
 
         public async ValueTask DisposeAsync()
         {
-            SynchronizationContext.SetSynchronizationContext(Device.MainThread = null);
             await Server.DisposeAsync();
         }
     }

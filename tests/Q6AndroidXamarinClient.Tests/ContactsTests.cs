@@ -15,7 +15,7 @@ namespace Q6AndroidXamarinClient.Tests
         static ContactPage OpenContacts(AppHarness app)
         {
             var main = app.SignIn();
-            main.CurrentPage = main.Children[2];
+            OnMainThread(() => main.CurrentPage = main.Children[2]);
             return WaitForPage<ContactPage>();
         }
 
@@ -34,7 +34,7 @@ namespace Q6AndroidXamarinClient.Tests
         static (ContactPage, InfiniteListView) OpenList(AppHarness app, bool customer)
         {
             var page = OpenContacts(app);
-            if (!customer) Field<Button>(page, "supplierButton").SendClicked();
+            if (!customer) OnMainThread(Field<Button>(page, "supplierButton").SendClicked);
             var list = List(page, customer);
             WaitForNames(list, n => n.Count > 0);
             return (page, list);
@@ -45,18 +45,18 @@ namespace Q6AndroidXamarinClient.Tests
         static Page TapContact(InfiniteListView list, bool customer, string name)
         {
             WaitForNames(list, n => n.Contains(name));
-            list.SendItemTapped(Items(list).First(i => Shown(list, i) == name));
+            OnMainThread(() => list.SendItemTapped(Items(list).First(i => Shown(list, i) == name)));
             return EditPage(customer);
         }
 
-        static void Tap(CustomItem item) => item.SendTap();
+        static void Tap(CustomItem item) => OnMainThread(item.SendTap);
 
-        static void Type(Page page, string name, string text) => Field<Entry>(page, name).Text = text;
+        static void Type(Page page, string name, string text) => OnMainThread(() => Field<Entry>(page, name).Text = text);
 
         static void Fill(Page page, string nameField, string name, string phone, string email, string days, int option, string memo)
         {
             Type(page, nameField, name); Type(page, "Phone", phone); Type(page, "Email", email); Type(page, "DueDate", days); Type(page, "Memos", memo);
-            Field<Picker>(page, "PickerDueDate").SelectedIndex = option;
+            OnMainThread(() => Field<Picker>(page, "PickerDueDate").SelectedIndex = option);
         }
 
         static JsonObject Stored(AppHarness app, bool customer, string name)
@@ -80,24 +80,24 @@ namespace Q6AndroidXamarinClient.Tests
             var customers = List(page, true);
             var suppliers = List(page, false);
             WaitForNames(customers, n => n.Count == 15 && n[0] == "Acme Pty Ltd");
-            customers.SendCellAppearing(Items(customers).Last());
+            OnMainThread(() => customers.SendCellAppearing(Items(customers).Last()));
             WaitForNames(customers, n => n.Count == 19 && n[18] == "Tamarama Tiles");
             var search = Field<SearchBar>(page, "searchBar");
-            search.Text = "bondi";
+            OnMainThread(() => search.Text = "bondi");
             WaitForNames(customers, n => n.SequenceEqual(new[] { "Bondi Bakery" }));
 
             var supplierButton = Field<Button>(page, "supplierButton");
             Assert.NotEqual(supplierButton.BackgroundColor, supplierButton.TextColor);
-            supplierButton.SendClicked();
+            OnMainThread(supplierButton.SendClicked);
             Assert.True(suppliers.IsVisible && !customers.IsVisible);
             Assert.NotEqual(supplierButton.BackgroundColor, supplierButton.TextColor);
             WaitForNames(suppliers, n => n.Count == 15 && n[0] == "Bank of Harbour");
-            suppliers.SendCellAppearing(Items(suppliers).Last());
+            OnMainThread(() => suppliers.SendCellAppearing(Items(suppliers).Last()));
             WaitForNames(suppliers, n => n.Count == 17 && n[16] == "Zeta Supplier 11");
-            search.Text = "& Co";
+            OnMainThread(() => search.Text = "& Co");
             WaitForNames(suppliers, n => n.SequenceEqual(new[] { "Paper & Co" }));
 
-            Field<Button>(page, "customerButton").SendClicked();
+            OnMainThread(Field<Button>(page, "customerButton").SendClicked);
             Assert.True(customers.IsVisible && !suppliers.IsVisible);
             WaitForNames(customers, n => n.Count == 15 && n[0] == "Acme Pty Ltd");
         }
@@ -182,10 +182,10 @@ namespace Q6AndroidXamarinClient.Tests
             Page edit = TapContact(list, customer, name);
             string phone = Field<Entry>(edit, "Phone").Text;
             StandIn.AlertAnswer = false;
-            Field<Button>(edit, "Call").SendClicked();
+            OnMainThread(Field<Button>(edit, "Call").SendClicked);
             WaitForLine("alert:  | Would you like to call " + phone + "?");
             StandIn.AlertAnswer = true;
-            Field<Button>(edit, "Call").SendClicked();
+            OnMainThread(Field<Button>(edit, "Call").SendClicked);
             WaitForLine("dial: " + phone);
             Assert.Single(StandIn.Lines, l => l.StartsWith("dial:"));
         }

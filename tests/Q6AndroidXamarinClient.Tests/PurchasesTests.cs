@@ -19,12 +19,12 @@ namespace Q6AndroidXamarinClient.Tests
     {
         // ---- small helpers: what a person sees and taps ----
         static IEnumerable<Element> All(Element e) => new[] { e }.Concat(e.LogicalChildren.SelectMany(All));
-        static void Done(Page page) => All(page).OfType<NavigationBar>().First().BtnRight.SendTap();
-        static void Tap(View view) => view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view);
+        static void Done(Page page) => OnMainThread(All(page).OfType<NavigationBar>().First().BtnRight.SendTap);
+        static void Tap(View view) => OnMainThread(() => view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view));
         static void TapRow(Page page, string label) =>
             Tap(All(page).OfType<Frame>().Last(f => All(f).OfType<Label>().Any(l => l.Text == label)));
         static string Text(Page page, string name) => Field<Label>(page, name).Text;
-        static T Open<T>(Page from, Action tap) where T : Page { tap(); return WaitFor(() => CurrentPage is T p && p != from ? p : null); }
+        static T Open<T>(Page from, Action tap) where T : Page { OnMainThread(tap); return WaitFor(() => CurrentPage is T p && p != from ? p : null); }
         static T Back<T>(Page leaving) where T : Page => WaitFor(() => CurrentPage != leaving ? CurrentPage as T : null);
         static IList<T> Items<T>(ListView list) => (list.ItemsSource?.Cast<object>() ?? new object[0])
             .SelectMany(x => x is System.Collections.IEnumerable g && x is not string ? g.Cast<object>() : new[] { x }).OfType<T>().ToList();
@@ -38,13 +38,16 @@ namespace Q6AndroidXamarinClient.Tests
         }, count + " rows");
 
         // Picks from a list page once it has loaded: the first row matching.
-        static void Pick<T>(Page page, string list, Func<T, bool> match) where T : class =>
-            Field<ListView>(page, list).SelectedItem = WaitFor(() => Items<T>(Field<ListView>(page, list)).FirstOrDefault(match));
+        static void Pick<T>(Page page, string list, Func<T, bool> match) where T : class
+        {
+            T item = WaitFor(() => Items<T>(Field<ListView>(page, list)).FirstOrDefault(match));
+            OnMainThread(() => Field<ListView>(page, list).SelectedItem = item);
+        }
 
         static PurchaseListPage OpenPurchases(AppHarness app)
         {
             var main = app.SignIn();
-            main.CurrentPage = main.Children[1];
+            OnMainThread(() => main.CurrentPage = main.Children[1]);
             var page = WaitForPage<PurchaseListPage>();
             WaitUntil(() => Rows(page).Count > 0, "purchase list");
             return page;
@@ -74,7 +77,7 @@ namespace Q6AndroidXamarinClient.Tests
             if (description != null)
             {
                 var desc = Open<DetailDataLineDescriptionPage>(line, () => TapRow(line, "Description"));
-                Field<Editor>(desc, "descEditor").Text = description;
+                OnMainThread(() => Field<Editor>(desc, "descEditor").Text = description);
                 Done(desc);
                 Back<PurchaseDetailDataLinePage>(desc);
             }
@@ -89,7 +92,7 @@ namespace Q6AndroidXamarinClient.Tests
             Back<EditPurchasePage>(line);
         }
 
-        static void Type(Page page, string entry, string text) { var e = Field<Entry>(page, entry); e.Focus(); e.Text = text; e.Unfocus(); }
+        static void Type(Page page, string entry, string text) { var e = Field<Entry>(page, entry); OnMainThread(() => e.Focus()); OnMainThread(() => e.Text = text); OnMainThread(e.Unfocus); }
 
         // ---- the jobs ----
 
@@ -116,12 +119,12 @@ namespace Q6AndroidXamarinClient.Tests
             int reloads = 0;
             ((INotifyCollectionChanged)list.ItemsSource).CollectionChanged += (s, e) =>
             { if (e.Action == NotifyCollectionChangedAction.Reset) reloads++; };
-            list.BeginRefresh();
+            OnMainThread(list.BeginRefresh);
             WaitUntil(() => reloads >= 2 && Rows(page).Count == 20 && !list.IsRefreshing
                 && Rows(page).Single(r => r.ReferenceNo == "00000009").Memo == "Renamed on server", "refresh");
             ScrollUntil(page, 24);
 
-            Field<SearchBar>(page, "searchBar").Text = "Paper";
+            OnMainThread(() => Field<SearchBar>(page, "searchBar").Text = "Paper");
             WaitUntil(() => Rows(page).Count == 2 && Rows(page).All(r => r.SupplierName == "Paper & Co"), "search");
         }
 
@@ -134,7 +137,7 @@ namespace Q6AndroidXamarinClient.Tests
             Assert.Equal("Bill", Text(edit, "PurchasesTypeValue"));
 
             var type = Open<PurchasesTypePage>(edit, () => Tap(Field<Frame>(edit, "purchasesTypeFrame")));
-            Field<ListView>(type, "PurchasesType").SelectedItem = "Order";
+            OnMainThread(() => Field<ListView>(type, "PurchasesType").SelectedItem = "Order");
             Back<EditPurchasePage>(type);
             Assert.Equal("Order", Text(edit, "PurchasesTypeValue"));
 
@@ -145,12 +148,12 @@ namespace Q6AndroidXamarinClient.Tests
             Assert.Equal(DateTime.Today.AddDays(14).ToString("dd/MM/yyyy"), Text(edit, "DueDateValue")); // 14 days after
 
             var date = Open<DatePage>(edit, () => TapRow(edit, "Transaction Date"));
-            Field<DatePicker>(date, "datePick").Date = new DateTime(2026, 12, 1);
+            OnMainThread(() => Field<DatePicker>(date, "datePick").Date = new DateTime(2026, 12, 1));
             Back<EditPurchasePage>(date);
             Assert.Equal("01/12/2026", Text(edit, "TransactionDateValue"));
             Assert.Equal("15/12/2026", Text(edit, "DueDateValue"));
             date = Open<DatePage>(edit, () => TapRow(edit, "Due Date"));
-            Field<DatePicker>(date, "datePick").Date = new DateTime(2027, 1, 20);
+            OnMainThread(() => Field<DatePicker>(date, "datePick").Date = new DateTime(2027, 1, 20));
             Back<EditPurchasePage>(date);
             Assert.Equal("20/01/2027", Text(edit, "DueDateValue"));
 
@@ -164,7 +167,7 @@ namespace Q6AndroidXamarinClient.Tests
             Assert.Equal(("27.00", "29.70"), (Text(edit, "entSubTotal"), Text(edit, "entTotal")));
 
             var memo = Open<MemoPage>(edit, () => TapRow(edit, "Memo"));
-            Field<Editor>(memo, "descEditor").Text = "  Stationery order ";
+            OnMainThread(() => Field<Editor>(memo, "descEditor").Text = "  Stationery order ");
             Done(memo);
             Back<EditPurchasePage>(memo);
 
@@ -174,7 +177,7 @@ namespace Q6AndroidXamarinClient.Tests
                 File.WriteAllBytes(photo, data.ToArray());
             CrossMedia.PhotoFile = photo;
             var image = Open<AddImagePage>(edit, () => TapRow(edit, "Add an Image"));
-            Field<Button>(image, "PhotoButton").SendClicked();
+            OnMainThread(Field<Button>(image, "PhotoButton").SendClicked);
             var picked = WaitFor(() => Field<byte[]>(image, "ImageBtyes"));
             Done(image);
             Back<EditPurchasePage>(image);
@@ -204,7 +207,8 @@ namespace Q6AndroidXamarinClient.Tests
                 quote["LinkDocumentFile"] = Convert.ToBase64String(photo);
             }
             var list = OpenPurchases(app);
-            List(list).SendItemTapped(WaitFor(() => Rows(list).FirstOrDefault(r => r.ReferenceNo == "00000005")));
+            var row = WaitFor(() => Rows(list).FirstOrDefault(r => r.ReferenceNo == "00000005"));
+            OnMainThread(() => List(list).SendItemTapped(row));
             var edit = WaitForPage<EditPurchasePage>();
             var detail = Field<ListView>(edit, "detailListView");
             WaitUntil(() => Text(edit, "entSupplier") == "Widget Wholesale" && Items<PurchasesTransactionsDetailView>(detail).Count == 2, "purchase loaded");
@@ -219,7 +223,7 @@ namespace Q6AndroidXamarinClient.Tests
             Back<EditPurchasePage>(line);
             WaitUntil(() => (Text(edit, "entSubTotal"), Text(edit, "entTotal")) == ("162.50", "177.50"), "totals");
             var memo = Open<MemoPage>(edit, () => TapRow(edit, "Memo"));
-            Field<Editor>(memo, "descEditor").Text = "Edited memo";
+            OnMainThread(() => Field<Editor>(memo, "descEditor").Text = "Edited memo");
             Done(memo);
             Back<EditPurchasePage>(memo);
 
@@ -283,7 +287,7 @@ namespace Q6AndroidXamarinClient.Tests
 
             AddLine(edit, "Printer Paper", null, "1", null);
             var date = Open<DatePage>(edit, () => TapRow(edit, "Due Date"));
-            Field<DatePicker>(date, "datePick").Date = today.AddDays(-1);
+            OnMainThread(() => Field<DatePicker>(date, "datePick").Date = today.AddDays(-1));
             Back<EditPurchasePage>(date);
             Done(edit);
             WaitForLine("toast: Due date can not be earlier than transaction date!");
@@ -316,7 +320,7 @@ namespace Q6AndroidXamarinClient.Tests
 
             var detail = Field<ListView>(edit, "detailListView");
             var rent = Items<PurchasesTransactionsDetailView>(detail).Last();
-            detail.CreateCellFor(rent).ContextActions.First(m => m.Text == "Delete").Activate();
+            OnMainThread(detail.CreateCellFor(rent).ContextActions.First(m => m.Text == "Delete").Activate);
             Assert.Equal(("143.00", "143.00"), (Text(edit, "entSubTotal"), Text(edit, "entTotal")));
         }
     }

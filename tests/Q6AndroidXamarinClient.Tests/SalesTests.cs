@@ -37,13 +37,13 @@ namespace Q6AndroidXamarinClient.Tests
         static void Tap(Page from, string text)
         {
             var row = All(from).OfType<View>().Last(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && Texts(v).Contains(text));
-            row.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(row);
+            OnMainThread(() => row.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(row));
         }
         static T Open<T>(Page from, string text) where T : Page { Tap(from, text); return WaitForPage<T>(); }
-        static void Right(Page page) => All(page).OfType<NavigationBar>().First().BtnRight.SendTap();
-        static void Pick<T>(ListView list, Func<T, bool> which) where T : class => list.SelectedItem = WaitFor(() => Items<T>(list).FirstOrDefault(which));
-        static void Type(Entry entry, string text) { entry.Focus(); entry.Text = text; entry.Unfocus(); }
-        static void Write<T>(Page from, string row, string text) where T : Page { var p = Open<T>(from, row); Field<Editor>(p, "descEditor").Text = text; Right(p); }
+        static void Right(Page page) => OnMainThread(All(page).OfType<NavigationBar>().First().BtnRight.SendTap);
+        static void Pick<T>(ListView list, Func<T, bool> which) where T : class { T item = WaitFor(() => Items<T>(list).FirstOrDefault(which)); OnMainThread(() => list.SelectedItem = item); }
+        static void Type(Entry entry, string text) { OnMainThread(() => entry.Focus()); OnMainThread(() => entry.Text = text); OnMainThread(entry.Unfocus); }
+        static void Write<T>(Page from, string row, string text) where T : Page { var p = Open<T>(from, row); OnMainThread(() => Field<Editor>(p, "descEditor").Text = text); Right(p); }
 
         static EditSalePage NewSale()
         {
@@ -73,7 +73,7 @@ namespace Q6AndroidXamarinClient.Tests
         static void Item(SaleDetailDataLinePage line, string name) =>
             Pick<InventoryView>(List(Open<InventoryListPage>(line, "Inventory"), "inventoryListView"), i => i.InventoryName == name);
 
-        static void Date(EditSalePage sale, string row, DateTime date) => Field<DatePicker>(Open<DatePage>(sale, row), "datePick").Date = date;
+        static void Date(EditSalePage sale, string row, DateTime date) { var page = Open<DatePage>(sale, row); OnMainThread(() => Field<DatePicker>(page, "datePick").Date = date); }
 
         [Fact]
         public async Task SaleListShowsRefreshesPagesAndSearches()
@@ -84,11 +84,11 @@ namespace Q6AndroidXamarinClient.Tests
             WaitUntil(() => Rows(page).Count == 20, "first page");
             Assert.Equal(new[] { "Redfern Removals", "06/12/2026", "Job 124 for Redfern Removals", "154.00" }, Texts(list.CreateCellFor(Rows(page)[0])));
             lock (app.Server.Data.Gate) app.Server.Data.Sales.Last().Header["Memo"] = "Renamed job";
-            list.BeginRefresh();
+            OnMainThread(list.BeginRefresh);
             WaitUntil(() => Rows(page)[0].Memo == "Renamed job", "refresh");
-            list.SendCellAppearing(Rows(page).Last());
+            OnMainThread(() => list.SendCellAppearing(Rows(page).Last()));
             WaitUntil(() => Rows(page).Count == 25, "second page");
-            Field<SearchBar>(page, "searchBar").Text = "Acme";
+            OnMainThread(() => Field<SearchBar>(page, "searchBar").Text = "Acme");
             WaitUntil(() => Rows(page).Count == 2 && Rows(page).All(r => r.CustomerName == "Acme Pty Ltd"), "search");
         }
 
@@ -104,9 +104,9 @@ namespace Q6AndroidXamarinClient.Tests
             var customers = Open<SelectCustomerListPage>(sale, "Customer");
             var list = List(customers, "CustomerListView");
             WaitUntil(() => Items<CustomerView>(list).Count == 15, "customers");
-            list.SendCellAppearing(Items<CustomerView>(list).Last());
+            OnMainThread(() => list.SendCellAppearing(Items<CustomerView>(list).Last()));
             WaitUntil(() => Items<CustomerView>(list).Count == 19, "more customers");
-            Field<SearchBar>(customers, "searchBar").Text = "acme";
+            OnMainThread(() => Field<SearchBar>(customers, "searchBar").Text = "acme");
             WaitUntil(() => Items<CustomerView>(list).Count == 1, "search customers");
             Pick<CustomerView>(list, c => c.CustomerName == "Acme Pty Ltd");
             WaitForPage<EditSalePage>();
@@ -127,7 +127,7 @@ namespace Q6AndroidXamarinClient.Tests
             Assert.Equal(("480.00", "522.50"), Totals(sale));
             var lines = List(sale, "SaleDetailListView");
             var minus = All(lines.CreateCellFor(Items<SalesTransactionsDetailView>(lines)[2])).OfType<Image>().First(i => i.GestureRecognizers.Any());
-            minus.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(minus);
+            OnMainThread(() => minus.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(minus));
             Assert.Equal(("455.00", "495.00"), Totals(sale));
 
             Write<MemoPage>(sale, "Memo", "  Fit-out  ");
@@ -135,13 +135,13 @@ namespace Q6AndroidXamarinClient.Tests
             CrossMedia.PhotoFile = Path.Combine(Android.App.Application.DataFolder, "photo.png");
             using (var bitmap = new SKBitmap(1300, 500)) File.WriteAllBytes(CrossMedia.PhotoFile, bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray());
             var image = Open<AddImagePage>(sale, "Add an Image");
-            Field<Button>(image, "PhotoButton").SendClicked();
+            OnMainThread(Field<Button>(image, "PhotoButton").SendClicked);
             WaitUntil(() => Field<byte[]>(image, "ImageBtyes") != null, "photo");
             Right(image);
             WaitUntil(() => L(sale, "imageName") == "Has a linked image!", "image");
 
             Right(sale);
-            WaitUntil(() => Rows(WaitForPage<SaleListPage>()).Any(r => r.Memo == "Fit-out" && r.TotalAmount == 495m), "new sale listed");
+            WaitUntil(() => CurrentPage is SaleListPage sales && Rows(sales).Any(r => r.Memo == "Fit-out" && r.TotalAmount == 495m), "new sale listed");
             lock (app.Server.Data.Gate)
             {
                 var saved = app.Server.Data.Sales.Last();
@@ -161,13 +161,13 @@ namespace Q6AndroidXamarinClient.Tests
             var photo = new byte[] { 1, 2, 3 };
             lock (app.Server.Data.Gate)
                 (app.Server.Data.Sales.Last().Header["UploadedDocumentsID"], app.Server.Data.Sales.Last().Header["LinkDocumentFile"]) = (Guid.NewGuid().ToString(), Convert.ToBase64String(photo));
-            List(page, "SaleList").SelectedItem = Rows(page)[0];
+            OnMainThread(() => List(page, "SaleList").SelectedItem = Rows(page)[0]);
             var sale = WaitForPage<EditSalePage>();
             WaitUntil(() => L(sale, "entCustomer") == "Redfern Removals", "sale loaded");
             Assert.Equal(new[] { "Order", "13/12/2026", "06/12/2026", "149.00", "154.00", "Job 124 for Redfern Removals", "Has a linked image!" },
                 new[] { "SalesTypeValue", "DueDateValue", "TransactionDateValue", "entSubTotal", "entTotal", "entMemoValue", "imageName" }.Select(n => L(sale, n)));
             var lines = List(sale, "SaleDetailListView");
-            lines.SelectedItem = Items<SalesTransactionsDetailView>(lines).Single(l => l.Description == "Call-out fee");
+            OnMainThread(() => lines.SelectedItem = Items<SalesTransactionsDetailView>(lines).Single(l => l.Description == "Call-out fee"));
             var line = WaitForPage<SaleDetailDataLinePage>();
             Type(Field<Entry>(line, "quantityEntry"), "2");
             Right(line);
@@ -175,7 +175,7 @@ namespace Q6AndroidXamarinClient.Tests
             Assert.Equal(("199.00", "209.00"), Totals(sale));
             Write<MemoPage>(sale, "Memo", "Moved job");
             Right(WaitForPage<EditSalePage>());
-            WaitUntil(() => Rows(WaitForPage<SaleListPage>())[0] is { Memo: "Moved job", TotalAmount: 209m }, "edited sale listed");
+            WaitUntil(() => CurrentPage is SaleListPage sales && Rows(sales)[0] is { Memo: "Moved job", TotalAmount: 209m }, "edited sale listed");
             lock (app.Server.Data.Gate)
             {
                 var saved = app.Server.Data.Sales.Last();
@@ -224,9 +224,9 @@ namespace Q6AndroidXamarinClient.Tests
             var line = Open<SaleDetailDataLinePage>(sale, "Add an Item");
             Entry price = Field<Entry>(line, "unitPriceEntry"), quantity = Field<Entry>(line, "quantityEntry");
             Type(price, "12.3456");
-            price.Text = "12.34567";
-            quantity.Text = "-2.123456";
-            quantity.Text = "-2.1234567";
+            OnMainThread(() => price.Text = "12.34567");
+            OnMainThread(() => quantity.Text = "-2.123456");
+            OnMainThread(() => quantity.Text = "-2.1234567");
             Assert.Equal(("12.3456", "-2.123456"), (price.Text, quantity.Text));
             Type(quantity, "-2");
             Assert.Equal("-24.69", L(line, "amountValue"));

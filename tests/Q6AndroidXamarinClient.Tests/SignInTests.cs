@@ -28,9 +28,9 @@ namespace Q6AndroidXamarinClient.Tests
 
         static void SignInWith(LoginPage page, string email, string password)
         {
-            Field<Entry>(page, "usernameEntry").Text = email;
-            Field<Entry>(page, "passwordEntry").Text = password;
-            Field<Button>(page, "loginButton").SendClicked();
+            OnMainThread(() => Field<Entry>(page, "usernameEntry").Text = email);
+            OnMainThread(() => Field<Entry>(page, "passwordEntry").Text = password);
+            OnMainThread(Field<Button>(page, "loginButton").SendClicked);
         }
 
         static string Title(PasscodePage page) => Field<Label>(page, "passCodeTitle").Text;
@@ -150,7 +150,7 @@ namespace Q6AndroidXamarinClient.Tests
             await using var app = new AppHarness();
             NewUserUnlocked(app);
             var passcode = Restart(app);
-            ((Grid)passcode.Content).Children.OfType<Button>().Single().SendClicked();
+            OnMainThread(((Grid)passcode.Content).Children.OfType<Button>().Single().SendClicked);
 
             var login = WaitForPage<LoginPage>();
             WaitUntil(() => Field<ScrollView>(login, "scrollview").IsVisible, "the sign-in form");
@@ -180,8 +180,8 @@ namespace Q6AndroidXamarinClient.Tests
             await using var app = new AppHarness();
             NewUserUnlocked(app);
             var passcode = Restart(app);
-            Field<Entry>(passcode, "SecondEntry").Text = "2";
-            Field<Entry>(passcode, "FourthEntry").Text = "4";
+            OnMainThread(() => Field<Entry>(passcode, "SecondEntry").Text = "2");
+            OnMainThread(() => Field<Entry>(passcode, "FourthEntry").Text = "4");
             WaitForLine("toast: Your Pass Code is not right, please reenter again");
             WaitUntil(() => BoxesEmpty(passcode), "the boxes cleared");
             Assert.Same(passcode, CurrentPage);

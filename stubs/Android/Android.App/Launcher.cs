@@ -1,4 +1,5 @@
-// Stand-in for the Android launcher (not served here): starts the activity an assembly marks [Activity(MainLauncher = true)], as tapping the app icon does.
+// Stand-in for the Android launcher (not served here): starts the activity an assembly marks [Activity(MainLauncher = true)], as tapping the app icon does,
+// on the app's main thread, which Xamarin.Forms' Device then posts to.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -18,7 +19,10 @@ namespace Android.App
             if (launchers.Length != 1)
                 throw new InvalidOperationException(
                     assembly.GetName().Name + " must have exactly one activity with MainLauncher = true; it has " + launchers.Length + ".");
-            return Activity.Create(launchers[0]);
+            Xamarin.Forms.Device.MainThread = MainThread.Instance;
+            Activity activity = null;
+            MainThread.Instance.Send(_ => activity = Activity.Create(launchers[0]), null);
+            return activity;
         }
     }
 }
