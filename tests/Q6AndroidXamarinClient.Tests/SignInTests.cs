@@ -127,8 +127,7 @@ namespace Q6AndroidXamarinClient.Tests
             using (var child = Process.Start(start))
             {
                 var seen = Task.Run(() => { string l; while ((l = child.StandardOutput.ReadLine()) != null && l != "page: PasscodePage") { } return l; });
-                Assert.True(seen.Wait(TimeSpan.FromSeconds(30)));
-                Assert.Equal("page: PasscodePage", seen.Result);
+                Assert.Equal("page: PasscodePage", await seen.WaitAsync(TimeSpan.FromSeconds(30)));
                 child.StandardInput.Close();
                 if (!child.WaitForExit(10000)) child.Kill();
             }
