@@ -53,6 +53,9 @@ namespace Q6AndroidXamarinClient.Tests
             return WaitFor(() => Application.Current.MainPage as MainPage);
         }
 
+        // Typing into an entry: it takes the focus, gets the text, loses the focus; each on the main thread.
+        public static void Type(Entry entry, string text) { OnMainThread(() => entry.Focus()); OnMainThread(() => entry.Text = text); OnMainThread(entry.Unfocus); }
+
         public static void TypePassCode(PasscodePage page, string code)
         {
             string[] boxes = { "FirstEntry", "SecondEntry", "ThirdEntry", "FourthEntry" };

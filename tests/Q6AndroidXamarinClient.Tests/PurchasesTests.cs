@@ -92,7 +92,7 @@ namespace Q6AndroidXamarinClient.Tests
             Back<EditPurchasePage>(line);
         }
 
-        static void Type(Page page, string entry, string text) { var e = Field<Entry>(page, entry); OnMainThread(() => e.Focus()); OnMainThread(() => e.Text = text); OnMainThread(e.Unfocus); }
+        static void Type(Page page, string entry, string text) => AppHarness.Type(Field<Entry>(page, entry), text);
 
         // ---- the jobs ----
 

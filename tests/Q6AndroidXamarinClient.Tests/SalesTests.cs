@@ -42,7 +42,6 @@ namespace Q6AndroidXamarinClient.Tests
         static T Open<T>(Page from, string text) where T : Page { Tap(from, text); return WaitForPage<T>(); }
         static void Right(Page page) => OnMainThread(All(page).OfType<NavigationBar>().First().BtnRight.SendTap);
         static void Pick<T>(ListView list, Func<T, bool> which) where T : class { T item = WaitFor(() => Items<T>(list).FirstOrDefault(which)); OnMainThread(() => list.SelectedItem = item); }
-        static void Type(Entry entry, string text) { OnMainThread(() => entry.Focus()); OnMainThread(() => entry.Text = text); OnMainThread(entry.Unfocus); }
         static void Write<T>(Page from, string row, string text) where T : Page { var p = Open<T>(from, row); OnMainThread(() => Field<Editor>(p, "descEditor").Text = text); Right(p); }
 
         static EditSalePage NewSale()
