@@ -51,7 +51,7 @@ namespace Q6AndroidXamarinClient.ViewModel
             try
             {
                 List<AccountViewList> AccountList = new List<AccountViewList>();
-                var _repositorys = await new ServiceAPI().GetWebApiUrl("Account", "GetChartOfAccountList", "&AccountNameOrAccountNo=" + Uri.EscapeDataString(AccountNameOrAccountNo ?? "") + "&IsPurchase=" + IsPurchase + "&IsSale=" + IsSale + "&IsLoadCurrentBalance=false&IsLoadInactive=false&PageSize=2000&PageIndex=1");
+                var _repositorys = await new ServiceAPI().GetWebApiUrl("Account", "GetChartOfAccountList", "&AccountNameOrAccountNo=" + Uri.EscapeDataString(AccountNameOrAccountNo ?? "") + "&IsPurchase=" + IsPurchase + "&IsSale=" + IsSale + "&IsLoadCurrentBalance=false&IsLoadInactive=false&PageSize=2000&PageIndex=" + PageIndex);
                 var _ReturnMessageData = JObject.Parse(_repositorys);
                 AccountList = JsonConvert.DeserializeObject<List<AccountViewList>>(_ReturnMessageData["AccountList"].ToString());
                 var mCountGeneralLedgerList = AccountList.GroupBy(m => m.AccountType).ToList();
@@ -68,6 +68,7 @@ namespace Q6AndroidXamarinClient.ViewModel
             }
             catch
             {
+                PageIndex--;
                 AccountViewFooterRefresh();
             }
         }

@@ -66,6 +66,7 @@ namespace Q6AndroidXamarinClient.ViewModel
             }
             catch(Exception ex)
             {
+                PageIndex--;
                 InventoryFooterRefresh();
                 System.Diagnostics.Debug.WriteLine("==================Error: "+ex.Message);
             }

@@ -65,6 +65,7 @@ namespace Q6AndroidXamarinClient.ViewModel
             }
             catch(Exception ex)
             {
+                PageIndex--;
                 TaxCodeFooterRefresh();
                 System.Diagnostics.Debug.WriteLine("==================Error: "+ex.Message);
             }

@@ -191,7 +191,7 @@ namespace Q6AndroidXamarinClient.Views
                 HUDProvider.ShowWarning("The phone number can not be empty", 2000);
                 return;
             }
-            if (!CommonSystem.IsPhone(Phone.Text))
+            if (!CommonSystem.IsPhone(Phone.Text) && !CommonSystem.IsMobilePhone(Phone.Text))
             {
                 HUDProvider.ShowWarning("The phone number error", 2000);
                 return;

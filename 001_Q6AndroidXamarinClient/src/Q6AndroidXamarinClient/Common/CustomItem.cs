@@ -52,7 +52,8 @@ namespace Q6AndroidXamarinClient.Common
                 if (textColor != value)
                 {
                     textColor = value;
-                    TextLabel.TextColor = textColor;
+                    if (TextLabel != null)
+                        TextLabel.TextColor = textColor;
                 }
             }
         }
@@ -65,7 +66,8 @@ namespace Q6AndroidXamarinClient.Common
                 if (fontSize != value)
                 {
                     fontSize = value;
-                    TextLabel.FontSize = fontSize;
+                    if (TextLabel != null)
+                        TextLabel.FontSize = fontSize;
                 }
             }
         }
@@ -128,6 +130,7 @@ namespace Q6AndroidXamarinClient.Common
             get { return TextLabel.Text; }
             set
             {
+                contentLayout.Children.Remove(TextLabel);
                 TextLabel = new Label
                 {
                     Text = value,
@@ -147,6 +150,7 @@ namespace Q6AndroidXamarinClient.Common
             get { return Icon.Source; }
             set
             {
+                contentLayout.Children.Remove(Icon);
                 Icon = new Image
                 {
                     Source = value

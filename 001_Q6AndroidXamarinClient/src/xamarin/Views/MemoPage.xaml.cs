@@ -61,7 +61,7 @@ namespace Q6AndroidXamarinClient.Views
 
         void DescEditor_Unfocused(object sender, FocusEventArgs args)
         {
-            descPlaceholder.IsVisible = true;
+            descPlaceholder.IsVisible = string.IsNullOrEmpty(descEditor.Text);
 
             if (Device.RuntimePlatform == Device.iOS)
             {

@@ -15,6 +15,7 @@ namespace Q6AndroidXamarinClient.Droid
 			base.OnCreate (savedInstanceState);
 
 			StartActivity (typeof (MainActivity));
+			Finish ();
 		}
     }
 }

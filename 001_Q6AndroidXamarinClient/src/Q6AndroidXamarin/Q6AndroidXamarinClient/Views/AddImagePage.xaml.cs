@@ -145,7 +145,7 @@ namespace Q6AndroidXamarinClient.Views
                 Task.Run(() =>
                 {
                     HUDProvider.ShowLoading();
-                    var stream = file.GetStream();
+                    using var stream = file.GetStream();
                     using (var memoryStream = new MemoryStream())
                     {
                         stream.CopyTo(memoryStream);
@@ -153,6 +153,7 @@ namespace Q6AndroidXamarinClient.Views
                         this.ImageBtyes = DependencyService.Get<IImageResizer>().ResizeImage(byteImage, 650, 1000);
                         
                     }
+                    file.Dispose();
                     Device.BeginInvokeOnMainThread(() =>
                     {
                        

@@ -208,12 +208,12 @@ namespace Q6AndroidXamarinClient.Views
         public async void PhoneCall_Clicked(object sender, EventArgs e)
         {
             string phoneNumber = Phone.Text.ToString();
-            bool isShow = await DisplayAlert(null, "Would you like to call " + phoneNumber + "?", "Yes", "No");
-            if (!CommonSystem.IsPhone(this.Phone.Text))
+            if (!CommonSystem.IsPhone(this.Phone.Text) && !CommonSystem.IsMobilePhone(this.Phone.Text))
             {
                 HUDProvider.ShowWarning("The phone number error", 2000);
                 return;
             }
+            bool isShow = await DisplayAlert(null, "Would you like to call " + phoneNumber + "?", "Yes", "No");
 
 
             if (isShow)

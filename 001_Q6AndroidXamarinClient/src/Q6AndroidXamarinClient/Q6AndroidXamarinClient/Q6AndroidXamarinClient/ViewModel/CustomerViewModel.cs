@@ -65,6 +65,7 @@ namespace Q6AndroidXamarinClient.ViewModel
             }
             catch
             {
+                PageIndex -= 1;
                 CustomerFooterRefresh();
             }
         }

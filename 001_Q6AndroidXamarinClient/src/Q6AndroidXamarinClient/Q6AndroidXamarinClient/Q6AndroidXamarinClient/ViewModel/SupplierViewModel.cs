@@ -67,6 +67,7 @@ namespace Q6AndroidXamarinClient.ViewModel
             }
             catch
             {
+                PageIndex -= 1;
                 SupplierFooterRefresh();
             }
         }
