@@ -42,7 +42,14 @@ namespace Q6AndroidXamarinClient.Tests
         static T Open<T>(Page from, string text) where T : Page { Tap(from, text); return WaitForPage<T>(); }
         static void Right(Page page) => OnMainThread(All(page).OfType<NavigationBar>().First().BtnRight.SendTap);
         static void Pick<T>(ListView list, Func<T, bool> which) where T : class { T item = WaitFor(() => Items<T>(list).FirstOrDefault(which)); OnMainThread(() => list.SelectedItem = item); }
-        static void Write<T>(Page from, string row, string text) where T : Page { var p = Open<T>(from, row); OnMainThread(() => Field<Editor>(p, "descEditor").Text = text); Right(p); }
+        static void Write<T>(Page from, string row, string text) where T : Page
+        {
+            var p = Open<T>(from, row);
+            var editor = Field<Editor>(p, "descEditor");
+            OnMainThread(() => editor.Focus()); OnMainThread(() => editor.Text = text); OnMainThread(editor.Unfocus);
+            Assert.False(Field<Label>(p, "descPlaceholder").IsVisible);
+            Right(p);
+        }
 
         static EditSalePage NewSale()
         {
@@ -212,6 +219,40 @@ namespace Q6AndroidXamarinClient.Tests
             Assert.Equal(d(2027, 1, 7), ProcessingDate.DaysAfterTheEndOfTheInvoiceMonth(7, d(2026, 12, 10)));
             Assert.Equal(d(2026, 2, 28), ProcessingDate.OfTheCurrentMonth(31, d(2026, 2, 3)));
             Assert.Equal(d(2026, 2, 20), ProcessingDate.OfTheCurrentMonth(20, d(2026, 2, 3)));
+        }
+
+        // A page of items or tax codes that fails to load is asked for again on the next scroll.
+        [Fact]
+        public async Task AFailedPageOfItemsOrTaxCodesIsLoadedOnTheNextScroll()
+        {
+            await using var app = SignedIn();
+            lock (app.Server.Data.Gate)
+                for (int i = 0; i < 12; i++)
+                {
+                    var item = app.Server.Data.Items[0].DeepClone().AsObject();
+                    (item["InventoryID"], item["InventoryName"]) = (Guid.NewGuid().ToString(), "Zeta Item " + i);
+                    app.Server.Data.Items.Add(item);
+                    var tax = app.Server.Data.TaxCodes[0].DeepClone().AsObject();
+                    (tax["TaxCodeID"], tax["TaxCodeName"], tax["SortNo"]) = (Guid.NewGuid().ToString(), "Z" + i, 10 + i);
+                    app.Server.Data.TaxCodes.Add(tax);
+                }
+            var sale = NewSale();
+            Choose(sale, "Acme Pty Ltd");
+            var line = Open<SaleDetailDataLinePage>(sale, "Add an Item");
+            void Scroll<T>(ListView list, int count)
+            {
+                WaitUntil(() => Items<T>(list).Count == 15, typeof(T).Name);
+                string url = UserInfo.APIurl;
+                UserInfo.APIurl = "http://127.0.0.1:1/";
+                OnMainThread(() => list.SendCellAppearing(Items<T>(list).Last()));
+                WaitUntil(() => true, "failed page");
+                UserInfo.APIurl = url;
+                OnMainThread(() => list.SendCellAppearing(Items<T>(list).Last()));
+                WaitUntil(() => Items<T>(list).Count == count, typeof(T).Name + " second page");
+            }
+            Scroll<InventoryView>(List(Open<InventoryListPage>(line, "Inventory"), "inventoryListView"), 17);
+            OnMainThread(() => CurrentPage.Navigation.PopAsync());
+            Scroll<TaxCodeView>(List(Open<TaxCodePayTaxListPage>(WaitForPage<SaleDetailDataLinePage>(), "Tax"), "PayTaxListView"), 16);
         }
 
         [Fact]
