@@ -292,6 +292,11 @@ namespace Q6AndroidXamarinClient.Tests
             Done(edit);
             WaitForLine("toast: Due date can not be earlier than transaction date!");
             Assert.Equal(9, PurchaseCount(app));
+
+            date = Open<DatePage>(edit, () => TapRow(edit, "Transaction Date")); // the terms count from the transaction date
+            OnMainThread(() => Field<DatePicker>(date, "datePick").Date = new DateTime(2026, 3, 15));
+            Back<EditPurchasePage>(date);
+            Assert.Equal(rule == "end+30" ? "30/04/2026" : rule == "next+1" ? "01/04/2026" : today.AddDays(-1).ToString("dd/MM/yyyy"), Text(edit, "DueDateValue"));
         }
 
         // A purchase line: a Buy item's price is given tax-inclusive, the supplier's tax code replaces the item's,

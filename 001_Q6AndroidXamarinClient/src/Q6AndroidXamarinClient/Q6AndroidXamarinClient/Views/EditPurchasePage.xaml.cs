@@ -90,7 +90,7 @@ namespace Q6AndroidXamarinClient.Views
             {
                 if(this.Supplier.DefaultDueDateOption == (int)DueDateOption.OfTheFollowingMonth)
                 {
-                    DateTime  dueDate = ProcessingDate.OfTheFollowingMonth((int)this.Supplier.DefaultDueDate, this.viewModel.PurchaseHeaderView.CreateTime);
+                    DateTime  dueDate = ProcessingDate.OfTheFollowingMonth((int)this.Supplier.DefaultDueDate, this.viewModel.PurchaseHeaderView.TransactionDate);
                     this.DueDateValue.Text = dueDate.ToString("dd/MM/yyyy");
                     this.viewModel.PurchaseHeaderView.DueDate = dueDate;
                 } else if (this.Supplier.DefaultDueDateOption == (int)DueDateOption.DaysAfterTheInvoiceDate)
