@@ -242,9 +242,9 @@ namespace Q6AndroidXamarinClient.Views
                             {
                                 var UnitPrice = (decimal)SeletedInventoryView.PurchasePrice;
                                 var TaxRate = (decimal)SeletedInventoryView.PurchaseTaxCodeRate;
-                                UnitPrice = UnitPrice + (UnitPrice * TaxRate / 100);
+                                UnitPrice = UnitPrice / (1 + TaxRate / 100);
 
-                                var UnitPriceNotTax = UnitPrice * (1m - TaxRate / 100);
+                                var UnitPriceNotTax = UnitPrice;
                                 unitPriceEntry.Text = UnitPriceNotTax.ToString();
                                 TempUnitPrice = UnitPriceNotTax;
                             }
