@@ -455,9 +455,9 @@ namespace Q6AndroidXamarinClient.Views
             {
                 amount = maxValue;
             }
-            if (amount < decimal.MinValue)
+            if (amount < -maxValue)
             {
-                amount = decimal.MinValue;
+                amount = -maxValue;
             }
 
             amountValue.Text = String.Format("{0:F2}", amount);
@@ -493,7 +493,7 @@ namespace Q6AndroidXamarinClient.Views
             decimal quantity = 0;
             if (!string.IsNullOrEmpty(quantityEntry.Text))
             {
-                if (quantityEntry.Text.Length > 12)
+                if (quantityEntry.Text.Split('.')[0].Length > 12)
                 {
                     quantityEntry.Text = maxValue.ToString();
                 }
@@ -516,7 +516,7 @@ namespace Q6AndroidXamarinClient.Views
             decimal unitPrice = 0;
             if (!string.IsNullOrEmpty(unitPriceEntry.Text))
             {
-                if (unitPriceEntry.Text.Length > 12)
+                if (unitPriceEntry.Text.Split('.')[0].Length > 12)
                 {
                     unitPriceEntry.Text = maxValue.ToString();
                 }
