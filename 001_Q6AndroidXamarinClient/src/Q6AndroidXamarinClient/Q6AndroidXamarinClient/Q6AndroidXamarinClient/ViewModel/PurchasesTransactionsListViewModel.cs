@@ -70,6 +70,7 @@ namespace Q6AndroidXamarinClient.ViewModel
             }
             catch
             {
+                PageIndex--;
                 FooterRefresh();
             }
         }
