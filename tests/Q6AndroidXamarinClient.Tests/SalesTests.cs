@@ -110,6 +110,10 @@ namespace Q6AndroidXamarinClient.Tests
             Pick<CustomerView>(list, c => c.CustomerName == "Acme Pty Ltd");
             WaitForPage<EditSalePage>();
             Assert.Equal(DateTime.Today.AddDays(30).ToString("dd/MM/yyyy"), L(sale, "DueDateValue"));
+            Choose(sale, "Darling Dental");
+            Date(sale, "Transaction Date", new DateTime(2026, 3, 15));
+            Assert.Equal("20/04/2026", L(sale, "DueDateValue"));
+            Choose(sale, "Acme Pty Ltd");
             Date(sale, "Transaction Date", new DateTime(2026, 12, 1));
             Assert.Equal("31/12/2026", L(sale, "DueDateValue"));
             Date(sale, "Due Date", new DateTime(2027, 1, 15));
@@ -167,6 +171,11 @@ namespace Q6AndroidXamarinClient.Tests
                 new[] { "SalesTypeValue", "DueDateValue", "TransactionDateValue", "entSubTotal", "entTotal", "entMemoValue", "imageName" }.Select(n => L(sale, n)));
             var lines = List(sale, "SaleDetailListView");
             OnMainThread(() => lines.SelectedItem = Items<SalesTransactionsDetailView>(lines).Single(l => l.Description == "Call-out fee"));
+            Item(WaitForPage<SaleDetailDataLinePage>(), "Consulting Hour");
+            Assert.Equal("165.0000", Field<Entry>(WaitForPage<SaleDetailDataLinePage>(), "unitPriceEntry").Text);
+            OnMainThread(All(CurrentPage).OfType<NavigationBar>().First().BtnBack.SendTap);
+            WaitForPage<EditSalePage>();
+            OnMainThread(() => lines.SelectedItem = Items<SalesTransactionsDetailView>(lines).Single(l => l.Description == "Call-out fee"));
             var line = WaitForPage<SaleDetailDataLinePage>();
             Type(Field<Entry>(line, "quantityEntry"), "2");
             Right(line);
@@ -180,7 +189,15 @@ namespace Q6AndroidXamarinClient.Tests
                 var saved = app.Server.Data.Sales.Last();
                 Assert.Equal(new[] { 1m, 2m }, saved.Lines.Select(l => (decimal)l["Quantity"]));
                 Assert.Equal(photo, Convert.FromBase64String((string)saved.Header["LinkDocumentFile"]));
+                app.Server.Data.Sales[^2].Header["TaxInclusive"] = false;
             }
+            OnMainThread(() => List(page, "SaleList").SelectedItem = Rows(page).Single(r => r.CustomerName == "Jetty Joinery"));
+            sale = WaitForPage<EditSalePage>();
+            WaitUntil(() => L(sale, "entCustomer") == "Jetty Joinery", "tax-exclusive sale loaded");
+            lines = List(sale, "SaleDetailListView");
+            OnMainThread(() => lines.SelectedItem = Items<SalesTransactionsDetailView>(lines).Single());
+            Item(WaitForPage<SaleDetailDataLinePage>(), "Blue Widget");
+            Assert.Equal("25.0000", Field<Entry>(WaitForPage<SaleDetailDataLinePage>(), "unitPriceEntry").Text);
         }
 
         [Fact]
@@ -219,7 +236,7 @@ namespace Q6AndroidXamarinClient.Tests
         {
             await using var app = SignedIn();
             var sale = NewSale();
-            Choose(sale, "Acme Pty Ltd");
+            Choose(sale, "Glebe Gym");
             var line = Open<SaleDetailDataLinePage>(sale, "Add an Item");
             Entry price = Field<Entry>(line, "unitPriceEntry"), quantity = Field<Entry>(line, "quantityEntry");
             Type(price, "12.3456");
@@ -234,6 +251,8 @@ namespace Q6AndroidXamarinClient.Tests
             Type(quantity, "0");
             Right(line);
             WaitForLine("The Amount can not be zero");
+            Pick<AccountViewList>(List(Open<AccountListPage>(line, "Account"), "accountListView"), a => a.AccountName == "Sales - Export");
+            Assert.Equal("EXP", L(WaitForPage<SaleDetailDataLinePage>(), "taxValue"));
             Item(line, "Blue Widget");
             Type(quantity, "3");
             Right(WaitForPage<SaleDetailDataLinePage>());

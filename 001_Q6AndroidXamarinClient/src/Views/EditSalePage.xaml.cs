@@ -346,7 +346,7 @@ namespace Q6AndroidXamarinClient.Views
                     {
                         case Models.OperateType.Add:
                             _SalesTransactionsDetailView.SalesTransactionsDetailID = Guid.NewGuid();
-                            _SalesTransactionsDetailView.SalesTransactionsHeaderID = Guid.NewGuid();
+                            _SalesTransactionsDetailView.SalesTransactionsHeaderID = _SalesTransactionsParameter.SalesTransactionsHeader.SalesTransactionsHeaderID;
                             break;
                         case Models.OperateType.Edit:
                             _SalesTransactionsDetailView.SalesTransactionsDetailID = viewModel.SalesTransactionsDetail[i].SalesTransactionsDetailID;
@@ -400,6 +400,7 @@ namespace Q6AndroidXamarinClient.Views
             string transCustomer = entCustomer.Text == null ? "" : entCustomer.Text.Trim();
             if (transCustomer == null || transCustomer == "")
             {
+                HUDProvider.HideLoading();
                 DisplayAlert(null, "A customer must be selected!", "ok");
                 return false;
             }
@@ -487,7 +488,7 @@ namespace Q6AndroidXamarinClient.Views
                         {
                             Customer = Customer,
                             BindingContext = _SalesTransactionsDetailView,
-                            _SalesTransactionsHeader = _SalesTransactionsHeader,
+                            _SalesTransactionsHeader = viewModel._SaleHeader,
                             editItemSalesTransaction = new EditItemSalesTransaction((SalesTransactionsDetailView selectedSalesTransactionDetail, SalesTransactionsHeader selectedSalesTransactionHeader) =>
                             {
                                 SetDetailListViewHeight();

@@ -260,8 +260,8 @@ namespace Q6AndroidXamarinClient.Views
                         {
                             decimal temPrice = Convert.ToDecimal(SelectedInventoryView.SellingPrice);
                             decimal taxRate = Convert.ToDecimal(SelectedInventoryView.SaleTaxCodeRate);
-                            temPrice = temPrice + temPrice * taxRate / 100;
-                            decimal temPriceNoTax = temPrice * (1 - taxRate / 100);
+                            temPrice = temPrice / (1 + taxRate / 100);
+                            decimal temPriceNoTax = temPrice;
                             unitPriceEntry.Text = string.Format("{0:F4}", temPriceNoTax);
                             TempUnitPrice = temPriceNoTax;
                         }
@@ -313,7 +313,7 @@ namespace Q6AndroidXamarinClient.Views
                     AccountValue.Text = _SeletedAccountView.AccountNameWithAccountNo;
                     if (SelectedAccountViewList.TaxCodeID!=null)
                     {
-                        if (SelectedAccountViewList.TaxCodePurpose == "PayTax")
+                        if (SelectedAccountViewList.TaxCodePurpose == "CollectTax")
                         {
                             TempTaxCodeID = SelectedAccountViewList.TaxCodeID;
                             TempTaxCodeRate = SelectedAccountViewList.TaxRate;
@@ -508,7 +508,7 @@ namespace Q6AndroidXamarinClient.Views
             decimal unitPriceValue = 0;
             if (!string.IsNullOrEmpty(unitPriceEntry.Text))
             {
-                if (unitPriceEntry.Text.Length > 12)
+                if (unitPriceEntry.Text.Split('.')[0].Length > 12)
                 {
                     unitPriceEntry.Text = maxValue.ToString();
                 }
@@ -532,7 +532,7 @@ namespace Q6AndroidXamarinClient.Views
             decimal QuantityValue = 0;
             if (!string.IsNullOrEmpty(quantityEntry.Text))
             {
-                if (quantityEntry.Text.Length > 12)
+                if (quantityEntry.Text.Split('.')[0].Length > 12)
                 {
                     quantityEntry.Text = maxValue.ToString();
                 }

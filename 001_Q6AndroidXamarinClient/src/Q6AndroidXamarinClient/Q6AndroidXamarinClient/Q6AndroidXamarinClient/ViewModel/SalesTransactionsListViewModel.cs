@@ -72,6 +72,7 @@ namespace Q6AndroidXamarinClient.ViewModel
             }
             catch
             {
+                PageIndex--;
                 FooterRefresh();
             }
         }

@@ -144,7 +144,7 @@ namespace Q6AndroidXamarinClient.Views
             {
                 if (Customer.DefaultDueDateOption == (int)Common.ProcessingDate.DueDateType.ThefollowingMonthlyDays)
                 {
-                    DateTime dueDate = Common.ProcessingDate.OfTheFollowingMonth((int)Customer.DefaultDueDate, viewModel._SaleHeader.CreateTime);
+                    DateTime dueDate = Common.ProcessingDate.OfTheFollowingMonth((int)Customer.DefaultDueDate, viewModel._SaleHeader.TransactionDate);
                     DueDateValue.Text = dueDate.ToString("dd/MM/yyyy");
                     viewModel._SaleHeader.DueDate = dueDate;
 
