@@ -73,7 +73,7 @@ namespace Q6AndroidXamarinClient.ViewModel
             }
             catch
             {
-                detailListViewNotice();
+
             }
 
 

@@ -471,9 +471,9 @@ namespace Q6AndroidXamarinClient.Views
             {
                 Amount = maxValue;
             }
-            if (Amount < decimal.MinValue)
+            if (Amount < -maxValue)
             {
-                Amount = decimal.MinValue;
+                Amount = -maxValue;
             }
             amountValue.Text = string.Format("{0:F2}", Amount);
 

@@ -70,7 +70,7 @@ namespace Q6AndroidXamarinClient.ViewModel
             }
             catch
             {
-                PageIndex--;
+                PageIndex -= 1;
                 FooterRefresh();
             }
         }

@@ -72,7 +72,7 @@ namespace Q6AndroidXamarinClient.ViewModel
             }
             catch
             {
-                PageIndex--;
+                PageIndex -= 1;
                 FooterRefresh();
             }
         }
