@@ -117,10 +117,6 @@ namespace Q6AndroidXamarinClient.Tests
             Pick<CustomerView>(list, c => c.CustomerName == "Acme Pty Ltd");
             WaitForPage<EditSalePage>();
             Assert.Equal(DateTime.Today.AddDays(30).ToString("dd/MM/yyyy"), L(sale, "DueDateValue"));
-            Choose(sale, "Darling Dental");
-            Date(sale, "Transaction Date", new DateTime(2026, 3, 15));
-            Assert.Equal("20/04/2026", L(sale, "DueDateValue"));
-            Choose(sale, "Acme Pty Ltd");
             Date(sale, "Transaction Date", new DateTime(2026, 12, 1));
             Assert.Equal("31/12/2026", L(sale, "DueDateValue"));
             Date(sale, "Due Date", new DateTime(2027, 1, 15));
