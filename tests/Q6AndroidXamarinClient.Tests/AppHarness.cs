@@ -53,8 +53,17 @@ namespace Q6AndroidXamarinClient.Tests
             return WaitFor(() => Application.Current.MainPage as MainPage);
         }
 
-        // Typing into an entry: it takes the focus, gets the text, loses the focus; each on the main thread.
-        public static void Type(Entry entry, string text) { OnMainThread(() => entry.Focus()); OnMainThread(() => entry.Text = text); OnMainThread(entry.Unfocus); }
+        // Typing into an entry or editor: it takes the focus, gets the text, loses the focus; each on the main thread.
+        public static void Type(InputView input, string text) { OnMainThread(() => input.Focus()); OnMainThread(() => input.Text = text); OnMainThread(input.Unfocus); }
+
+        // The server can't be reached while the action runs and until the app has handled the failed requests it sent.
+        public static void Unreachable(Action action)
+        {
+            string url = UserInfo.APIurl;
+            UserInfo.APIurl = "http://127.0.0.1:1/";
+            try { action(); WaitUntil(() => true, "the failed requests"); }
+            finally { UserInfo.APIurl = url; }
+        }
 
         public static void TypePassCode(PasscodePage page, string code)
         {

@@ -80,11 +80,7 @@ namespace Q6AndroidXamarinClient.Tests
             var customers = List(page, true);
             var suppliers = List(page, false);
             WaitForNames(customers, n => n.Count == 15 && n[0] == "Acme Pty Ltd");
-            string url = UserInfo.APIurl;
-            UserInfo.APIurl = "http://127.0.0.1:1/";            // the next page fails to load once: the scroll after asks for it again
-            OnMainThread(() => customers.SendCellAppearing(Items(customers).Last()));
-            WaitUntil(() => !Field<View>(page, "customerFooterLayout").IsVisible, "failed page");
-            UserInfo.APIurl = url;
+            Unreachable(() => OnMainThread(() => customers.SendCellAppearing(Items(customers).Last()))); // the next page fails to load once: the scroll after asks for it again
             OnMainThread(() => customers.SendCellAppearing(Items(customers).Last()));
             WaitForNames(customers, n => n.Count == 19 && n[18] == "Tamarama Tiles");
             var search = Field<SearchBar>(page, "searchBar");

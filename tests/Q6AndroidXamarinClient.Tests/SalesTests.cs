@@ -45,8 +45,7 @@ namespace Q6AndroidXamarinClient.Tests
         static void Write<T>(Page from, string row, string text) where T : Page
         {
             var p = Open<T>(from, row);
-            var editor = Field<Editor>(p, "descEditor");
-            OnMainThread(() => editor.Focus()); OnMainThread(() => editor.Text = text); OnMainThread(editor.Unfocus);
+            Type(Field<Editor>(p, "descEditor"), text);
             Assert.False(Field<Label>(p, "descPlaceholder").IsVisible);
             Right(p);
         }
@@ -255,11 +254,7 @@ namespace Q6AndroidXamarinClient.Tests
             void Scroll<T>(ListView list, int count)
             {
                 WaitUntil(() => Items<T>(list).Count == 15, typeof(T).Name);
-                string url = UserInfo.APIurl;
-                UserInfo.APIurl = "http://127.0.0.1:1/";
-                OnMainThread(() => list.SendCellAppearing(Items<T>(list).Last()));
-                WaitUntil(() => true, "failed page");
-                UserInfo.APIurl = url;
+                Unreachable(() => OnMainThread(() => list.SendCellAppearing(Items<T>(list).Last())));
                 OnMainThread(() => list.SendCellAppearing(Items<T>(list).Last()));
                 WaitUntil(() => Items<T>(list).Count == count, typeof(T).Name + " second page");
             }
