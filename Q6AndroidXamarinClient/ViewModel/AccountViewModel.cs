@@ -18,7 +18,7 @@ namespace Q6AndroidXamarinClient.ViewModel
     {
 
         public Command LoadItemsCommand { get; set; }
-        public Command LoadCharactersCommand { get; set; }
+        public Command LoadMoreCommand { get; set; }
 
         private int PageCount = 0;
         public int PageIndex = 1;
@@ -33,13 +33,13 @@ namespace Q6AndroidXamarinClient.ViewModel
         {
             groupedType = new ObservableCollection<AccountType>();
             LoadItemsCommand = new Command(async () => await ExecuteLoadItemsCommand());
-            LoadCharactersCommand = new Command(async () => await ExecuteLoadCharactersCommand());
+            LoadMoreCommand = new Command(async () => await ExecuteLoadMoreCommand());
         }
         public ObservableCollection<AccountType> MarvelAccounts
         {
             get { return groupedType ?? (groupedType = new ObservableCollection<AccountType>()); }
         }
-        async Task ExecuteLoadCharactersCommand()
+        async Task ExecuteLoadMoreCommand()
         {
             BeginRefresh();
             PageIndex++;
@@ -51,11 +51,11 @@ namespace Q6AndroidXamarinClient.ViewModel
             try
             {
                 List<AccountViewList> AccountList = new List<AccountViewList>();
-                var _repositorys = await new ServiceAPI().GetWebApiUrl("Account", "GetChartOfAccountList", "&AccountNameOrAccountNo=" + Uri.EscapeDataString(AccountNameOrAccountNo ?? "") + "&IsPurchase=" + IsPurchase + "&IsSale=" + IsSale + "&IsLoadCurrentBalance=false&IsLoadInactive=false&PageSize=2000&PageIndex=" + PageIndex);
-                var _ReturnMessageData = JObject.Parse(_repositorys);
+                var _ResponseJson = await new ServiceAPI().GetWebApiUrl("Account", "GetChartOfAccountList", "&AccountNameOrAccountNo=" + Uri.EscapeDataString(AccountNameOrAccountNo ?? "") + "&IsPurchase=" + IsPurchase + "&IsSale=" + IsSale + "&IsLoadCurrentBalance=false&IsLoadInactive=false&PageSize=2000&PageIndex=" + PageIndex);
+                var _ReturnMessageData = JObject.Parse(_ResponseJson);
                 AccountList = JsonConvert.DeserializeObject<List<AccountViewList>>(_ReturnMessageData["AccountList"].ToString());
-                var mCountGeneralLedgerList = AccountList.GroupBy(m => m.AccountType).ToList();
-                foreach (var accounts in mCountGeneralLedgerList)
+                var accountsByType = AccountList.GroupBy(m => m.AccountType).ToList();
+                foreach (var accounts in accountsByType)
                 {
                     AccountType _AccountType = new AccountType() { AccountTypeName = accounts.Key, ShortName = "" };
                     foreach (var accountView in accounts)
@@ -79,13 +79,13 @@ namespace Q6AndroidXamarinClient.ViewModel
             {
                 PageIndex = 1;
                 List<AccountViewList> AccountList = new List<AccountViewList>();
-                var _repositorys = await new ServiceAPI().GetWebApiUrl("Account", "GetChartOfAccountList", "&AccountNameOrAccountNo=" + Uri.EscapeDataString(AccountNameOrAccountNo ?? "") + "&IsPurchase=" + IsPurchase + "&IsSale=" + IsSale + "&IsLoadCurrentBalance=false&IsLoadInactive=false&PageSize=2000&PageIndex=" + PageIndex);
-                var _ReturnMessageData = JObject.Parse(_repositorys);
+                var _ResponseJson = await new ServiceAPI().GetWebApiUrl("Account", "GetChartOfAccountList", "&AccountNameOrAccountNo=" + Uri.EscapeDataString(AccountNameOrAccountNo ?? "") + "&IsPurchase=" + IsPurchase + "&IsSale=" + IsSale + "&IsLoadCurrentBalance=false&IsLoadInactive=false&PageSize=2000&PageIndex=" + PageIndex);
+                var _ReturnMessageData = JObject.Parse(_ResponseJson);
                 AccountList = JsonConvert.DeserializeObject<List<AccountViewList>>(_ReturnMessageData["AccountList"].ToString());
                 PageCount = int.Parse(_ReturnMessageData["PageCount"].ToString());
                 groupedType.Clear();
-                var mCountGeneralLedgerList = AccountList.GroupBy(m => m.AccountType).ToList();
-                foreach (var accounts in mCountGeneralLedgerList)
+                var accountsByType = AccountList.GroupBy(m => m.AccountType).ToList();
+                foreach (var accounts in accountsByType)
                 {
                     AccountType _AccountType = new AccountType();
                     _AccountType.AccountTypeName = accounts.Key;

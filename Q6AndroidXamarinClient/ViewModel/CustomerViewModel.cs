@@ -17,7 +17,7 @@ namespace Q6AndroidXamarinClient.ViewModel
         public CustomerFooterBeginRefresh BeginRefresh;
         public CustomerFooterRefreshCompleted CustomerFooterRefresh;
         public Command LoadItemsCommand { get; set; }
-        public Command LoadCharactersCommand { get; set; }
+        public Command LoadMoreCommand { get; set; }
 
         int PageCount = 0;
         public int PageIndex = 1;
@@ -29,7 +29,7 @@ namespace Q6AndroidXamarinClient.ViewModel
         {
             Customers = new ObservableCollection<CustomerView>();
             LoadItemsCommand = new Command(async () => await ExecuteLoadItemsCommand());
-            LoadCharactersCommand = new Command(async () => await ExecuteLoadCharactersCommand());
+            LoadMoreCommand = new Command(async () => await ExecuteLoadMoreCommand());
         }
 
         public ObservableCollection<CustomerView> MarvelCustomers
@@ -40,7 +40,7 @@ namespace Q6AndroidXamarinClient.ViewModel
             }
         }
 
-        async Task ExecuteLoadCharactersCommand()
+        async Task ExecuteLoadMoreCommand()
         {
             BeginRefresh();
             PageIndex += 1;
@@ -52,8 +52,8 @@ namespace Q6AndroidXamarinClient.ViewModel
             try
             {
                 var CustomerList = new List<CustomerView>();
-                string _repositorys = await new ServiceAPI().GetWebApiUrl("Sale", "GetCustomerList", "&Search=" + Uri.EscapeDataString(Search ?? "") + "&IsLoadInactive=false&PageSize=15&PageIndex=" + PageIndex.ToString());
-                JObject _ReturnMessageData = JObject.Parse(_repositorys);
+                string _ResponseJson = await new ServiceAPI().GetWebApiUrl("Sale", "GetCustomerList", "&Search=" + Uri.EscapeDataString(Search ?? "") + "&IsLoadInactive=false&PageSize=15&PageIndex=" + PageIndex.ToString());
+                JObject _ReturnMessageData = JObject.Parse(_ResponseJson);
                 CustomerList = JsonConvert.DeserializeObject<List<CustomerView>>(_ReturnMessageData["CustomerList"].ToString());
                 foreach (var _Customer in CustomerList)
                 {
@@ -76,8 +76,8 @@ namespace Q6AndroidXamarinClient.ViewModel
             {
                 PageIndex = 1;
                 var CustomerList = new List<CustomerView>();
-                string _repositorys = await new ServiceAPI().GetWebApiUrl("Sale", "GetCustomerList", "&Search=" + Uri.EscapeDataString(Search ?? "") + "&IsLoadInactive=false&PageSize=15&PageIndex=" + PageIndex.ToString());
-                JObject _ReturnMessageData = JObject.Parse(_repositorys);
+                string _ResponseJson = await new ServiceAPI().GetWebApiUrl("Sale", "GetCustomerList", "&Search=" + Uri.EscapeDataString(Search ?? "") + "&IsLoadInactive=false&PageSize=15&PageIndex=" + PageIndex.ToString());
+                JObject _ReturnMessageData = JObject.Parse(_ResponseJson);
                 CustomerList = JsonConvert.DeserializeObject<List<CustomerView>>(_ReturnMessageData["CustomerList"].ToString());
                 PageCount = int.Parse(_ReturnMessageData["PageCount"].ToString());
                 MarvelCustomers.Clear();

@@ -17,7 +17,7 @@ namespace Q6AndroidXamarinClient.ViewModel
     {
 
         public Command LoadItemsCommand { get; set; }
-        public Command LoadCharactersCommand { get; set; }
+        public Command LoadMoreCommand { get; set; }
         public ObservableCollection<InventoryView> Inventores;
 
         private int PageCount = 0;
@@ -32,14 +32,14 @@ namespace Q6AndroidXamarinClient.ViewModel
         {
             Inventores = new ObservableCollection<InventoryView>();
             LoadItemsCommand = new Command(async () => await ExecuteLoadItemsCommand());
-            LoadCharactersCommand = new Command(async () => await ExecuteLoadCharactersCommand());
+            LoadMoreCommand = new Command(async () => await ExecuteLoadMoreCommand());
 
         }
         public ObservableCollection<InventoryView> MarvelInventores
         {
             get { return Inventores ?? (Inventores = new ObservableCollection<InventoryView>()); }
         }
-        async Task ExecuteLoadCharactersCommand()
+        async Task ExecuteLoadMoreCommand()
         {
             BeginRefresh();
             PageIndex++;
@@ -52,8 +52,8 @@ namespace Q6AndroidXamarinClient.ViewModel
             try
             {
                 List<InventoryView> InventoryList = new List<InventoryView>();
-                var _repositorys = await new ServiceAPI().GetWebApiUrl("Item", "GetInventoryListView", "&Property=" + Property + "&InventoryName=" + Uri.EscapeDataString(SearchText ?? "") + "&IsIncludeInactive=false&PageSize=15&PageIndex=" + PageIndex);
-                var _ReturnMessageData = JObject.Parse(_repositorys);
+                var _ResponseJson = await new ServiceAPI().GetWebApiUrl("Item", "GetInventoryListView", "&Property=" + Property + "&InventoryName=" + Uri.EscapeDataString(SearchText ?? "") + "&IsIncludeInactive=false&PageSize=15&PageIndex=" + PageIndex);
+                var _ReturnMessageData = JObject.Parse(_ResponseJson);
                 InventoryList = JsonConvert.DeserializeObject<List<InventoryView>>(_ReturnMessageData["InventoryTreeList"].ToString());
                 foreach (InventoryView _Inventory in InventoryList)
                 {
@@ -78,8 +78,8 @@ namespace Q6AndroidXamarinClient.ViewModel
             {
                 PageIndex = 1;
                 List<InventoryView> InventoryList = new List<InventoryView>();
-                var _repositorys = await new ServiceAPI().GetWebApiUrl("Item", "GetInventoryListView", "&Property=" + Property + "&InventoryName=" + Uri.EscapeDataString(SearchText ?? "") + "&IsIncludeInactive=false&PageSize=15&PageIndex=" + PageIndex);
-                var _ReturnMessageData = JObject.Parse(_repositorys);
+                var _ResponseJson = await new ServiceAPI().GetWebApiUrl("Item", "GetInventoryListView", "&Property=" + Property + "&InventoryName=" + Uri.EscapeDataString(SearchText ?? "") + "&IsIncludeInactive=false&PageSize=15&PageIndex=" + PageIndex);
+                var _ReturnMessageData = JObject.Parse(_ResponseJson);
                 InventoryList = JsonConvert.DeserializeObject<List<InventoryView>>(_ReturnMessageData["InventoryTreeList"].ToString());
                 PageCount = int.Parse(_ReturnMessageData["PageCount"].ToString());
 

@@ -16,7 +16,7 @@ namespace Q6AndroidXamarinClient.ViewModel
     {
         public ObservableCollection<PurchasesTransactionsListView> PurchasesTransactionsList;
         public Command LoadItemsCommand { get; set; }
-        public Command LoadCharactersCommand { get; set; }
+        public Command LoadMoreCommand { get; set; }
 
         int PageCount = 0;
         public int PageIndex = 1;
@@ -34,7 +34,7 @@ namespace Q6AndroidXamarinClient.ViewModel
         {
             PurchasesTransactionsList = new ObservableCollection<PurchasesTransactionsListView>();
             LoadItemsCommand = new Command(async () => await ExecuteLoadItemsCommand());
-            LoadCharactersCommand = new Command(async () => await ExecuteLoadCharactersCommand());
+            LoadMoreCommand = new Command(async () => await ExecuteLoadMoreCommand());
         }
 
         public ObservableCollection<PurchasesTransactionsListView> MarvelPurchases
@@ -45,7 +45,7 @@ namespace Q6AndroidXamarinClient.ViewModel
             }
         }
 
-        async Task ExecuteLoadCharactersCommand()
+        async Task ExecuteLoadMoreCommand()
         {
             FooterBeginRefresh();
             PageIndex += 1;
@@ -57,8 +57,8 @@ namespace Q6AndroidXamarinClient.ViewModel
             try
             {
                 var PurchasesTransactionsList = new List<PurchasesTransactionsListView>();
-                string _repositorys = await new ServiceAPI().GetWebApiUrl("Purchase", "GetPurchasesTransactionsList", "&Type=" + Type + "&SearchText=" + Uri.EscapeDataString(Search ?? "") + "&StartDate=" + StartDate + "&EndDate=" + EndDate + "&PageSize=" + PageSize.ToString() + "&PageIndex=" + PageIndex.ToString());
-                JObject _ReturnMessageData = JObject.Parse(_repositorys);
+                string _ResponseJson = await new ServiceAPI().GetWebApiUrl("Purchase", "GetPurchasesTransactionsList", "&Type=" + Type + "&SearchText=" + Uri.EscapeDataString(Search ?? "") + "&StartDate=" + StartDate + "&EndDate=" + EndDate + "&PageSize=" + PageSize.ToString() + "&PageIndex=" + PageIndex.ToString());
+                JObject _ReturnMessageData = JObject.Parse(_ResponseJson);
                 PurchasesTransactionsList = JsonConvert.DeserializeObject<List<PurchasesTransactionsListView>>(_ReturnMessageData["PurchasesTransactionsHeaderList"].ToString());
                 foreach (var purchase in PurchasesTransactionsList)
                 {
@@ -82,8 +82,8 @@ namespace Q6AndroidXamarinClient.ViewModel
                 PageIndex = 1;
                 Type = "AllPurchases";
                 var PurchasesTransactionsList = new List<PurchasesTransactionsListView>();
-                string _repositorys = await new ServiceAPI().GetWebApiUrl("Purchase", "GetPurchasesTransactionsList", "&Type=" + Type + "&SearchText=" + Uri.EscapeDataString(Search ?? "") + "&StartDate=" + StartDate + "&EndDate=" + EndDate + "&PageSize=" + PageSize.ToString() + "&PageIndex=" + PageIndex.ToString());
-                JObject _ReturnMessageData = JObject.Parse(_repositorys);
+                string _ResponseJson = await new ServiceAPI().GetWebApiUrl("Purchase", "GetPurchasesTransactionsList", "&Type=" + Type + "&SearchText=" + Uri.EscapeDataString(Search ?? "") + "&StartDate=" + StartDate + "&EndDate=" + EndDate + "&PageSize=" + PageSize.ToString() + "&PageIndex=" + PageIndex.ToString());
+                JObject _ReturnMessageData = JObject.Parse(_ResponseJson);
                 PurchasesTransactionsList = JsonConvert.DeserializeObject<List<PurchasesTransactionsListView>>(_ReturnMessageData["PurchasesTransactionsHeaderList"].ToString());
                 PageCount = int.Parse(_ReturnMessageData["PageCount"].ToString());
                 MarvelPurchases.Clear();

@@ -39,8 +39,8 @@ namespace Q6AndroidXamarinClient.ViewModel
             {
                 List<PurchasesTransactionsDetailView> PurchasesList = new List<PurchasesTransactionsDetailView>();
 
-                var _repositorys = await new ServiceAPI().GetWebApiUrl("Purchase", "GetPurchasesTransactionsByID", "&PurchasesTransactionsHeaderID=" + PurchasesTransactionsHeaderID);
-                var _ReturnMessageData = JObject.Parse(_repositorys);
+                var _ResponseJson = await new ServiceAPI().GetWebApiUrl("Purchase", "GetPurchasesTransactionsByID", "&PurchasesTransactionsHeaderID=" + PurchasesTransactionsHeaderID);
+                var _ReturnMessageData = JObject.Parse(_ResponseJson);
                 PurchasesList = JsonConvert.DeserializeObject<List<PurchasesTransactionsDetailView>>(_ReturnMessageData["PurchasesTransactionsDetailList"].ToString());
                 var _PurchaseHeader = JsonConvert.DeserializeObject<PurchasesTransactionsHeaderView>(_ReturnMessageData["PurchasesTransactionsHeader"].ToString());
 

@@ -16,7 +16,7 @@ namespace Q6AndroidXamarinClient.ViewModel
     {
         public ObservableCollection<SalesTransactionsListView> SalesTransactionsList;
         public Command LoadItemsCommand { get; set; }
-        public Command LoadCharactersCommand { get; set; }
+        public Command LoadMoreCommand { get; set; }
 
         int PageCount = 0;
         public int PageIndex = 1;
@@ -34,7 +34,7 @@ namespace Q6AndroidXamarinClient.ViewModel
         {
             SalesTransactionsList = new ObservableCollection<SalesTransactionsListView>();
             LoadItemsCommand = new Command(async () => await ExecuteLoadItemsCommand());
-            LoadCharactersCommand = new Command(async () => await ExecuteLoadCharactersCommand());
+            LoadMoreCommand = new Command(async () => await ExecuteLoadMoreCommand());
         }
 
         public ObservableCollection<SalesTransactionsListView> MarvelSales
@@ -45,7 +45,7 @@ namespace Q6AndroidXamarinClient.ViewModel
             }
         }
 
-        async Task ExecuteLoadCharactersCommand()
+        async Task ExecuteLoadMoreCommand()
         {
             BeginRefresh();
             PageIndex += 1;
@@ -57,8 +57,8 @@ namespace Q6AndroidXamarinClient.ViewModel
             try
             {
                 var SalesTransactionsList = new List<SalesTransactionsListView>();
-                string _repositorys = await new ServiceAPI().GetWebApiUrl("Sale", "GetSaleTransactionsList", "&Type=" + Type + "&SearchText=" + Uri.EscapeDataString(Search ?? "") + "&StartDate=&EndDate=" + EndDate + "&PageSize=" + PageSize.ToString() + "&PageIndex=" + PageIndex.ToString());
-                JObject _ReturnMessageData = JObject.Parse(_repositorys);
+                string _ResponseJson = await new ServiceAPI().GetWebApiUrl("Sale", "GetSaleTransactionsList", "&Type=" + Type + "&SearchText=" + Uri.EscapeDataString(Search ?? "") + "&StartDate=&EndDate=" + EndDate + "&PageSize=" + PageSize.ToString() + "&PageIndex=" + PageIndex.ToString());
+                JObject _ReturnMessageData = JObject.Parse(_ResponseJson);
                 SalesTransactionsList = JsonConvert.DeserializeObject<List<SalesTransactionsListView>>(_ReturnMessageData["SalesTransactionsHeaderList"].ToString());
 
                 foreach (var sale in SalesTransactionsList)
@@ -85,8 +85,8 @@ namespace Q6AndroidXamarinClient.ViewModel
                 Type = "AllSales";
 
                 var SalesTransactionsList = new List<SalesTransactionsListView>();
-                string _repositorys = await new ServiceAPI().GetWebApiUrl("Sale", "GetSaleTransactionsList", "&Type=" + Type + "&SearchText=" + Uri.EscapeDataString(Search ?? "") + "&StartDate=&EndDate=" + EndDate + "&PageSize=" + PageSize.ToString() + "&PageIndex=" + PageIndex.ToString());
-                JObject _ReturnMessageData = JObject.Parse(_repositorys);
+                string _ResponseJson = await new ServiceAPI().GetWebApiUrl("Sale", "GetSaleTransactionsList", "&Type=" + Type + "&SearchText=" + Uri.EscapeDataString(Search ?? "") + "&StartDate=&EndDate=" + EndDate + "&PageSize=" + PageSize.ToString() + "&PageIndex=" + PageIndex.ToString());
+                JObject _ReturnMessageData = JObject.Parse(_ResponseJson);
                 SalesTransactionsList = JsonConvert.DeserializeObject<List<SalesTransactionsListView>>(_ReturnMessageData["SalesTransactionsHeaderList"].ToString());
                 PageCount = int.Parse(_ReturnMessageData["PageCount"].ToString());
                 MarvelSales.Clear();

@@ -48,8 +48,8 @@ namespace Q6AndroidXamarinClient.ViewModel
             {
                 List<SalesTransactionsDetailView> SalesList = new List<SalesTransactionsDetailView>();
 
-                var _repositorys = await new ServiceAPI().GetWebApiUrl("Sale", "GetSalesTransactionsByID", "&SalesTransactionsHeaderID=" + SalesTransactionsHeaderID);
-                var _ReturnMessageData = JObject.Parse(_repositorys);
+                var _ResponseJson = await new ServiceAPI().GetWebApiUrl("Sale", "GetSalesTransactionsByID", "&SalesTransactionsHeaderID=" + SalesTransactionsHeaderID);
+                var _ReturnMessageData = JObject.Parse(_ResponseJson);
                 SalesList = JsonConvert.DeserializeObject<List<SalesTransactionsDetailView>>(_ReturnMessageData["SalesTransactionsDetailList"].ToString());
                 _SaleHeader = JsonConvert.DeserializeObject<SalesTransactionsHeader>(_ReturnMessageData["SalesTransactionsHeader"].ToString());
 

@@ -18,7 +18,7 @@ namespace Q6AndroidXamarinClient.ViewModel
         public SupplierFooterBeginRefresh BeginRefresh;
         public SupplierFooterRefreshCompleted SupplierFooterRefresh;
         public Command LoadItemsCommand { get; set; }
-        public Command LoadCharactersCommand { get; set; }
+        public Command LoadMoreCommand { get; set; }
 
         int PageCount = 0;
         public int PageIndex = 1;
@@ -31,7 +31,7 @@ namespace Q6AndroidXamarinClient.ViewModel
         {
             Suppliers = new ObservableCollection<SupplierView>();            
             LoadItemsCommand = new Command(async () => await ExecuteLoadItemsCommand());
-            LoadCharactersCommand = new Command(async () => await ExecuteLoadCharactersCommand());
+            LoadMoreCommand = new Command(async () => await ExecuteLoadMoreCommand());
         }
 
         public ObservableCollection<SupplierView> MarvelSuppliers
@@ -42,7 +42,7 @@ namespace Q6AndroidXamarinClient.ViewModel
             }
         }
 
-        async Task ExecuteLoadCharactersCommand()
+        async Task ExecuteLoadMoreCommand()
         {
             BeginRefresh();
             PageIndex += 1;
@@ -54,8 +54,8 @@ namespace Q6AndroidXamarinClient.ViewModel
             try
             {
                 var SupplierList = new List<SupplierView>();
-                string _repositorys = await new ServiceAPI().GetWebApiUrl("Purchase", "GetSupplierList", "&Search=" + Uri.EscapeDataString(Search ?? "") + "&IsLoadInactive=false&PageSize=15&PageIndex=" + PageIndex.ToString());
-                JObject _ReturnMessageData = JObject.Parse(_repositorys);
+                string _ResponseJson = await new ServiceAPI().GetWebApiUrl("Purchase", "GetSupplierList", "&Search=" + Uri.EscapeDataString(Search ?? "") + "&IsLoadInactive=false&PageSize=15&PageIndex=" + PageIndex.ToString());
+                JObject _ReturnMessageData = JObject.Parse(_ResponseJson);
                 SupplierList = JsonConvert.DeserializeObject<List<SupplierView>>(_ReturnMessageData["SupplierList"].ToString());
                 foreach (var _Supplier in SupplierList)
                 {
@@ -78,8 +78,8 @@ namespace Q6AndroidXamarinClient.ViewModel
             {
                 PageIndex = 1;
                 var SupplierList = new List<SupplierView>();
-                string _repositorys = await new ServiceAPI().GetWebApiUrl("Purchase", "GetSupplierList", "&Search=" + Uri.EscapeDataString(Search ?? "") + "&IsLoadInactive=false&PageSize=15&PageIndex=" + PageIndex.ToString());
-                JObject _ReturnMessageData = JObject.Parse(_repositorys);
+                string _ResponseJson = await new ServiceAPI().GetWebApiUrl("Purchase", "GetSupplierList", "&Search=" + Uri.EscapeDataString(Search ?? "") + "&IsLoadInactive=false&PageSize=15&PageIndex=" + PageIndex.ToString());
+                JObject _ReturnMessageData = JObject.Parse(_ResponseJson);
                 SupplierList = JsonConvert.DeserializeObject<List<SupplierView>>(_ReturnMessageData["SupplierList"].ToString());
                 PageCount = int.Parse(_ReturnMessageData["PageCount"].ToString());
                 MarvelSuppliers.Clear();

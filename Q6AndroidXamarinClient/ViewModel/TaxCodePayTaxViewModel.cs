@@ -17,7 +17,7 @@ namespace Q6AndroidXamarinClient.ViewModel
     {
 
         public Command LoadItemsCommand { get; set; }
-        public Command LoadCharactersCommand { get; set; }
+        public Command LoadMoreCommand { get; set; }
         public ObservableCollection<TaxCodeView> TaxCodes;
 
         private int PageCount = 0;
@@ -31,14 +31,14 @@ namespace Q6AndroidXamarinClient.ViewModel
         {
             TaxCodes = new ObservableCollection<TaxCodeView>();
             LoadItemsCommand = new Command(async () => await ExecuteLoadItemsCommand());
-            LoadCharactersCommand = new Command(async () => await ExecuteLoadCharactersCommand());
+            LoadMoreCommand = new Command(async () => await ExecuteLoadMoreCommand());
 
         }
         public ObservableCollection<TaxCodeView> MarvelTaxCodes
         {
             get { return TaxCodes ?? (TaxCodes = new ObservableCollection<TaxCodeView>()); }
         }
-        async Task ExecuteLoadCharactersCommand()
+        async Task ExecuteLoadMoreCommand()
         {
             BeginRefresh();
             PageIndex++;
@@ -51,8 +51,8 @@ namespace Q6AndroidXamarinClient.ViewModel
             try
             {
                 List<TaxCodeView> TaxCodeList = new List<TaxCodeView>();
-                var _repositorys = await new ServiceAPI().GetWebApiUrl("TaxCode", "GetTaxCodeList", "&TaxCodeType=" + TaxCodeType + "&TaxCodeName=" + Uri.EscapeDataString(Search ?? "") + "&IsLoadInactive=false&PageSize=15&PageIndex=" + PageIndex);
-                var _ReturnMessageData = JObject.Parse(_repositorys);
+                var _ResponseJson = await new ServiceAPI().GetWebApiUrl("TaxCode", "GetTaxCodeList", "&TaxCodeType=" + TaxCodeType + "&TaxCodeName=" + Uri.EscapeDataString(Search ?? "") + "&IsLoadInactive=false&PageSize=15&PageIndex=" + PageIndex);
+                var _ReturnMessageData = JObject.Parse(_ResponseJson);
                 TaxCodeList = JsonConvert.DeserializeObject<List<TaxCodeView>>(_ReturnMessageData["TaxCodeList"].ToString());
                 foreach (TaxCodeView _TaxCode in TaxCodeList)
                 {
@@ -77,8 +77,8 @@ namespace Q6AndroidXamarinClient.ViewModel
             {
                 PageIndex = 1;
                 List<TaxCodeView> TaxCodeList = new List<TaxCodeView>();
-                var _repositorys = await new ServiceAPI().GetWebApiUrl("TaxCode", "GetTaxCodeList", "&TaxCodeType=" + TaxCodeType + "&TaxCodeName=" + Uri.EscapeDataString(Search ?? "") + "&IsLoadInactive=false&PageSize=15&PageIndex=" + PageIndex);
-                var _ReturnMessageData = JObject.Parse(_repositorys);
+                var _ResponseJson = await new ServiceAPI().GetWebApiUrl("TaxCode", "GetTaxCodeList", "&TaxCodeType=" + TaxCodeType + "&TaxCodeName=" + Uri.EscapeDataString(Search ?? "") + "&IsLoadInactive=false&PageSize=15&PageIndex=" + PageIndex);
+                var _ReturnMessageData = JObject.Parse(_ResponseJson);
                 TaxCodeList = JsonConvert.DeserializeObject<List<TaxCodeView>>(_ReturnMessageData["TaxCodeList"].ToString());
                 PageCount = int.Parse(_ReturnMessageData["PageCount"].ToString());
 

@@ -36,7 +36,7 @@ namespace Q6AndroidXamarinClient.Views
         private async void SelectedPurchasesType_Click(object sender, EventArgs e)
         {
 
-            PurchasesTypePage purchasesSaleTypePage = new PurchasesTypePage
+            PurchasesTypePage purchasesTypePage = new PurchasesTypePage
             {
                 _SelectedPurchasesType = (selectedType) =>
                {
@@ -44,7 +44,7 @@ namespace Q6AndroidXamarinClient.Views
                    this.viewModel.PurchaseHeaderView.PurchasesType = selectedType;
                }
             };
-            await this.Navigation.PushAsync(purchasesSaleTypePage);
+            await this.Navigation.PushAsync(purchasesTypePage);
         }
 
         private async void SelectedDueDate(object sender, EventArgs e)

@@ -80,7 +80,7 @@ namespace Q6AndroidXamarinClient.Views
 
         }
 
-        public EditPurchasePage(Guid? strPurchasesTransactionsHeaderID, OperateType? operateTypeValue)
+        public EditPurchasePage(Guid? purchasesTransactionsHeaderID, OperateType? operateTypeValue)
         {
             InitializeComponent();
             SetNavigationBar();
@@ -93,10 +93,10 @@ namespace Q6AndroidXamarinClient.Views
             {
                 HUDProvider.ShowLoading("Loading Purchase Details");
 
-                if (strPurchasesTransactionsHeaderID != null)
+                if (purchasesTransactionsHeaderID != null)
                 {
-                    viewModel.PurchasesTransactionsHeaderID = (Guid)strPurchasesTransactionsHeaderID;
-                    PurchasesTransactionsHeaderID = (Guid)strPurchasesTransactionsHeaderID;
+                    viewModel.PurchasesTransactionsHeaderID = (Guid)purchasesTransactionsHeaderID;
+                    PurchasesTransactionsHeaderID = (Guid)purchasesTransactionsHeaderID;
                 }
 
                 viewModel.detailListViewNoti = new EditPurchasesDetailListViewNoti(() =>
@@ -223,62 +223,62 @@ namespace Q6AndroidXamarinClient.Views
         /// <returns></returns>
         protected ReturnMessage GetPurchasesHeader(PurchasesTransactionsParameter purchasesTransactionsParameter)
         {
-            PurchasesTransactionsHeaderView TaxRateHeader = purchasesTransactionsParameter.PurchasesTransactionsHeader;
+            PurchasesTransactionsHeaderView purchasesTransactionsHeader = purchasesTransactionsParameter.PurchasesTransactionsHeader;
 
             if (operateType == OperateType.Add)
             {
 
-                TaxRateHeader.CreateTime = DateTime.Now;
-                TaxRateHeader.SupplierInv = "";
-                TaxRateHeader.PurchasesTransactionsHeaderID = Guid.NewGuid();
-                TaxRateHeader.LastModifiedTime = DateTime.Now;
-                TaxRateHeader.PurchasesStatus = "Open";
+                purchasesTransactionsHeader.CreateTime = DateTime.Now;
+                purchasesTransactionsHeader.SupplierInv = "";
+                purchasesTransactionsHeader.PurchasesTransactionsHeaderID = Guid.NewGuid();
+                purchasesTransactionsHeader.LastModifiedTime = DateTime.Now;
+                purchasesTransactionsHeader.PurchasesStatus = "Open";
 
-                TaxRateHeader.ShipToAddress = Supplier.ShippingAddress + "\n" + Supplier.ShippingAddressLine2 + "\n" + Supplier.ShippingCity + "\n" + Supplier.ShippingState + "\n" + Supplier.ShippingPostalCode + "\n" + Supplier.ShippingCountry;
+                purchasesTransactionsHeader.ShipToAddress = Supplier.ShippingAddress + "\n" + Supplier.ShippingAddressLine2 + "\n" + Supplier.ShippingCity + "\n" + Supplier.ShippingState + "\n" + Supplier.ShippingPostalCode + "\n" + Supplier.ShippingCountry;
 
             }
             else
             {
 
-                TaxRateHeader.PurchasesTransactionsHeaderID = viewModel.PurchaseHeaderView.PurchasesTransactionsHeaderID;
+                purchasesTransactionsHeader.PurchasesTransactionsHeaderID = viewModel.PurchaseHeaderView.PurchasesTransactionsHeaderID;
 
-                TaxRateHeader.LastModifiedTime = viewModel.PurchaseHeaderView.LastModifiedTime;
-                TaxRateHeader.PurchasesStatus = viewModel.PurchaseHeaderView.PurchasesStatus;
-                TaxRateHeader.ShipToAddress = viewModel.PurchaseHeaderView.ShipToAddress;
-                TaxRateHeader.TaxInclusive = viewModel.PurchaseHeaderView.TaxInclusive;
-                TaxRateHeader.SupplierInv = viewModel.PurchaseHeaderView.SupplierInv;
+                purchasesTransactionsHeader.LastModifiedTime = viewModel.PurchaseHeaderView.LastModifiedTime;
+                purchasesTransactionsHeader.PurchasesStatus = viewModel.PurchaseHeaderView.PurchasesStatus;
+                purchasesTransactionsHeader.ShipToAddress = viewModel.PurchaseHeaderView.ShipToAddress;
+                purchasesTransactionsHeader.TaxInclusive = viewModel.PurchaseHeaderView.TaxInclusive;
+                purchasesTransactionsHeader.SupplierInv = viewModel.PurchaseHeaderView.SupplierInv;
             }
 
             if (AttachedImageBtyes == null)
             {
-                TaxRateHeader.HasLinkedDoc = false;
+                purchasesTransactionsHeader.HasLinkedDoc = false;
                 purchasesTransactionsParameter.UploadedDocuments = null;
             }
             else
             {
-                TaxRateHeader.HasLinkedDoc = true;
+                purchasesTransactionsHeader.HasLinkedDoc = true;
                 purchasesTransactionsParameter.UploadedDocuments = GetImageFileData();
             }
 
-            TaxRateHeader.ReferenceNo = viewModel.PurchaseHeaderView.ReferenceNo;
-            TaxRateHeader.SubTotal = decimal.Parse(entSubTotal.Text);
-            TaxRateHeader.TotalAmount = decimal.Parse(entTotal.Text);
-            TaxRateHeader.SupplierID = viewModel.PurchaseHeaderView.SupplierID;
-            TaxRateHeader.PurchasesType = viewModel.PurchaseHeaderView.PurchasesType;
-            TaxRateHeader.TransactionDate = viewModel.PurchaseHeaderView.TransactionDate;
+            purchasesTransactionsHeader.ReferenceNo = viewModel.PurchaseHeaderView.ReferenceNo;
+            purchasesTransactionsHeader.SubTotal = decimal.Parse(entSubTotal.Text);
+            purchasesTransactionsHeader.TotalAmount = decimal.Parse(entTotal.Text);
+            purchasesTransactionsHeader.SupplierID = viewModel.PurchaseHeaderView.SupplierID;
+            purchasesTransactionsHeader.PurchasesType = viewModel.PurchaseHeaderView.PurchasesType;
+            purchasesTransactionsHeader.TransactionDate = viewModel.PurchaseHeaderView.TransactionDate;
 
             if (string.IsNullOrEmpty(entMemoValue.Text))
             {
-                TaxRateHeader.Memo = "Purchase:" + viewModel.PurchaseHeaderView.SupplierName;
+                purchasesTransactionsHeader.Memo = "Purchase:" + viewModel.PurchaseHeaderView.SupplierName;
             }
             else
             {
-                TaxRateHeader.Memo = entMemoValue.Text.Trim();
+                purchasesTransactionsHeader.Memo = entMemoValue.Text.Trim();
             }
 
-            TaxRateHeader.ClosedDate = viewModel.PurchaseHeaderView.DueDate;
-            TaxRateHeader.DueDate = viewModel.PurchaseHeaderView.DueDate;
-            TaxRateHeader.TaxTotal = decimal.Parse(entTotal.Text) - decimal.Parse(entSubTotal.Text);
+            purchasesTransactionsHeader.ClosedDate = viewModel.PurchaseHeaderView.DueDate;
+            purchasesTransactionsHeader.DueDate = viewModel.PurchaseHeaderView.DueDate;
+            purchasesTransactionsHeader.TaxTotal = decimal.Parse(entTotal.Text) - decimal.Parse(entSubTotal.Text);
 
             if (viewModel.PurchaseHeaderView.DueDate < viewModel.PurchaseHeaderView.TransactionDate)
                 return new ReturnMessage("Due date can not be earlier than transaction date!", false); ;

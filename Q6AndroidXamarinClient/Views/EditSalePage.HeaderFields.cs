@@ -53,13 +53,13 @@ namespace Q6AndroidXamarinClient.Views
 
         private async void SelectedSaleType(object sender, EventArgs e)
         {
-            SaleTypePage purchasesSaleTypePage = new SaleTypePage();
-            purchasesSaleTypePage._SelectedSaleType = (string selectedType) =>
+            SaleTypePage saleTypePage = new SaleTypePage();
+            saleTypePage._SelectedSaleType = (string selectedType) =>
             {
                 SalesTypeValue.Text = selectedType;
                 viewModel._SaleHeader.SalesType = selectedType;
             };
-            await Navigation.PushAsync(purchasesSaleTypePage);
+            await Navigation.PushAsync(saleTypePage);
         }
 
         private async void SelectedDueDate(object sender, EventArgs e)
@@ -88,10 +88,10 @@ namespace Q6AndroidXamarinClient.Views
             {
                 DatePage datePage = new DatePage("Transaction Date");
                 datePage.SelectedDate = viewModel._SaleHeader.TransactionDate;
-                datePage._DateSelected = (dueDate) =>
+                datePage._DateSelected = (transactionDate) =>
                 {
-                    TransactionDateValue.Text = dueDate.ToString("dd/MM/yyyy");
-                    viewModel._SaleHeader.TransactionDate = dueDate;
+                    TransactionDateValue.Text = transactionDate.ToString("dd/MM/yyyy");
+                    viewModel._SaleHeader.TransactionDate = transactionDate;
                     LoadDueDate();
                 };
                 await Navigation.PushAsync(datePage);

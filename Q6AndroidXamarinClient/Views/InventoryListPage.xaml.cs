@@ -44,17 +44,17 @@ namespace Q6AndroidXamarinClient.Views
 
         private void SetNavigationBar()
         {
-            NavigationBar dayNu = new NavigationBar(this, NavigationBar.BarBtnEnum.bbBack, NavigationBar.BarAlignEnum.baTop)
+            NavigationBar navigationBar = new NavigationBar(this, NavigationBar.BarBtnEnum.bbBack, NavigationBar.BarAlignEnum.baTop)
             {
                 BarColor = Color.FromHex("#2196F3"),
                 TitleColor = Color.White,
                 TitleSize = 20,
                 Title = "Inventory"
             };
-            this.rootGrid.Children.Insert(0, dayNu);
+            this.rootGrid.Children.Insert(0, navigationBar);
 
-            dayNu.BtnBack.Text = "Cancel";
-            dayNu.BtnBack.TextColor = Color.White;
+            navigationBar.BtnBack.Text = "Cancel";
+            navigationBar.BtnBack.TextColor = Color.White;
         }
 
         private void SearchBar_TextChanged(object sender, TextChangedEventArgs e)

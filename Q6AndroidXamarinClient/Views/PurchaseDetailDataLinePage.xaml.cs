@@ -375,7 +375,7 @@ namespace Q6AndroidXamarinClient.Views
         }
 
 
-        void UnitPriceCell_PropertyChanged(object sender, TextChangedEventArgs e)
+        void UnitPriceEntry_TextChanged(object sender, TextChangedEventArgs e)
         {
             if (e.NewTextValue.Length > 0)
             {
@@ -391,7 +391,7 @@ namespace Q6AndroidXamarinClient.Views
 
         }
 
-        void QuantityCell_PropertyChanged(object sender, TextChangedEventArgs e)
+        void QuantityEntry_TextChanged(object sender, TextChangedEventArgs e)
         {
             if (e.NewTextValue.Length > 0)
             {

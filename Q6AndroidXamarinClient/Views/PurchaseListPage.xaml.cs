@@ -103,13 +103,13 @@ namespace Q6AndroidXamarinClient.Views
                 Task.Run(() =>
                 {
                     var Purchases = e.SelectedItem as PurchasesTransactionsListView;
-                    var strPurchasesTransactionsHeaderID = Purchases.PurchasesTransactionsHeaderID;
+                    var purchasesTransactionsHeaderID = Purchases.PurchasesTransactionsHeaderID;
                     operateType = OperateType.Edit;
                     Device.BeginInvokeOnMainThread(async () =>
                     {
                         try
                         {
-                            await Navigation.PushAsync(new EditPurchasePage(strPurchasesTransactionsHeaderID, operateType) { BindingContext = Purchases, _EditPurchaseSaveSuccess = () => { PurchaseList.BeginRefresh(); } });
+                            await Navigation.PushAsync(new EditPurchasePage(purchasesTransactionsHeaderID, operateType) { BindingContext = Purchases, _EditPurchaseSaveSuccess = () => { PurchaseList.BeginRefresh(); } });
                         }
                         catch (Exception exc)
                         {

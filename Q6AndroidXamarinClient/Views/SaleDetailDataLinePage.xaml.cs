@@ -395,7 +395,7 @@ namespace Q6AndroidXamarinClient.Views
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void UnitPriceCell_PropertyChanged(object sender, TextChangedEventArgs e)
+        private void UnitPriceEntry_TextChanged(object sender, TextChangedEventArgs e)
         {
             if (e.NewTextValue.Length > 0 && e.NewTextValue.LastIndexOf('.') > 0)
             {
@@ -411,7 +411,7 @@ namespace Q6AndroidXamarinClient.Views
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void QuantityCell_PropertyChanged(object sender, TextChangedEventArgs e)
+        private void QuantityEntry_TextChanged(object sender, TextChangedEventArgs e)
         {
             if (e.NewTextValue.Length > 0 && e.NewTextValue.LastIndexOf('.') > 0)
             {

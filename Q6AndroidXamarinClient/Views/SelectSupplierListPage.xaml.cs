@@ -57,8 +57,7 @@ namespace Q6AndroidXamarinClient.Views
 
         private void SetNavigationBar()
         {
-            NavigationBar.BarAlignEnum action = NavigationBar.BarAlignEnum.baTop;
-            NavigationBar _NavigationBar = new NavigationBar(this, NavigationBar.BarBtnEnum.bbBack, action)
+            NavigationBar _NavigationBar = new NavigationBar(this, NavigationBar.BarBtnEnum.bbBack, NavigationBar.BarAlignEnum.baTop)
             {
                 BarColor = Color.FromHex("#2196F3"),
                 Title = "Supplier",
@@ -72,12 +71,10 @@ namespace Q6AndroidXamarinClient.Views
 
         async void InfiniteListView_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
-            var selectedCell = e.SelectedItem;
-
-            var deliveryToSuppliers = selectedCell as SupplierView;
-            if (deliveryToSuppliers != null)
+            var supplier = e.SelectedItem as SupplierView;
+            if (supplier != null)
             {
-                _SeletedSuppliers(deliveryToSuppliers);
+                _SeletedSuppliers(supplier);
             }
             await Navigation.PopAsync();
         }
