@@ -5,11 +5,11 @@ namespace Q6AndroidXamarinClient
 
     #region Sale
 
-    public delegate void SalesTranscationHeaderRefreshCompleted();
+    public delegate void SalesTransactionHeaderRefreshCompleted();
 
-    public delegate void SalesTranscationFooterBeginRefresh();
+    public delegate void SalesTransactionFooterBeginRefresh();
 
-    public delegate void SalesTranscationFooterRefreshCompleted();
+    public delegate void SalesTransactionFooterRefreshCompleted();
 
     public delegate void EditSalesDetailListNotice();
 

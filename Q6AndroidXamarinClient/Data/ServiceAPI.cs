@@ -23,7 +23,7 @@ namespace Q6AndroidXamarinClient.Data
         }
         public async Task<ReturnMessage> PostWebApiUrl(string ApiControl, string Action, Object obj)
         {
-            ReturnMessage mesage = new ReturnMessage("", false);
+            ReturnMessage message = new ReturnMessage("", false);
             string url = UserInfo.APIurl + ApiControl + "/" + Action;
             var uri = new Uri(string.Format(url, string.Empty));
             System.Diagnostics.Debug.WriteLine("=================post url: " + url);
@@ -39,13 +39,13 @@ namespace Q6AndroidXamarinClient.Data
                     return JsonConvert.DeserializeObject<ReturnMessage>(content2);
                 }
                 else
-                    mesage = new ReturnMessage("faild", false);
+                    message = new ReturnMessage("faild", false);
             }
             catch (Exception ex)
             {
                 System.Diagnostics.Debug.WriteLine("faild: " + ex.Message);
             }
-            return mesage;
+            return message;
 
         }
         public async Task<string> GetWebApiUrl(string ApiControl, string Action, string id)

@@ -18,7 +18,7 @@ namespace Q6AndroidXamarinClient.ViewModel
 
         public Command LoadItemsCommand { get; set; }
         public Command LoadMoreCommand { get; set; }
-        public ObservableCollection<InventoryView> Inventores;
+        public ObservableCollection<InventoryView> Inventories;
 
         private int PageCount = 0;
         public int PageIndex = 1;
@@ -30,14 +30,14 @@ namespace Q6AndroidXamarinClient.ViewModel
         public InventoryFooterRefreshCompleted InventoryFooterRefresh;
         public InventoryViewModel()
         {
-            Inventores = new ObservableCollection<InventoryView>();
+            Inventories = new ObservableCollection<InventoryView>();
             LoadItemsCommand = new Command(async () => await ExecuteLoadItemsCommand());
             LoadMoreCommand = new Command(async () => await ExecuteLoadMoreCommand());
 
         }
-        public ObservableCollection<InventoryView> MarvelInventores
+        public ObservableCollection<InventoryView> MarvelInventories
         {
-            get { return Inventores ?? (Inventores = new ObservableCollection<InventoryView>()); }
+            get { return Inventories ?? (Inventories = new ObservableCollection<InventoryView>()); }
         }
         async Task ExecuteLoadMoreCommand()
         {
@@ -57,9 +57,9 @@ namespace Q6AndroidXamarinClient.ViewModel
                 InventoryList = JsonConvert.DeserializeObject<List<InventoryView>>(_ReturnMessageData["InventoryTreeList"].ToString());
                 foreach (InventoryView _Inventory in InventoryList)
                 {
-                    var InventoryTemp = MarvelInventores.Where(m => m.InventoryID == _Inventory.InventoryID).FirstOrDefault();
+                    var InventoryTemp = MarvelInventories.Where(m => m.InventoryID == _Inventory.InventoryID).FirstOrDefault();
                     if (InventoryTemp == null)
-                        MarvelInventores.Add(_Inventory);
+                        MarvelInventories.Add(_Inventory);
                 }
                 InventoryFooterRefresh();
 
@@ -83,12 +83,12 @@ namespace Q6AndroidXamarinClient.ViewModel
                 InventoryList = JsonConvert.DeserializeObject<List<InventoryView>>(_ReturnMessageData["InventoryTreeList"].ToString());
                 PageCount = int.Parse(_ReturnMessageData["PageCount"].ToString());
 
-                MarvelInventores.Clear();
+                MarvelInventories.Clear();
                 foreach (InventoryView _Inventory in InventoryList)
                 {
-                    var InventoryTemp = MarvelInventores.Where(m => m.InventoryID == _Inventory.InventoryID).FirstOrDefault();
+                    var InventoryTemp = MarvelInventories.Where(m => m.InventoryID == _Inventory.InventoryID).FirstOrDefault();
                     if (InventoryTemp == null)
-                        MarvelInventores.Add(_Inventory);
+                        MarvelInventories.Add(_Inventory);
                 }
                
 

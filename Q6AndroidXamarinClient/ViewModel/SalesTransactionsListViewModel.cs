@@ -26,9 +26,9 @@ namespace Q6AndroidXamarinClient.ViewModel
         public string EndDate = DateTime.Now.Year.ToString() + "-" + DateTime.Now.Month.ToString() + "-" + DateTime.Now.Day.ToString();
         public int PageSize = 20;
 
-        public SalesTranscationHeaderRefreshCompleted HeaderRefresh;
-        public SalesTranscationFooterBeginRefresh BeginRefresh;
-        public SalesTranscationFooterRefreshCompleted FooterRefresh;
+        public SalesTransactionHeaderRefreshCompleted HeaderRefresh;
+        public SalesTransactionFooterBeginRefresh BeginRefresh;
+        public SalesTransactionFooterRefreshCompleted FooterRefresh;
 
         public SalesTransactionsListViewModel()
         {

@@ -14,7 +14,7 @@ namespace Q6AndroidXamarinClient.Views
     {
         public SeletedImage _SeletedImage;
 
-        byte[] ImageBtyes { set; get; }          
+        byte[] ImageBytes { set; get; }          
 
         public byte[] AttachedImageBytes
         {
@@ -28,7 +28,7 @@ namespace Q6AndroidXamarinClient.Views
                         byte[] resizedBytes = DependencyService.Get<IImageResizer>().ResizeImage(value, 1000, 1000);
                         if (resizedBytes!=null)
                         {
-                            this.ImageBtyes = value;
+                            this.ImageBytes = value;
                             Device.BeginInvokeOnMainThread(() =>
                             {
                                 this.attachedImage.Source = ImageSource.FromStream(() => { return new MemoryStream(resizedBytes); });
@@ -68,9 +68,9 @@ namespace Q6AndroidXamarinClient.Views
 
         async void DoneItemClicked(object sender, EventArgs args)
         {
-            if (this.ImageBtyes!=null)
+            if (this.ImageBytes!=null)
             {
-                this._SeletedImage(this.ImageBtyes);
+                this._SeletedImage(this.ImageBytes);
             }
             await Navigation.PopAsync();
            
@@ -150,14 +150,14 @@ namespace Q6AndroidXamarinClient.Views
                     {
                         stream.CopyTo(memoryStream);
                         byte[] byteImage = memoryStream.ToArray();
-                        this.ImageBtyes = DependencyService.Get<IImageResizer>().ResizeImage(byteImage, 650, 1000);
+                        this.ImageBytes = DependencyService.Get<IImageResizer>().ResizeImage(byteImage, 650, 1000);
                         
                     }
                     file.Dispose();
                     Device.BeginInvokeOnMainThread(() =>
                     {
                        
-                        this.attachedImage.Source = ImageSource.FromStream(() => { return new MemoryStream(this.ImageBtyes); });
+                        this.attachedImage.Source = ImageSource.FromStream(() => { return new MemoryStream(this.ImageBytes); });
                         HUDProvider.HideLoading();
                     });
                 });

@@ -17,17 +17,17 @@ namespace Q6AndroidXamarinClient.Views
         #region Attribute
         private bool IsListViewClick;
 
-        private CustomerViewModel _CustemerViewModel = new CustomerViewModel();
+        private CustomerViewModel _CustomerViewModel = new CustomerViewModel();
         private SupplierViewModel _SupplierViewModel = new SupplierViewModel();
 
-        private bool IsCustemer = true;
+        private bool IsCustomer = true;
         private Color GlobalColor = Color.FromHex("#2196F3");
 
         //Contact Type
         private String type = "Customer";
         #endregion
 
-        #region Contructor
+        #region Constructor
 
         public ContactPage()
         {
@@ -35,7 +35,7 @@ namespace Q6AndroidXamarinClient.Views
 
             SetNavigationBar();
 
-            _CustemerViewModel.CustomerHeaderRefresh = new CustomerHeaderRefreshCompleted(delegate
+            _CustomerViewModel.CustomerHeaderRefresh = new CustomerHeaderRefreshCompleted(delegate
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
@@ -44,14 +44,14 @@ namespace Q6AndroidXamarinClient.Views
                 });
             });
 
-            _CustemerViewModel.BeginRefresh = new CustomerFooterBeginRefresh(delegate
+            _CustomerViewModel.BeginRefresh = new CustomerFooterBeginRefresh(delegate
             {
                 customerFooterLayout.IsVisible = true;
                 customerFooterActivity.IsRunning = true;
                 customerFooterRefreshTips.Text = "Refreshing Data";
             });
 
-            _CustemerViewModel.CustomerFooterRefresh = new CustomerFooterRefreshCompleted(delegate
+            _CustomerViewModel.CustomerFooterRefresh = new CustomerFooterRefreshCompleted(delegate
             {
                 customerFooterLayout.IsVisible = false;
             });
@@ -81,7 +81,7 @@ namespace Q6AndroidXamarinClient.Views
             MessagingCenter.Subscribe<EditSupplierPage, String>(this, "SupplierRefreshData", (sender, Supplier) =>
             {
                 type = Supplier;
-                SupplierOrCustemer();
+                SupplierOrCustomer();
                 supplierList.BeginRefresh();
             });
 
@@ -89,12 +89,12 @@ namespace Q6AndroidXamarinClient.Views
             MessagingCenter.Subscribe<EditCustomerPage, String>(this, "CustomerRefreshData", (sender, Customer) =>
             {
                 type = Customer;
-                SupplierOrCustemer();
+                SupplierOrCustomer();
                 customerList.BeginRefresh();
             });
 
             type = "Customer";
-            BindingContext = _CustemerViewModel;
+            BindingContext = _CustomerViewModel;
             customerList.BeginRefresh();
         }
         #endregion
@@ -124,7 +124,7 @@ namespace Q6AndroidXamarinClient.Views
             Grid.SetColumnSpan(navigationbar, 2);
         }
 
-        private void SupplierOrCustemer()
+        private void SupplierOrCustomer()
         {
             if (type == "Customer")
             {
@@ -137,8 +137,8 @@ namespace Q6AndroidXamarinClient.Views
                 searchBar.Text = "";
                 searchBar.Placeholder = "Customer Name";
 
-                BindingContext = _CustemerViewModel;
-                IsCustemer = true;
+                BindingContext = _CustomerViewModel;
+                IsCustomer = true;
             }
             else if (type == "Supplier")
             {
@@ -152,16 +152,16 @@ namespace Q6AndroidXamarinClient.Views
                 searchBar.Placeholder = "Supplier Name";
 
                 BindingContext = _SupplierViewModel;
-                IsCustemer = false;
+                IsCustomer = false;
             }
         }
 
         void SearchBar_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (IsCustemer)
+            if (IsCustomer)
             {
-                _CustemerViewModel.Search = searchBar.Text;
-                _CustemerViewModel.LoadItemsCommand.Execute(null);
+                _CustomerViewModel.Search = searchBar.Text;
+                _CustomerViewModel.LoadItemsCommand.Execute(null);
             }
             else
             {
@@ -185,9 +185,9 @@ namespace Q6AndroidXamarinClient.Views
             searchBar.Text = "";
             searchBar.Placeholder = "Customer Name";
 
-            IsCustemer = true;
-            BindingContext = _CustemerViewModel;
-            if (_CustemerViewModel.Customers.Count == 0)
+            IsCustomer = true;
+            BindingContext = _CustomerViewModel;
+            if (_CustomerViewModel.Customers.Count == 0)
             {
                 customerList.BeginRefresh();
             }
@@ -207,7 +207,7 @@ namespace Q6AndroidXamarinClient.Views
             searchBar.Text = "";
             searchBar.Placeholder = "Supplier Name";
 
-            IsCustemer = false;
+            IsCustomer = false;
             BindingContext = _SupplierViewModel;
             if (_SupplierViewModel.Suppliers.Count == 0)
             {
@@ -236,7 +236,7 @@ namespace Q6AndroidXamarinClient.Views
         //Pull down to Refresh
         private void CustomerList_Refreshing(object sender, EventArgs e)
         {
-            _CustemerViewModel.LoadItemsCommand.Execute(null);
+            _CustomerViewModel.LoadItemsCommand.Execute(null);
         }
 
         private void SupplierList_Refreshing(object sender, EventArgs e)
@@ -264,7 +264,7 @@ namespace Q6AndroidXamarinClient.Views
 
         private async void Add_Clicked(object sender, EventArgs e)
         {
-            if (IsCustemer)
+            if (IsCustomer)
             {
                 await Navigation.PushAsync(new EditCustomerPage());
             }
@@ -281,7 +281,7 @@ namespace Q6AndroidXamarinClient.Views
 
         private void SearchBar_Unfocused(object sender, FocusEventArgs e)
         {
-            if (IsCustemer)
+            if (IsCustomer)
             {
                 searchBar.Placeholder = "Customer Name";
             }
@@ -294,7 +294,7 @@ namespace Q6AndroidXamarinClient.Views
         //Scroll Customer or Supplier List
         private void ScrollCustomerOrSupplier()
         {
-            if (IsCustemer)
+            if (IsCustomer)
             {
                 customerList.TranslateTo(0, 0, 200, Easing.SinOut);
                 supplierList.TranslateTo(App.ScreenWidth, 0, 200, Easing.SinOut);

@@ -8,7 +8,7 @@ namespace Q6AndroidXamarinClient.Views
     public partial class DetailDataLineDescriptionPage : ContentPage
     {
         public DetailDescription Description;
-        public string DesciptionStr
+        public string DescriptionStr
         {
             set
             {

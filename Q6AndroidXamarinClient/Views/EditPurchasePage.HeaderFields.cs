@@ -155,7 +155,7 @@ namespace Q6AndroidXamarinClient.Views
 
         private void DeletedImage_Tapped(object sender, EventArgs e)
         {
-            AttachedImageBtyes = null;
+            AttachedImageBytes = null;
             SetImageInfo(false);
         }
     }

@@ -26,7 +26,7 @@ namespace Q6AndroidXamarinClient.Views
         PurchasesTransactionsHeader _PurchasesTransactionsHeader = new PurchasesTransactionsHeader();
         SupplierView Supplier = new SupplierView();
 
-        private byte[] AttachedImageBtyes;
+        private byte[] AttachedImageBytes;
 
         Guid PurchasesTransactionsHeaderID;
         bool IsListViewClick;
@@ -130,7 +130,7 @@ namespace Q6AndroidXamarinClient.Views
 
                             if (viewModel.PurchaseHeaderView.UploadedDocumentsID != null)
                             {
-                                AttachedImageBtyes = viewModel.PurchaseHeaderView.LinkDocumentFile;
+                                AttachedImageBytes = viewModel.PurchaseHeaderView.LinkDocumentFile;
                                 SetImageInfo(true);
                             }
 
@@ -249,7 +249,7 @@ namespace Q6AndroidXamarinClient.Views
                 purchasesTransactionsHeader.SupplierInv = viewModel.PurchaseHeaderView.SupplierInv;
             }
 
-            if (AttachedImageBtyes == null)
+            if (AttachedImageBytes == null)
             {
                 purchasesTransactionsHeader.HasLinkedDoc = false;
                 purchasesTransactionsParameter.UploadedDocuments = null;
@@ -289,11 +289,11 @@ namespace Q6AndroidXamarinClient.Views
         private UploadedDocuments GetImageFileData()
         {
 
-            int imageLength = AttachedImageBtyes.Length;
+            int imageLength = AttachedImageBytes.Length;
 
             UploadedDocuments _UploadedDocuments = new UploadedDocuments()
             {
-                File = AttachedImageBtyes,
+                File = AttachedImageBytes,
                 FileName = "AttachedPhoneImage",
                 FileSize = imageLength,
                 HasLinkedTransaction = false,
@@ -517,14 +517,14 @@ namespace Q6AndroidXamarinClient.Views
             {
                 AddImagePage addImagePage = new AddImagePage
                 {
-                    AttachedImageBytes = AttachedImageBtyes,
+                    AttachedImageBytes = AttachedImageBytes,
                     _SeletedImage = new SeletedImage((byte[] imageBytes) =>
                     {
                         if (imageBytes != null)
                         {
                             viewModel.PurchaseHeaderView.HasLinkedDoc = true;
 
-                            AttachedImageBtyes = imageBytes;
+                            AttachedImageBytes = imageBytes;
                             SetImageInfo(true);
                         }
 

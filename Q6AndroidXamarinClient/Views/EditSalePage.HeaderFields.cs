@@ -17,13 +17,13 @@ namespace Q6AndroidXamarinClient.Views
             {
                 AddImagePage addImagePage = new AddImagePage
                 {
-                    AttachedImageBytes = AttachedImageBtyes,
+                    AttachedImageBytes = AttachedImageBytes,
                     _SeletedImage = (imageBytes) =>
                     {
                         if (imageBytes != null)
                         {
                             viewModel._SaleHeader.HasLinkedDoc = true;
-                            AttachedImageBtyes = imageBytes;
+                            AttachedImageBytes = imageBytes;
                             SetImageInfo(true);
                         }
                     }
@@ -131,7 +131,7 @@ namespace Q6AndroidXamarinClient.Views
 
         private void DeletedImage_Tapped(object sender, EventArgs e)
         {
-            AttachedImageBtyes = null;
+            AttachedImageBytes = null;
             SetImageInfo(false);
         }
 

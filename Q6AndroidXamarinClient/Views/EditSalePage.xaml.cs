@@ -24,7 +24,7 @@ namespace Q6AndroidXamarinClient.Views
         SalesTransactionsHeader _SalesTransactionsHeader = new SalesTransactionsHeader();
         SalesTransactionsDetailViewModel viewModel = new SalesTransactionsDetailViewModel();
         private Models.SalesTransactionsDetailView _SalesTransactionsDetailView;
-        private byte[] AttachedImageBtyes;
+        private byte[] AttachedImageBytes;
         private Q6AndroidXamarinClient.Models.OperateType operateType;
         private Q6AndroidXamarinClient.Models.OperateType operateTypeForDetail;
         private Guid SalesTransactionsHeaderID;
@@ -96,7 +96,7 @@ namespace Q6AndroidXamarinClient.Views
 
                         if (viewModel._SaleHeader.UploadedDocumentsID != null)
                         {
-                            AttachedImageBtyes = viewModel._SaleHeader.LinkDocumentFile;
+                            AttachedImageBytes = viewModel._SaleHeader.LinkDocumentFile;
                             SetImageInfo(true);
                         }
                         else
@@ -230,7 +230,7 @@ namespace Q6AndroidXamarinClient.Views
                 _SalesTransactionsHeader.TaxTotal = viewModel._SaleHeader.TaxTotal;
             }
 
-            if (AttachedImageBtyes == null)
+            if (AttachedImageBytes == null)
             {
                 _SalesTransactionsHeader.HasLinkedDoc = false;
                 salesTransactionsParameter.UploadedDocuments = null;
@@ -269,10 +269,10 @@ namespace Q6AndroidXamarinClient.Views
 
         private Models.UploadedDocuments GetImageFileData()
         {
-            int dataSize = AttachedImageBtyes.Length;
+            int dataSize = AttachedImageBytes.Length;
             Models.UploadedDocuments _UploadedDocuments = new Models.UploadedDocuments
             {
-                File = AttachedImageBtyes,
+                File = AttachedImageBytes,
                 FileName = "AttachedPhoneImage",
                 FileSize = dataSize,
                 HasLinkedTransaction = false,

@@ -322,7 +322,7 @@ namespace Q6AndroidXamarinClient.Views
         async void DescriptionTapped(object sender, EventArgs args)
         {
             var detailDataLineDescriptionPage = new DetailDataLineDescriptionPage();
-            detailDataLineDescriptionPage.DesciptionStr = TempDescription;
+            detailDataLineDescriptionPage.DescriptionStr = TempDescription;
             detailDataLineDescriptionPage.Description = new DetailDescription(Description =>
                 {
                     descValue.Text = Description;

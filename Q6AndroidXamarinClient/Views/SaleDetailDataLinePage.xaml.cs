@@ -246,11 +246,11 @@ namespace Q6AndroidXamarinClient.Views
                         {
                             if (SelectedInventoryView.SellingPrice != null)
                             {
-                                decimal temPrice = Convert.ToDecimal(SelectedInventoryView.SellingPrice);
+                                decimal tempPrice = Convert.ToDecimal(SelectedInventoryView.SellingPrice);
                                 decimal taxRate = Convert.ToDecimal(SelectedInventoryView.SaleTaxCodeRate);
-                                temPrice = temPrice + temPrice * taxRate / 100;
-                                unitPriceEntry.Text = string.Format("{0:F4}", temPrice);
-                                TempUnitPrice = temPrice;
+                                tempPrice = tempPrice + tempPrice * taxRate / 100;
+                                unitPriceEntry.Text = string.Format("{0:F4}", tempPrice);
+                                TempUnitPrice = tempPrice;
                             }
                         }
                     }
@@ -258,12 +258,12 @@ namespace Q6AndroidXamarinClient.Views
                     {
                         if (SelectedInventoryView.IsSalePriceTaxInclusive == true)
                         {
-                            decimal temPrice = Convert.ToDecimal(SelectedInventoryView.SellingPrice);
+                            decimal tempPrice = Convert.ToDecimal(SelectedInventoryView.SellingPrice);
                             decimal taxRate = Convert.ToDecimal(SelectedInventoryView.SaleTaxCodeRate);
-                            temPrice = temPrice / (1 + taxRate / 100);
-                            decimal temPriceNoTax = temPrice;
-                            unitPriceEntry.Text = string.Format("{0:F4}", temPriceNoTax);
-                            TempUnitPrice = temPriceNoTax;
+                            tempPrice = tempPrice / (1 + taxRate / 100);
+                            decimal tempPriceNoTax = tempPrice;
+                            unitPriceEntry.Text = string.Format("{0:F4}", tempPriceNoTax);
+                            TempUnitPrice = tempPriceNoTax;
                         }
                         else
                         {
@@ -339,16 +339,16 @@ namespace Q6AndroidXamarinClient.Views
         /// <param name="args"></param>
         private async void DescriptionTapped(object sender, EventArgs args)
         {
-            DetailDataLineDescriptionPage decription = new DetailDataLineDescriptionPage
+            DetailDataLineDescriptionPage description = new DetailDataLineDescriptionPage
             {
-                DesciptionStr = TempDescription,
+                DescriptionStr = TempDescription,
                 Description = new DetailDescription(delegate (string Description) {
                     TempDescription = Description;
                     descValue.Text = Description;
 
                 })
             };
-            await Navigation.PushAsync(decription);
+            await Navigation.PushAsync(description);
         }
         /// <summary>
         ///  Tax Tapped Event

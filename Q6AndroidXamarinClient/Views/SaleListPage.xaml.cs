@@ -19,20 +19,20 @@ namespace Q6AndroidXamarinClient.Views
 	{
 	    InitializeComponent ();
 	    SetNavigationBar();
-	    viewModel.HeaderRefresh = new SalesTranscationHeaderRefreshCompleted(() => {
+	    viewModel.HeaderRefresh = new SalesTransactionHeaderRefreshCompleted(() => {
 		Device.BeginInvokeOnMainThread( () => {
 		    System.Threading.Tasks.Task.WaitAll();
 		    SaleList.EndRefresh();
 		});
 	    });
 
-	    viewModel.BeginRefresh = new SalesTranscationFooterBeginRefresh(() => {
+	    viewModel.BeginRefresh = new SalesTransactionFooterBeginRefresh(() => {
 		footerLayout.IsVisible = true;
 		footerActivity.IsRunning = true;
 		footerRefreshTips.Text = "Refreshing Data";
 	    });
 
-	    viewModel.FooterRefresh = new SalesTranscationFooterRefreshCompleted(() => {
+	    viewModel.FooterRefresh = new SalesTransactionFooterRefreshCompleted(() => {
 		footerLayout.IsVisible = false;
 	    });
 	    BindingContext = viewModel;

@@ -51,15 +51,15 @@ namespace Q6AndroidXamarinClient.Views
             Bar.BtnBack.TextColor = Color.White;
         }
 
-        void SearchPyaTax_SearchButtonPressed(System.Object sender, System.EventArgs e)
+        void SearchPayTax_SearchButtonPressed(System.Object sender, System.EventArgs e)
         {
-            viewModelPayTax.Search = this.searchPyaTax.Text;
+            viewModelPayTax.Search = this.searchPayTax.Text;
             viewModelPayTax.LoadItemsCommand.Execute(null);
         }
 
-        void SearchPyaTax_TextChanged(System.Object sender, Xamarin.Forms.TextChangedEventArgs e)
+        void SearchPayTax_TextChanged(System.Object sender, Xamarin.Forms.TextChangedEventArgs e)
         {
-            viewModelPayTax.Search = this.searchPyaTax.Text;
+            viewModelPayTax.Search = this.searchPayTax.Text;
             viewModelPayTax.LoadItemsCommand.Execute(null);
         }
 
@@ -81,12 +81,12 @@ namespace Q6AndroidXamarinClient.Views
 
         void SearchBar_Focused(System.Object sender, Xamarin.Forms.FocusEventArgs e)
         {
-            this.searchPyaTax.Placeholder = "";
+            this.searchPayTax.Placeholder = "";
         }
 
         void SearchBar_Unfocused(System.Object sender, Xamarin.Forms.FocusEventArgs e)
         {
-            this.searchPyaTax.Placeholder = "TaxCode Name";
+            this.searchPayTax.Placeholder = "TaxCode Name";
         }
     }
 }

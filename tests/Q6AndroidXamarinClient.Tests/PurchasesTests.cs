@@ -178,7 +178,7 @@ namespace Q6AndroidXamarinClient.Tests
             CrossMedia.PhotoFile = photo;
             var image = Open<AddImagePage>(edit, () => TapRow(edit, "Add an Image"));
             OnMainThread(Field<Button>(image, "PhotoButton").SendClicked);
-            var picked = WaitFor(() => Field<byte[]>(image, "ImageBtyes"));
+            var picked = WaitFor(() => Field<byte[]>(image, "ImageBytes"));
             Done(image);
             Back<EditPurchasePage>(image);
             Assert.Equal("Has a linked image!", Text(edit, "imageName"));

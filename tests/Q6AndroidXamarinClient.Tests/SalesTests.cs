@@ -141,7 +141,7 @@ namespace Q6AndroidXamarinClient.Tests
             using (var bitmap = new SKBitmap(1300, 500)) File.WriteAllBytes(CrossMedia.PhotoFile, bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray());
             var image = Open<AddImagePage>(sale, "Add an Image");
             OnMainThread(Field<Button>(image, "PhotoButton").SendClicked);
-            WaitUntil(() => Field<byte[]>(image, "ImageBtyes") != null, "photo");
+            WaitUntil(() => Field<byte[]>(image, "ImageBytes") != null, "photo");
             Right(image);
             WaitUntil(() => L(sale, "imageName") == "Has a linked image!", "image");
 
