@@ -19,8 +19,7 @@ namespace Q6AndroidXamarinClient.Droid
 
         public string GetValueForKeyString(string key)
         {
-            string stringValue = Application.Context.GetSharedPreferences("MySharedPrefs", FileCreationMode.Private).GetString(key, "");
-            return stringValue;
+            return Application.Context.GetSharedPreferences("MySharedPrefs", FileCreationMode.Private).GetString(key, "");
         }
 
         public void DeleteValueForKeyString(string key)

@@ -25,7 +25,7 @@ namespace Q6AndroidXamarinClient.Data
         {
             ReturnMessage message = new ReturnMessage("", false);
             string url = UserInfo.APIurl + ApiControl + "/" + Action;
-            var uri = new Uri(string.Format(url, string.Empty));
+            var uri = new Uri(url);
             System.Diagnostics.Debug.WriteLine("=================post url: " + url);
             try
             {
@@ -50,13 +50,9 @@ namespace Q6AndroidXamarinClient.Data
         }
         public async Task<string> GetWebApiUrl(string ApiControl, string Action, string id)
         {
-            var email = App.Email;
-            var password = App.Password;
-            var companyID = App.CompanyID;
-            var webApiTOKEN = App.WebApiTOKEN;
-            LoginDetail _LoginDetail = new LoginDetail() { CompanyID = companyID, WebApiTOKEN = webApiTOKEN, Email = email, Password = password };
+            LoginDetail _LoginDetail = new LoginDetail() { CompanyID = App.CompanyID, WebApiTOKEN = App.WebApiTOKEN, Email = App.Email, Password = App.Password };
             var JsonLogin = JsonConvert.SerializeObject(_LoginDetail);
-            string url = string.Format("Jsonlogin={0}{1}", UrlEncode(JsonLogin.ToString()), id);
+            string url = string.Format("Jsonlogin={0}{1}", UrlEncode(JsonLogin), id);
             url = UserInfo.APIurl + ApiControl + "/" + Action + "?" + url;
             System.Diagnostics.Debug.WriteLine("================= url: " + UserInfo.APIurl + ApiControl + "/" + Action);
             try

@@ -111,7 +111,7 @@ namespace Q6AndroidXamarinClient.Views
         {
             NavigationBar navigationbar = new NavigationBar(this, NavigationBar.BarBtnEnum.bbRight, NavigationBar.BarAlignEnum.baTop)
             {
-                BarColor = Color.FromHex("#2196F3"),
+                BarColor = GlobalColor,
                 Title = "Contact",
                 TitleColor = Color.White,
                 TitleSize = 20,

@@ -53,7 +53,7 @@ namespace Q6AndroidXamarinClient.Views
         void DescEditor_Focused(object sender, FocusEventArgs args)
         {
             descPlaceholder.IsVisible = false;
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 AbsoluteLayout.SetLayoutBounds(descEditor, new Rectangle(0, 0, 1, .5));
             }
@@ -62,7 +62,7 @@ namespace Q6AndroidXamarinClient.Views
         void DescEditor_Unfocused(object sender, FocusEventArgs args)
         {
             descPlaceholder.IsVisible = string.IsNullOrEmpty(descEditor.Text);
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 AbsoluteLayout.SetLayoutBounds(descEditor, new Rectangle(0, 0, 1, 1));
             }

@@ -119,8 +119,7 @@ namespace Q6AndroidXamarinClient.Views
 
                             entSubTotal.Text = string.Format("{0:F2}", viewModel.PurchaseHeaderView.SubTotal);
                             entTotal.Text = string.Format("{0:F2}", viewModel.PurchaseHeaderView.TotalAmount);
-                            DateTime ReceiveDate = viewModel.PurchaseHeaderView.TransactionDate;
-                            TransactionDateValue.Text = ReceiveDate.ToString("dd/MM/yyyy");
+                            TransactionDateValue.Text = viewModel.PurchaseHeaderView.TransactionDate.ToString("dd/MM/yyyy");
                             entMemoValue.Text = viewModel.PurchaseHeaderView.Memo;
 
                             PurchasesTypeValue.TextColor = Color.Gray;
@@ -199,7 +198,7 @@ namespace Q6AndroidXamarinClient.Views
         private void SetDetailListViewHeight()
         {
             int textCellHeight = 44;
-            deleteItemLayout.HeightRequest = (double)(textCellHeight * viewModel.PurchasesTransactionsDetail.Count );
+            deleteItemLayout.HeightRequest = textCellHeight * viewModel.PurchasesTransactionsDetail.Count;
         }
 
         private void SetImageInfo(bool isHasImage)
@@ -281,7 +280,7 @@ namespace Q6AndroidXamarinClient.Views
             purchasesTransactionsHeader.TaxTotal = decimal.Parse(entTotal.Text) - decimal.Parse(entSubTotal.Text);
 
             if (viewModel.PurchaseHeaderView.DueDate < viewModel.PurchaseHeaderView.TransactionDate)
-                return new ReturnMessage("Due date can not be earlier than transaction date!", false); ;
+                return new ReturnMessage("Due date can not be earlier than transaction date!", false);
 
             return new ReturnMessage("", true);
         }

@@ -453,11 +453,11 @@ namespace Q6AndroidXamarinClient.Views
 
             if (subTotalValue > maxLimit)
             {
-                subTotalValue = maxLimit; ;
+                subTotalValue = maxLimit;
             }
             if (totalValue > maxLimit)
             {
-                totalValue = maxLimit; ;
+                totalValue = maxLimit;
             }
             this.entSubTotal.Text = string.Format("{0:F2}", subTotalValue);
             this.entTotal.Text = string.Format("{0:F2}", totalValue);

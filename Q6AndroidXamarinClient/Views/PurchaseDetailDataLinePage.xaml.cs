@@ -473,8 +473,7 @@ namespace Q6AndroidXamarinClient.Views
         {
             if (TempTaxCodeID != null)
             {
-                var TaxRate = (decimal)TempTaxCodeRate;
-                var AmountWithoutTax = (decimal)100.0 * TempAmount / (100 + TaxRate);
+                var AmountWithoutTax = 100m * TempAmount / (100 + TempTaxCodeRate);
                 if (AmountWithoutTax > maxValue)
                 {
                     AmountWithoutTax = maxValue;

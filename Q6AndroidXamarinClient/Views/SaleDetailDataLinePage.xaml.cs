@@ -489,8 +489,7 @@ namespace Q6AndroidXamarinClient.Views
         {
             if (TempTaxCodeID != null)
             {
-                decimal TempTaxRate = TempTaxCodeRate;
-                decimal TempAmountWithoutTax100 = 100 * TempAmount / (100 + TempTaxRate);
+                decimal TempAmountWithoutTax100 = 100 * TempAmount / (100 + TempTaxCodeRate);
                 if (TempAmountWithoutTax100 > maxValue)
                 {
                     TempAmountWithoutTax100 = maxValue;

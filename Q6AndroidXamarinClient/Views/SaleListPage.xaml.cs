@@ -81,7 +81,6 @@ namespace Q6AndroidXamarinClient.Views
         private async void AddButton_Clicked(object sender, EventArgs e)
 	{
 	    operateType = Models.OperateType.Add;
-	    Guid _SalesTransactionsHeaderID = Guid.NewGuid();
 	    EditSalePage AddNewSalePage = new EditSalePage(null, operateType);
 	    AddNewSalePage._EditSaleSaveItemClicked = new EditSaleSaveItemClicked( () => {
 		SaleList.BeginRefresh();

@@ -20,7 +20,7 @@ namespace Q6AndroidXamarinClient.Views
 			NavBar.BarColor = Color.FromHex("#2196F3");
 			NavBar.Title="Sale Type";
 			NavBar.TitleColor = Color.White;
-			NavBar.TitleSize=(double)20;
+			NavBar.TitleSize=20;
 			rootLayout.Children.Insert(0,NavBar);
 			NavBar.BtnBack.Text = "Cancel";
 			NavBar.BtnBack.TextColor = Color.White;

@@ -62,10 +62,9 @@ namespace Q6AndroidXamarinClient.Views
         }
         async void InfiniteListView_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
-            object selectedItem = e.SelectedItem;
-            if (selectedItem is CustomerView customers)
+            if (e.SelectedItem is CustomerView customer)
             {
-                selectedCustomer(customers);
+                selectedCustomer(customer);
             }
             await Navigation.PopAsync();
         }
