@@ -9,7 +9,7 @@ using static Q6AndroidXamarinClient.Tests.AppHarness;
 
 namespace Q6AndroidXamarinClient.Tests
 {
-    // Issue #8: the contacts tab (customers and suppliers): list, search, page, add, edit, validate, call.
+    // The contacts tab (customers and suppliers): list, search, page, add, edit, validate, call.
     public class ContactsTests
     {
         static ContactPage OpenContacts(AppHarness app)
