@@ -35,8 +35,8 @@ namespace Q6AndroidXamarinClient.Data
                 var response = await client.PostAsync(uri, content);
                 if (response.IsSuccessStatusCode)
                 {
-                    var content2 = await response.Content.ReadAsStringAsync();
-                    return JsonConvert.DeserializeObject<ReturnMessage>(content2);
+                    var responseContent = await response.Content.ReadAsStringAsync();
+                    return JsonConvert.DeserializeObject<ReturnMessage>(responseContent);
                 }
                 else
                     message = new ReturnMessage("faild", false);
@@ -61,9 +61,9 @@ namespace Q6AndroidXamarinClient.Data
                 var response = await client.GetAsync(url);
                 if (response.IsSuccessStatusCode)
                 {
-                    var contentCus = await response.Content.ReadAsStringAsync();
+                    var responseContent = await response.Content.ReadAsStringAsync();
 
-                    return contentCus;
+                    return responseContent;
                 }
             }
             catch (Exception ex)

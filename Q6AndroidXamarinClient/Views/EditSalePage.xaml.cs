@@ -135,10 +135,10 @@ namespace Q6AndroidXamarinClient.Views
                 });
                 this.SaleDetailListView.BindingContext = viewModel;
 
-                TapGestureRecognizer salesTypeTab = new TapGestureRecognizer();
+                TapGestureRecognizer salesTypeTap = new TapGestureRecognizer();
 
-                salesTypeTab.Tapped += SelectedSaleType;
-                SalesTypeFrame.GestureRecognizers.Add(salesTypeTab);
+                salesTypeTap.Tapped += SelectedSaleType;
+                SalesTypeFrame.GestureRecognizers.Add(salesTypeTap);
                 SalesTypeValue.Text = "Invoice";
                 viewModel._SaleHeader.SalesType = SalesTypeValue.Text;
 
