@@ -516,7 +516,7 @@ namespace Q6AndroidXamarinClient.Views
             {
                 AddImagePage addImagePage = new AddImagePage
                 {
-                    AttachedImageBytes = AttachedImageBytes,
+                    AttachedImageBytes = this.AttachedImageBytes,
                     _SeletedImage = new SeletedImage((byte[] imageBytes) =>
                     {
                         if (imageBytes != null)

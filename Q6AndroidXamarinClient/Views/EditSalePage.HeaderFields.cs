@@ -17,7 +17,7 @@ namespace Q6AndroidXamarinClient.Views
             {
                 AddImagePage addImagePage = new AddImagePage
                 {
-                    AttachedImageBytes = AttachedImageBytes,
+                    AttachedImageBytes = this.AttachedImageBytes,
                     _SeletedImage = (imageBytes) =>
                     {
                         if (imageBytes != null)

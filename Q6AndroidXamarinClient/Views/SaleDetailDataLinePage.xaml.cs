@@ -339,7 +339,7 @@ namespace Q6AndroidXamarinClient.Views
         /// <param name="args"></param>
         private async void DescriptionTapped(object sender, EventArgs args)
         {
-            DetailDataLineDescriptionPage description = new DetailDataLineDescriptionPage
+            DetailDataLineDescriptionPage detailDataLineDescriptionPage = new DetailDataLineDescriptionPage
             {
                 DescriptionStr = TempDescription,
                 Description = new DetailDescription(delegate (string Description) {
@@ -348,7 +348,7 @@ namespace Q6AndroidXamarinClient.Views
 
                 })
             };
-            await Navigation.PushAsync(description);
+            await Navigation.PushAsync(detailDataLineDescriptionPage);
         }
         /// <summary>
         ///  Tax Tapped Event
